@@ -1,0 +1,11 @@
+namespace ZalriLio.DependencyViewer.Engine
+{
+    // Fixes up the internal dependency associations
+    internal interface IDependencyFixer
+    {
+        /// <summary>
+        /// Rebuilds the internal links between dependencies and objects.
+        /// </summary>
+        void FixupDependencies();
+    }
+}

@@ -1,0 +1,4 @@
+namespace ZalriLio.DependencyViewer.Engine
+{
+    public delegate void ServerEventHandler(object source, ServerEventArgs args);
+}

@@ -1,0 +1,12 @@
+namespace ZalriLio.DLMAutomation.Compare.Domain.Projects
+{
+    public interface IProject
+    {
+        /// <summary>
+        /// Name and description of the project.
+        /// </summary>
+        string Name { get; }
+
+        string ProjectDescription { get; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZalriLio.DLMAutomation.Compare.Projects
+{
+    public interface IProjectPath
+    {
+        /// <summary>
+        /// Path on disk that the project was found at.
+        /// </summary>
+        string Path { get; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace ZalriLio.DLMAutomation.Compare.SchemaSources
+{
+    /// <summary>
+    /// The kinds of schema source.
+    /// </summary>
+    public enum SchemaSourceType
+    {
+        Database,
+        ScriptsFolder,
+        PackageFile,
+        Package
+    }
+}

@@ -1,0 +1,10 @@
+namespace ZalriLio.Legacy.CommandLine.Rules
+{
+	/// <summary>
+	/// Whether a matching rule keeps or drops a database object.
+	/// </summary>
+	public enum RuleType
+	{
+		Include, Exclude
+	}
+}

@@ -1,0 +1,9 @@
+namespace ZalriLio.SQLDoc.Engine.Descriptions
+{
+    /// <summary>
+    /// Holds no members.
+    /// </summary>
+    internal class DescriptionManager
+    {
+    }
+}

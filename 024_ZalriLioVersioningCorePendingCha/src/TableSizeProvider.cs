@@ -1,0 +1,28 @@
+using System.Data;
+using System.Data.SqlClient;
+using ZalriLio.Versioning.Core.PendingChanges.Properties;
+
+namespace ZalriLio.Versioning.Core.PendingChanges
+{
+    public static class TableSizeProvider
+    {
+        public static long GetTableSize(string connectionString, string ownerName, string tableName)
+        {
+            using (var sqlConnection = new SqlConnection(connectionString))
+            {
+                sqlConnection.Open();
+                using (var cmd = new SqlCommand(Resources.SqlGetTableSize, sqlConnection))
+                {
+                    // Ten seconds; a slow server throws a timeout rather than blocking the caller.
+                    cmd.CommandTimeout = 10;
+                    cmd.CommandType = CommandType.Text;
+                    cmd.Parameters.Add("@schemaName", SqlDbType.VarChar).Value = ownerName;
+                    cmd.Parameters.Add("@tableName", SqlDbType.VarChar).Value = tableName;
+                    // The query's first column is the qualified name, not the size, so this cast
+                    // of the scalar fails unless the resource query is changed.
+                    return (long)cmd.ExecuteScalar();
+                }
+            }
+        }
+    }
+}

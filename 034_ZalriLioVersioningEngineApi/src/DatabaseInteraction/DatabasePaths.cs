@@ -1,0 +1,21 @@
+namespace ZalriLio.Versioning.Engine.Api.DatabaseInteraction
+{
+    /// <summary>
+    /// Default backup, data and log paths, stored as given without validation.
+    /// </summary>
+    public sealed class DatabasePaths
+    {
+        public DatabasePaths(string defaultBackupPath, string defaultDataPath, string defaultLogPath)
+        {
+            DefaultBackupPath = defaultBackupPath;
+            DefaultDataPath = defaultDataPath;
+            DefaultLogPath = defaultLogPath;
+        }
+
+        public string DefaultBackupPath { get; }
+
+        public string DefaultDataPath { get; }
+
+        public string DefaultLogPath { get; }
+    }
+}

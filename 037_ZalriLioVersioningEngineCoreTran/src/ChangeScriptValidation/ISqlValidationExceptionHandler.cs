@@ -1,0 +1,11 @@
+namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.ChangeScriptValidation
+{
+    internal interface ISqlValidationExceptionHandler
+    {
+        /// <summary>
+        /// Runs action and returns its result, with file path and name available for error
+        /// reporting.
+        /// </summary>
+        T HandlePossibleException<T>(string filePath, string fileName, System.Func<T> action);
+    }
+}
