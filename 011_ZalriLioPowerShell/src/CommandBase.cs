@@ -104,6 +104,14 @@ namespace ZalriLio.PowerShell
         public virtual void Dispose(bool disposing)
         {
         }
+        /// <inheritdoc />
+        protected override void BeginProcessing() => DelegateTo(() => ResolveImplementation().BeginProcessing());
+        /// <inheritdoc />
+        protected override void ProcessRecord() => DelegateTo(() => ResolveImplementation().ProcessRecord());
+        /// <inheritdoc />
+        protected override void EndProcessing() => DelegateTo(() => ResolveImplementation().EndProcessing());
+        /// <inheritdoc />
+        protected override void StopProcessing() => DelegateTo(() => ResolveImplementation().StopProcessing());
         private void DelegateTo(Action doImplementation)
         {
             try
