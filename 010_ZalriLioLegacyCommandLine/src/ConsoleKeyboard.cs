@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Security.Permissions;
+using ZalriLio.Util;
 
 namespace ZalriLio.Legacy.CommandLine
 {

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using ZalriLio.Legacy.CommandLine.ArgDefinition;
+using ZalriLio.Util;
 
 namespace ZalriLio.Legacy.CommandLine.Help
 {
