@@ -11,6 +11,7 @@ namespace ZalriLio.Legacy.CommandLine
 	{
 		// Generic ones
 		OK				        = 0,
+		Success				    = OK,
 		GeneralError			= 1,
 		ShellBuiltinMisuse		= 2,
 
@@ -42,7 +43,9 @@ namespace ZalriLio.Legacy.CommandLine
 		NoUser					   = 67,
 		NoHost					   = 68,
 		Unavailable				   = 69,
+		DatabaseUnavailable		   = Unavailable,
 		Software				   = 70,
+		UnhandledException		   = Software,
 		OSError					   = 71,
 		OSFile					   = 72,
 		CantCreate				   = 73,
