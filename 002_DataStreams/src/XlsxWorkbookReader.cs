@@ -158,7 +158,7 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				else
 				{
 					// Counts the sheets that are not hidden. This sizes the output arrays below.
-					LengthofClosedWorksheetList++;
+					SheetTotal++;
 				}
 				// Maps the relationship id to the sheet's slot, so that the rels targets below can
 				// be matched to their sheets.
@@ -204,21 +204,21 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				sheetList[(int)intToSheetList[curRef.Attributes["Id"].Value]].target = refListPath+curRef.Attributes["Target"].Value;
 			}
 		}
-		totalWorksheets = new string[LengthofClosedWorksheetList][,];
-		worksheetNames = new string[LengthofClosedWorksheetList];
+		Sheets = new string[SheetTotal][,];
+		SheetNames = new string[SheetTotal];
 
 		int worksheetTracker = 0;
 		// Visible sheets are numbered densely in sheetId order, so hidden sheets leave no gaps in
-		// worksheetNames or totalWorksheets.
+		// SheetNames or Sheets.
 		for (int i=0; i<sheetList.Length; i++)
 		{
 			SheetInfo info = sheetList[i];
 			if (!info.isHidden)
 			{
 				WorksheetReader sheet = new WorksheetReader(handler.GetDataBuffer(info.target), this);
-				worksheetNamesPositions[info.sheetName] = worksheetTracker;
-				worksheetNames[worksheetTracker] = info.sheetName;
-				totalWorksheets[worksheetTracker] = sheet.Rows;
+				SheetIndexes[info.sheetName] = worksheetTracker;
+				SheetNames[worksheetTracker] = info.sheetName;
+				Sheets[worksheetTracker] = sheet.Rows;
 				worksheetTracker++;
 			}
 		}

@@ -163,7 +163,7 @@ namespace DataStreams.FixedWidth
 		/// </summary>
 		public new FixedWidthDataReader.ColumnCollection Columns
 		{
-			get { this.CheckDispose (); return this.columns as FixedWidthDataReader.ColumnCollection; }
+			get { this.CheckDisposed (); return this.columns as FixedWidthDataReader.ColumnCollection; }
 			set { this.columns = value; }
 		}
 
