@@ -228,7 +228,6 @@ namespace DataStreams.Csv
 				currentRecord++;
 				return true;
 			}
-			readEnded = true;
 			return false;
 		}
 
