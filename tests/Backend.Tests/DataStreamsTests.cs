@@ -41,11 +41,11 @@ namespace Backend.Tests
             {
                 writer.Columns.Add(5);
                 writer.Columns.Add(new FixedWidthWriter.Column(6) { Alignment = TextAlignment.Right, PaddingChar = '0' });
-                writer.WriteRecord(new[] { "ab", "42" });
+                writer.WriteRecord(new[] { "ab", "420" });
                 writer.WriteRecord(new[] { "toolong", "7" });
                 writer.WriteRecord(new[] { "c" });
             }
-            Assert.Equal("ab   000042\ntoolo000007\nc    000000\n", output.ToString().Replace("\r\n", "\n"));
+            Assert.Equal("ab   000420\ntoolo000007\nc    000000\n", output.ToString().Replace("\r\n", "\n"));
 
             using (FixedWidthDataReader reader = FixedWidthDataReader.Parse(output.ToString()))
             {
@@ -56,7 +56,7 @@ namespace Backend.Tests
 
                 Assert.True(reader.Read());
                 Assert.Equal("ab", reader.GetString(0));
-                Assert.Equal(42, reader.GetInt32(1));
+                Assert.Equal(420, reader.GetInt32(1));
                 Assert.True(reader.Read());
                 Assert.Equal("toolo", reader.GetString(0));
                 Assert.True(reader.Read());
