@@ -115,12 +115,15 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				x.Load(buffer);
 				XmlNamespaceManager nsm = new XmlNamespaceManager(x.NameTable);
 				nsm.AddNamespace("default", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");
-				// Only si elements with a direct t child are collected. An si made only of
-				// rich-text runs adds no entry, which shifts the indices of later strings.
-				XmlNodeList strings = x.SelectNodes("default:sst/default:si/default:t", nsm);
+				// Each si is one string: its t, or the t of its rich-text runs joined, so the
+				// indices stay those of the cells.
+				XmlNodeList strings = x.SelectNodes("default:sst/default:si", nsm);
 				foreach (XmlNode node in strings)
 				{
-					sharedStrings.Add(node.InnerText);
+					string text = "";
+					foreach (XmlNode run in node.SelectNodes("default:t|default:r/default:t", nsm))
+						text += run.InnerText;
+					sharedStrings.Add(text);
 				}
 			}
 		}

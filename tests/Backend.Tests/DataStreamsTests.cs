@@ -72,7 +72,7 @@ namespace Backend.Tests
             {
                 Assert.Equal(new[] { "People", "Totals" }, xlsx.SheetNames);
                 xlsx.Settings.HasHeaders = true;
-                Assert.Equal("Name", xlsx.GetHeader(1));
+                Assert.Equal("Joined", xlsx.GetHeader(2));
                 Assert.Equal(3, xlsx.RecordCount);
                 Assert.True(xlsx.ReadRecord());
                 Assert.Equal(new[] { "1", "Smith, Anna", "2021-03-04" }, xlsx.Values);
@@ -137,7 +137,7 @@ namespace Backend.Tests
                     + "<Relationship Id=\"rId1\" Type=\"" + sheetType + "\" Target=\"worksheets/sheet1.xml\"/>"
                     + "<Relationship Id=\"rId2\" Type=\"" + sheetType + "\" Target=\"worksheets/sheet2.xml\"/></Relationships>");
                 add("xl/styles.xml", "<styleSheet " + main + "><cellXfs><xf numFmtId=\"0\"/><xf numFmtId=\"14\"/></cellXfs></styleSheet>");
-                add("xl/sharedStrings.xml", "<sst " + main + "><si><t>Id</t></si><si><t>Name</t></si><si><t>Joined</t></si><si><t>Smith, Anna</t></si></sst>");
+                add("xl/sharedStrings.xml", "<sst " + main + "><si><t>Id</t></si><si><t>Name</t></si><si><r><t>Jo</t></r><r><t>ined</t></r></si><si><t>Smith, Anna</t></si></sst>");
                 add("xl/worksheets/sheet1.xml", "<worksheet " + main + "><sheetData>"
                     + "<row r=\"1\"><c r=\"A1\" t=\"s\"><v>0</v></c><c r=\"B1\" t=\"s\"><v>1</v></c><c r=\"C1\" t=\"s\"><v>2</v></c></row>"
                     + "<row r=\"2\"><c r=\"A2\"><v>1</v></c><c r=\"B2\" t=\"s\"><v>3</v></c><c r=\"C2\" s=\"1\"><v>44259</v></c></row>"

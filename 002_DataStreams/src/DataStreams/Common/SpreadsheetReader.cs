@@ -11,7 +11,6 @@ namespace DataStreams.Common
 		internal void Load(WorkbookReaderBase workbook)
 		{
 			Workbook = workbook;
-			currentSheet = 0;
 			Reset();
 		}
 
