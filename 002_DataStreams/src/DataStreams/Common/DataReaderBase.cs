@@ -122,10 +122,11 @@ namespace DataStreams.Common
 			DataTable schema = new DataTable("SchemaTable");
 			schema.Columns.Add(SchemaTableColumn.ColumnName, typeof(string));
 			schema.Columns.Add(SchemaTableColumn.ColumnOrdinal, typeof(int));
+			schema.Columns.Add(SchemaTableColumn.ColumnSize, typeof(int));
 			schema.Columns.Add(SchemaTableColumn.DataType, typeof(Type));
 			schema.Columns.Add(SchemaTableColumn.AllowDBNull, typeof(bool));
 			for (int i = 0; i < columns.Count; i++)
-				schema.Rows.Add(GetName(i), i, GetFieldType(i), true);
+				schema.Rows.Add(GetName(i), i, -1, GetFieldType(i), true);
 			return schema;
 		}
 
