@@ -115,12 +115,15 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				x.Load(buffer);
 				XmlNamespaceManager nsm = new XmlNamespaceManager(x.NameTable);
 				nsm.AddNamespace("default", "http://schemas.openxmlformats.org/spreadsheetml/2006/main");
-				// Only si elements with a direct t child are collected. An si made only of
-				// rich-text runs adds no entry, which shifts the indices of later strings.
-				XmlNodeList strings = x.SelectNodes("default:sst/default:si/default:t", nsm);
+				// Each si is one string: its t, or the t of its rich-text runs joined, so the
+				// indices stay those of the cells.
+				XmlNodeList strings = x.SelectNodes("default:sst/default:si", nsm);
 				foreach (XmlNode node in strings)
 				{
-					sharedStrings.Add(node.InnerText);
+					string text = "";
+					foreach (XmlNode run in node.SelectNodes("default:t|default:r/default:t", nsm))
+						text += run.InnerText;
+					sharedStrings.Add(text);
 				}
 			}
 		}
@@ -158,7 +161,7 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				else
 				{
 					// Counts the sheets that are not hidden. This sizes the output arrays below.
-					LengthofClosedWorksheetList++;
+					SheetTotal++;
 				}
 				// Maps the relationship id to the sheet's slot, so that the rels targets below can
 				// be matched to their sheets.
@@ -204,21 +207,21 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				sheetList[(int)intToSheetList[curRef.Attributes["Id"].Value]].target = refListPath+curRef.Attributes["Target"].Value;
 			}
 		}
-		totalWorksheets = new string[LengthofClosedWorksheetList][,];
-		worksheetNames = new string[LengthofClosedWorksheetList];
+		Sheets = new string[SheetTotal][,];
+		SheetNames = new string[SheetTotal];
 
 		int worksheetTracker = 0;
 		// Visible sheets are numbered densely in sheetId order, so hidden sheets leave no gaps in
-		// worksheetNames or totalWorksheets.
+		// SheetNames or Sheets.
 		for (int i=0; i<sheetList.Length; i++)
 		{
 			SheetInfo info = sheetList[i];
 			if (!info.isHidden)
 			{
 				WorksheetReader sheet = new WorksheetReader(handler.GetDataBuffer(info.target), this);
-				worksheetNamesPositions[info.sheetName] = worksheetTracker;
-				worksheetNames[worksheetTracker] = info.sheetName;
-				totalWorksheets[worksheetTracker] = sheet.Rows;
+				SheetIndexes[info.sheetName] = worksheetTracker;
+				SheetNames[worksheetTracker] = info.sheetName;
+				Sheets[worksheetTracker] = sheet.Rows;
 				worksheetTracker++;
 			}
 		}
