@@ -40,5 +40,18 @@ namespace ZalriLio.DLMAutomation.Shared.Extensions
             foreach (var c in value)
                 secureString.AppendChar(c);
         }
+
+        /// <summary>
+        /// Copies the text into a new SecureString, made read-only so it can't be changed after.
+        /// </summary>
+        public static SecureString ConvertToSecureString(this string value)
+        {
+            Guard.ArgumentNotNull(value, "value");
+
+            var secureString = new SecureString();
+            secureString.SetValue(value);
+            secureString.MakeReadOnly();
+            return secureString;
+        }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
-using ZalriLio.DLMAutomation.Shared.Commands;
 using ZalriLio.DLMAutomation.Shared.Extensions;
 using ZalriLio.DLMAutomation.Shared.Licensing;
 using ZalriLio.DLMAutomation.Shared.Logging;
