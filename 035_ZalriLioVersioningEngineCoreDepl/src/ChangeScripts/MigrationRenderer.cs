@@ -91,7 +91,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ChangeScrip
                 Id = migration.Metadata.Id;
                 // This is true only for Automatic mode. Every other transaction handling mode
                 // gives false.
-                AutomaticTransactionHandling = migration.Metadata.TransactionHandlingMode == TransactionHandlingMode.Automatic;
+                AutomaticTransactionHandling = migration.Metadata.TransactionHandlingMode == TransactionHandlingMode.Auto;
                 Checksum = migration.Contents.Checksum;
                 Version = migration.Version;
                 BeginComment = beginComment;

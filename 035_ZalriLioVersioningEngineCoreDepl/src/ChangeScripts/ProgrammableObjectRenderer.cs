@@ -88,7 +88,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ChangeScrip
                 DisplayName = programmableObject.DisplayName;
                 Id = programmableObject.Metadata.Id;
                 // This is true only when the metadata mode is Automatic.
-                AutomaticTransactionHandling = programmableObject.Metadata.TransactionHandlingMode == TransactionHandlingMode.Automatic;
+                AutomaticTransactionHandling = programmableObject.Metadata.TransactionHandlingMode == TransactionHandlingMode.Auto;
                 Checksum = programmableObject.Contents.Checksum;
                 BeginComment = beginComment;
                 Content = sanitisedContent;

@@ -79,7 +79,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.DriftCorrec
             // when the transactional writer invokes it.
             var transactionalContents = new List<TransactionalContent>
             {
-                new TransactionalContent(() => CheckDatabaseAndWriteCorrectionScript(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Default)
+                new TransactionalContent(() => CheckDatabaseAndWriteCorrectionScript(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Auto)
             };
 
             _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup, transactionalContents);

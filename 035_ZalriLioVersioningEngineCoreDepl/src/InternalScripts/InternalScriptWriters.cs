@@ -215,7 +215,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.InternalScr
             // transactional writer invokes it.
             var tx = new List<TransactionalContent>
             {
-                new TransactionalContent(() => TruncateSnapshotTableAndWriteCorrectionScript(templateGroup, scriptGenerationInfo), TransactionHandlingMode.SeparateTransaction)
+                new TransactionalContent(() => TruncateSnapshotTableAndWriteCorrectionScript(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Auto)
             };
 
             _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup, tx);

@@ -75,7 +75,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.MarkAsDeplo
             var transactionalContents = new List<TransactionalContent>
             {
                 new TransactionalContent(() => PerformTableSetupAndMarkAsImported(templateGroup, scriptGenerationInfo),
-                    TransactionHandlingMode.TransactionalByGroup)
+                    TransactionHandlingMode.Auto)
             };
 
             _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup,
@@ -91,7 +91,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.MarkAsDeplo
             var transactionalContents = new List<TransactionalContent>
             {
                 new TransactionalContent(() => PerformTableSetupAndMarkAsNotDeployed(templateGroup, scriptGenerationInfo),
-                    TransactionHandlingMode.TransactionalByGroup)
+                    TransactionHandlingMode.Auto)
             };
 
             _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup,

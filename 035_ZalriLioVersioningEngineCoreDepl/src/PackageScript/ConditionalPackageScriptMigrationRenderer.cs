@@ -46,7 +46,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
             // GO batches are only trimmed, while every other batch type has its single quotes
             // doubled. This differs from the NoExec renderers, which escape only Executable
             // batches.
-            IEnumerable<BatchModel> batches = parsedMigration.ParsedBatches.Select(x => x.BatchType == BatchType.GO
+            IEnumerable<BatchModel> batches = parsedMigration.ParsedBatches.Select(x => x.BatchType == BatchType.PredicateSetAndUseStatementsOnly
                 ? new BatchModel(x.Contents.Trim(), true)
                 : new BatchModel(EscapeExecutableContent(x.Contents), false));
 

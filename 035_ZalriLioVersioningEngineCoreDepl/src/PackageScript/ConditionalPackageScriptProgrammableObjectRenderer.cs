@@ -45,7 +45,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
         {
             // Batches other than GO are escaped and flagged false, while GO batches are trimmed
             // and flagged true.
-            IEnumerable<BatchModel> batches = parsedProgrammableObject.ParsedBatches.Select(x => x.BatchType == BatchType.GO
+            IEnumerable<BatchModel> batches = parsedProgrammableObject.ParsedBatches.Select(x => x.BatchType == BatchType.PredicateSetAndUseStatementsOnly
                 ? new BatchModel(x.Contents.Trim(), true)
                 : new BatchModel(EscapeExecutableContent(x.Contents), false));
 

@@ -43,13 +43,13 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
             // with the same batch execution strategy.
             var migrationRenderer = _migrationRendererFactory.GetMigrationRenderer(settings);
             var programmableObjectRenderer = _programmableObjectRendererFactory.GetMigrationRenderer(settings);
-            // The management batch always comes first and runs under RestrictTransaction, so the
+            // The management batch always comes first and runs outside a transaction (Custom), so the
             // database check and tracking-table setup happen before any migration content.
             var transactionalContent = new List<TransactionalContent>
             {
                 new TransactionalContent(() =>
                     _packageScriptManagementBatchRenderer.RenderManagementBatches(templateGroup, packageScriptGenerationInfo),
-                    TransactionHandlingMode.RestrictTransaction)
+                    TransactionHandlingMode.Custom)
             };
 
             // batch up all migration scripts and programmable objects

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Text;
 using Antlr4.StringTemplate;
+using ZalriLio.Versioning.Engine.Api.DatabaseInteraction;
 using ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.InternalSchema;
 using ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTemplate;
 
@@ -84,7 +85,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
                 .Add(MigrationLogAttribute, internalSchemaInfo.MigrationLogInfo)
                 .Add(SchemaSnapshotAttribute, internalSchemaInfo.SchemaSnapshotInfo)
                 .Add(SchemaNameAttribute, internalSchemaInfo.SchemaName)
-                .Add(DeployedStatusAttribute, (int)DeploymentStatus.Deployed)
+                .Add(DeployedStatusAttribute, (int)DeployedStatus.Deployed)
                 .Render();
         }
     }

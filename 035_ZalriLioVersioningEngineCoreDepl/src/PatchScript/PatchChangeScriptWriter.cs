@@ -39,7 +39,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PatchScript
 
             var contentSections = new List<TransactionalContent>
             {
-                new TransactionalContent(() => RenderSchemaSetupAndBaseline(templateGroup, scriptGenerationInfo), TransactionHandlingMode.BeginTransaction)
+                new TransactionalContent(() => RenderSchemaSetupAndBaseline(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Auto)
             };
             // The renderers run only when the content writer calls each supplier. The templates
             // are loaded before that happens, so a missing template stops the work before any SQL

@@ -33,8 +33,8 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTempl
         }
 
         /// <summary>
-        /// A BeginTransaction section opens a transaction that spans all later sections until a
-        /// CommitTransaction section. The commit is written before that section, so the section
+        /// An Auto section opens a transaction that spans all later sections until a
+        /// Custom section. The commit is written before that section, so the section
         /// itself runs outside the transaction. Modes that don't match the current state are
         /// written as plain batches. A transaction still open at the end is committed.
         /// </summary>
@@ -50,14 +50,14 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTempl
 
             foreach (var contentSection in contentSections)
             {
-                if (!inTransaction && contentSection.Mode == TransactionHandlingMode.BeginTransaction)
+                if (!inTransaction && contentSection.Mode == TransactionHandlingMode.Auto)
                 {
                     textWriter.Write(resetExecutionContext);
                     textWriter.Write(transactionBegin);
                     textWriter.Write(contentSection.ContentSupplier());
                     inTransaction = true;
                 }
-                else if (inTransaction && contentSection.Mode == TransactionHandlingMode.CommitTransaction)
+                else if (inTransaction && contentSection.Mode == TransactionHandlingMode.Custom)
                 {
                     textWriter.Write(transactionCommit);
                     textWriter.Write(resetExecutionContext);
@@ -79,7 +79,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTempl
         }
 
         /// <summary>
-        /// Each BeginTransaction section gets its own begin and commit around it. Other sections
+        /// Each Auto section gets its own begin and commit around it. Other sections
         /// run without a transaction. The reset batch goes before the first section and between
         /// sections, but never after the last one.
         /// </summary>
@@ -99,7 +99,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTempl
             var currentSectionIndex = 0;
             foreach (var contentSection in contentSections)
             {
-                if (contentSection.Mode == TransactionHandlingMode.BeginTransaction)
+                if (contentSection.Mode == TransactionHandlingMode.Auto)
                 {
                     textWriter.Write(transactionBegin);
                 }
@@ -113,7 +113,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ScriptTempl
                     textWriter.Write(resetExecutionContext);
                 }
 
-                if (contentSection.Mode == TransactionHandlingMode.BeginTransaction)
+                if (contentSection.Mode == TransactionHandlingMode.Auto)
                 {
                     textWriter.Write(transactionCommit);
                 }

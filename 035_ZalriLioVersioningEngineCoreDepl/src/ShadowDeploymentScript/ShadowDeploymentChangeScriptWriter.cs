@@ -51,7 +51,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ShadowDeplo
             // unit creates.
             var transactionalContents = new List<TransactionalContent>
             {
-                new TransactionalContent(() => RenderSchemaSetupAndBaseline(templateGroup, scriptGenerationInfo), TransactionHandlingMode.AutomaticallyHandled)
+                new TransactionalContent(() => RenderSchemaSetupAndBaseline(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Auto)
             };
 
             // Rendering is deferred with lambdas, so each item's SQL is produced only when the

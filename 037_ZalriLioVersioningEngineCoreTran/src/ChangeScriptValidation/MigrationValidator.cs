@@ -39,7 +39,7 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.ChangeScriptVali
 
             // Migrations with custom transaction handling skip the transaction check and may
             // contain BEGIN/COMMIT/ROLLBACK and SET XACT_ABORT.
-            if (migration.Metadata.TransactionHandlingMode == TransactionHandlingMode.Default)
+            if (migration.Metadata.TransactionHandlingMode == TransactionHandlingMode.Auto)
             {
                 _sqlValidator.VerifyScriptCanBeRunInTransaction(script);
             }

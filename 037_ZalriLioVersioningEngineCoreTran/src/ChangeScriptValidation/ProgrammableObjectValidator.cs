@@ -52,7 +52,7 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.ChangeScriptVali
             
             // Only the default transaction handling mode requires the script to be runnable in a
             // transaction; other modes skip this check.
-            var verifyScriptCanBeRunInTransaction = programmableObject.Metadata.TransactionHandlingMode == TransactionHandlingMode.Default;
+            var verifyScriptCanBeRunInTransaction = programmableObject.Metadata.TransactionHandlingMode == TransactionHandlingMode.Auto;
             
             if (verifyScriptCanBeRunInTransaction)
             {

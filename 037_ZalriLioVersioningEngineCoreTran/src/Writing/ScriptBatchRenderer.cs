@@ -41,14 +41,14 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Writing
         private static ParsedScriptBatch RenderBatch(TSqlBatch batch)
         {
             // Default for any batch that mixes in statements other than SET and USE.
-            var isSetOnly = BatchType.ContainsNoBatchSeparatingStatements;
+            var isSetOnly = BatchType.Executable;
             if (IsPredicateSetAndUseStatementsOnly(batch))
             {
-                isSetOnly = BatchType.ContainsSetPredicateAndUseStatementsOnly;
+                isSetOnly = BatchType.PredicateSetAndUseStatementsOnly;
             }
             else if (IsSetOnOffAndUseStatementsOnly(batch))
             {
-                isSetOnly = BatchType.ContainsSetOnOffAndUseStatementsOnly;
+                isSetOnly = BatchType.SetOnOffAndUseStatementsOnly;
             }
 
             return new ParsedScriptBatch(FlattenBatchToString(batch), isSetOnly);
