@@ -121,7 +121,7 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.Migrations
         /// </summary>
         SemanticVersion GetVersion(string filePath, DatabaseProjectSettings databaseProjectSettings)
         {
-            if (databaseProjectSettings.MigrationVersioningStrategy != MigrationVersioningStrategy.Folder)
+            if (databaseProjectSettings.MigrationVersioningStrategy != MigrationVersioningStrategy.SemanticVersioning)
             {
                 return null;
             }

@@ -98,17 +98,17 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Parsing
         {
             switch (sqlDsp)
             {
-                case SqlDsp.Sql2008Dsp:
+                case SqlDsp.Sql100:
                     return new TSql100Parser(true);
-                case SqlDsp.Sql2012Dsp:
+                case SqlDsp.Sql110:
                     return new TSql110Parser(true);
-                case SqlDsp.Sql2014Dsp:
+                case SqlDsp.Sql120:
                     return new TSql120Parser(true);
-                case SqlDsp.Sql2016Dsp:
+                case SqlDsp.Sql130:
                     return new TSql130Parser(true);
-                case SqlDsp.Sql2017Dsp:
+                case SqlDsp.Sql140:
                     return new TSql140Parser(true);
-                case SqlDsp.AzureSqlDatabaseDsp:
+                case SqlDsp.SqlAzure:
                     return new TSql140Parser(true, SqlEngineType.SqlAzure);
             }
             throw new SqlDspUnsupportedException(string.Format("Unsupported SQL Version in parser request ({0}).", sqlDsp));

@@ -59,18 +59,18 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Writing
         {
             switch (sqlDsp)
             {
-                case SqlDsp.SqlServer2008:
+                case SqlDsp.Sql100:
                     return new Sql100ScriptGenerator();
-                case SqlDsp.SqlServer2012:
+                case SqlDsp.Sql110:
                     return new Sql110ScriptGenerator();
-                case SqlDsp.SqlServer2014:
+                case SqlDsp.Sql120:
                     return new Sql120ScriptGenerator();
-                case SqlDsp.SqlServer2016:
+                case SqlDsp.Sql130:
                     return new Sql130ScriptGenerator();
-                case SqlDsp.SqlServer2017:
+                case SqlDsp.Sql140:
                     return new Sql140ScriptGenerator();
-                case SqlDsp.SqlOnDemand:
-                    // SqlOnDemand uses the 140 generator with the Azure engine type instead of a
+                case SqlDsp.SqlAzure:
+                    // SqlAzure uses the 140 generator with the Azure engine type instead of a
                     // separate generator class.
                     return new Sql140ScriptGenerator(new SqlScriptGeneratorOptions { SqlEngineType = SqlEngineType.SqlAzure });
                 default:

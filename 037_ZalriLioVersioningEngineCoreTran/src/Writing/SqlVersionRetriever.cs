@@ -6,23 +6,23 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Writing
     public sealed class SqlVersionRetriever : ISqlVersionRetriever
     {
         /// <summary>
-        /// Maps each SqlDsp to its parser version; SqlOnDemand shares Sql140 with SQL Server 2017,
+        /// Maps each SqlDsp to its parser version; SqlAzure shares Sql140 with SQL Server 2017,
         /// and unlisted values throw.
         /// </summary>
         public SqlVersion GetSqlVersion(SqlDsp sqlDsp)
         {
             switch (sqlDsp)
             {
-                case SqlDsp.SqlServer2008:
+                case SqlDsp.Sql100:
                     return SqlVersion.Sql100;
-                case SqlDsp.SqlServer2012:
+                case SqlDsp.Sql110:
                     return SqlVersion.Sql110;
-                case SqlDsp.SqlServer2014:
+                case SqlDsp.Sql120:
                     return SqlVersion.Sql120;
-                case SqlDsp.SqlServer2016:
+                case SqlDsp.Sql130:
                     return SqlVersion.Sql130;
-                case SqlDsp.SqlServer2017:
-                case SqlDsp.SqlOnDemand:
+                case SqlDsp.Sql140:
+                case SqlDsp.SqlAzure:
                     return SqlVersion.Sql140;
                 default:
                     throw new SqlDspUnsupportedException(string.Format("Unknown DSP ({0}).", sqlDsp));

@@ -18,7 +18,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Baseline
             var projectSettings = projectFileSystemInfo.DatabaseProjectSettings;
             // Passing when disabled, or when any migration or programmable object carries the
             // baseline flag; one flagged script of either kind is enough.
-            if (projectSettings.BaseliningStrategy == Api.VersioningProject.Settings.BaseliningStrategy.Disabled ||
+            if (projectSettings.BaseliningStrategy == Api.VersioningProject.Settings.BaseliningStrategy.None ||
                 scripts.Migrations.Any(x => x.Baseline) || scripts.ProgrammableObjects.Any(x => x.Baseline))
             {
                 return;
@@ -27,7 +27,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Baseline
             // Manual baselining names the configured migration ID in the message, since the
             // missing flag means that ID matched no migration.
             throw new VersioningEngineConfigurationException(
-                projectSettings.BaseliningStrategy == Api.VersioningProject.Settings.BaseliningStrategy.Manual ?
+                projectSettings.BaseliningStrategy == Api.VersioningProject.Settings.BaseliningStrategy.FileBased ?
                     $"Could not find the specified Migration '{projectSettings.BaselineUpToMigrationId}' to use as the baseline for this database" :
                     "Baselining enabled but no baseline migrations or programmable objects found");
         }

@@ -18,7 +18,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
         private readonly IScriptFileRetriever _scriptFileRetriever;
         private readonly IMigrationScriptFileNameGenerator _migrationScriptFileNameGenerator;
 
-        public MigrationOrderingStrategy StrategyType { get; } = MigrationOrderingStrategy.DeployOnceThenFileName;
+        public MigrationOrderingStrategy StrategyType { get; } = MigrationOrderingStrategy.FileName;
 
         public FileNameBasedSavingStrategy(IFolderRetriever folderRetriever,
                                            IScriptFileRetriever scriptFileRetriever,

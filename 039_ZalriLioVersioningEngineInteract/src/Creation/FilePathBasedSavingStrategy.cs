@@ -21,7 +21,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
         private readonly IMigrationFolderRetriever _migrationFolderRetriever;
         private readonly IMigrationScriptFileNameGenerator _migrationScriptFileNameGenerator;
 
-        public MigrationOrderingStrategy StrategyType { get; } = MigrationOrderingStrategy.DeployOnceThenFolderThenFileName;
+        public MigrationOrderingStrategy StrategyType { get; } = MigrationOrderingStrategy.FilePath;
 
         public FilePathBasedSavingStrategy(IFolderRetriever folderRetriever,
                                            IScriptFileRetriever scriptFileRetriever,
@@ -49,7 +49,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
 
         public string GetBaselineFolderPath(ProjectFileSystemInfo projectFileSystemInfo)
         {
-            if (projectFileSystemInfo.DatabaseProjectSettings.BaseliningStrategy != BaseliningStrategy.Folder)
+            if (projectFileSystemInfo.DatabaseProjectSettings.BaseliningStrategy != BaseliningStrategy.FolderBased)
                 return null;
 
             var migrationsFolderPath = _folderRetriever.GetMigrationsFolderPath(projectFileSystemInfo);

@@ -71,7 +71,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
         /// </summary>
         public string GetBaselineFolderPath(ProjectFileSystemInfo projectFileSystemInfo)
         {
-            if (projectFileSystemInfo.DatabaseProjectSettings.BaseliningStrategy != BaseliningStrategy.Folder)
+            if (projectFileSystemInfo.DatabaseProjectSettings.BaseliningStrategy != BaseliningStrategy.FolderBased)
                 return null;
 
             return _semanticVersionFolderRetriever.GetSemanticVersionFolderPathsInVersionOrder(projectFileSystemInfo).FirstOrDefault() ?? GetDefaultVersionFolderPath(projectFileSystemInfo);

@@ -12,7 +12,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.DeploymentO
 	/// </summary>
 	internal sealed class FileNameBasedOrderingStrategy : IMigrationOrderingStrategy
 	{
-		public MigrationOrderingStrategy StrategyType { get { return MigrationOrderingStrategy.SingleFolderAsc; } }
+		public MigrationOrderingStrategy StrategyType { get { return MigrationOrderingStrategy.FileName; } }
 
 		public IComparer<ChangeScriptWithFilePath<DeployOnceMigration>> GetMigrationComparer()
 		{

@@ -11,7 +11,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.DeploymentO
 	/// </summary>
 	internal sealed class FilePathBasedOrderingStrategy : IMigrationOrderingStrategy
 	{
-		public MigrationOrderingStrategy StrategyType { get { return MigrationOrderingStrategy.SubDirectoriesAsc; } }
+		public MigrationOrderingStrategy StrategyType { get { return MigrationOrderingStrategy.FilePath; } }
 
 		public IComparer<ChangeScriptWithFilePath<DeployOnceMigration>> GetMigrationComparer()
 		{

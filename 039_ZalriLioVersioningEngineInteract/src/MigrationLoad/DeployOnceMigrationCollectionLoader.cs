@@ -111,7 +111,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.MigrationLo
 
             // Only the legacy strategy with a non-blank pointer baselines anything; otherwise
             // order and flags pass through untouched.
-            if (databaseProjectSettings.BaseliningStrategy != BaseliningStrategy.Legacy || string.IsNullOrWhiteSpace(baselinePointer))
+            if (databaseProjectSettings.BaseliningStrategy != BaseliningStrategy.FileBased || string.IsNullOrWhiteSpace(baselinePointer))
             {
                 return orderedMigrations;
             }

@@ -45,7 +45,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.MigrationLo
 		/// </summary>
 		public void LoadMigration(string deployFilePath, ProjectFileSystemInfo projectFileSystemInfo, Action<DeployOnceMigration> migrationCallback, Action<DeployChangesMigration> programmableObjectCallback)
 		{
-			if (_scriptTypeRetriever.RetrieveValidScriptType(deployFilePath, projectFileSystemInfo, new[] { ScriptType.Migration, ScriptType.ProgrammableObject }) == ScriptType.Migration)
+			if (_scriptTypeRetriever.RetrieveValidScriptType(deployFilePath, projectFileSystemInfo, new[] { ScriptType.DeployOnce, ScriptType.DeployChanges }) == ScriptType.DeployOnce)
 			{
 				var migration = LoadDeployOnceMigrationFromDisk(deployFilePath, projectFileSystemInfo);
 				migrationCallback(migration);
@@ -63,11 +63,11 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.MigrationLo
 		public void LoadAndValidateMigration(string deployFilePath, ProjectFileSystemInfo projectFileSystemInfo, ValidationDatabaseInfo validationDatabaseInfo,
 															Action<DeployOnceMigration> migrationCallback, Action<DeployChangesMigration> programmableObjectCallback)
 		{
-			var type = _scriptTypeRetriever.RetrieveValidScriptType(deployFilePath, projectFileSystemInfo, new[] { ScriptType.Migration, ScriptType.ProgrammableObject });
+			var type = _scriptTypeRetriever.RetrieveValidScriptType(deployFilePath, projectFileSystemInfo, new[] { ScriptType.DeployOnce, ScriptType.DeployChanges });
 			// The settings are taken from the project itself, not passed in separately as
 			// ScriptsLoader does.
 			var settings = projectFileSystemInfo.DatabaseProjectSettings;
-			if (type == ScriptType.Migration)
+			if (type == ScriptType.DeployOnce)
 			{
 				var migration = LoadDeployOnceMigrationFromDisk(deployFilePath, projectFileSystemInfo);
 				_migrationValidator.ParseAndValidate(deployFilePath, migration, validationDatabaseInfo, settings);

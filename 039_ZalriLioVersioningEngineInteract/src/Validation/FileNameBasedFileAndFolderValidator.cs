@@ -20,7 +20,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Validation
             _filePrefixValidator = filePrefixValidator;
         }
 
-        public MigrationOrderingStrategy StrategyType => MigrationOrderingStrategy.FileNameBased;
+        public MigrationOrderingStrategy StrategyType => MigrationOrderingStrategy.FileName;
 
         public void Validate(ProjectFileSystemInfo projectFileSystemInfo)
         {

@@ -26,7 +26,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Validation
             _filePrefixValidator = filePrefixValidator;
         }
 
-        public MigrationOrderingStrategy StrategyType => MigrationOrderingStrategy.FilePathBased;
+        public MigrationOrderingStrategy StrategyType => MigrationOrderingStrategy.FilePath;
 
         public void Validate(ProjectFileSystemInfo projectFileSystemInfo)
         {
