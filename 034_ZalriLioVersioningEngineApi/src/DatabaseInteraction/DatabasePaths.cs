@@ -12,6 +12,11 @@ namespace ZalriLio.Versioning.Engine.Api.DatabaseInteraction
             DefaultLogPath = defaultLogPath;
         }
 
+        /// <summary>
+        /// No paths, for targets such as Azure SQL Database that have none.
+        /// </summary>
+        public static DatabasePaths EmptyPaths { get; } = new DatabasePaths(string.Empty, string.Empty, string.Empty);
+
         public string DefaultBackupPath { get; }
 
         public string DefaultDataPath { get; }
