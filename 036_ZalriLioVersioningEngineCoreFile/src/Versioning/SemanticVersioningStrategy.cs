@@ -58,21 +58,14 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.Versioning
         }
 
         /// <summary>
-        /// No migration may sit in a version folder ahead of the project version, when the project
-        /// has one.
+        /// Every migration must sit in a folder named with a semantic version.
         /// </summary>
         public void ValidateMigrations(ProjectFileSystemInfo projectFileSystemInfo, IEnumerable<string> migrationScripts)
         {
-            var projectVersion = (SemanticVersion)GetDefaultVersion(projectFileSystemInfo);
-            if (projectVersion == null)
+            var unversionedMigration = migrationScripts.FirstOrDefault(x => !_semanticVersionParser.IsValidSemanticVersion(Path.GetFileName(Path.GetDirectoryName(x))));
+            if (unversionedMigration != null)
             {
-                return;
-            }
-
-            var migrationAhead = migrationScripts.FirstOrDefault(x => ParseFolderVersion(Path.GetDirectoryName(x)).CompareTo(projectVersion) > 0);
-            if (migrationAhead != null)
-            {
-                throw new FileException($"This migration is in the version folder '{Path.GetFileName(Path.GetDirectoryName(migrationAhead))}', which is ahead of the project version {projectVersion}. Please raise the project version or move the migration to an earlier version folder.", migrationAhead);
+                throw new FileException($"The folder '{Path.GetFileName(Path.GetDirectoryName(unversionedMigration))}' of this migration is not named with a semantic version in the [major].[minor].[patch] format, eg. 1.1.1 or 1.2.0-MyVersion.", unversionedMigration);
             }
         }
 
