@@ -13,22 +13,32 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.SemanticVersioning
 
         public bool IsValidSemanticVersion(string version)
         {
-            var match = SemanticVersionRegex.Match(version ?? string.Empty);
-            return match.Success && int.TryParse(match.Groups["major"].Value, out _)
-                && int.TryParse(match.Groups["minor"].Value, out _) && int.TryParse(match.Groups["patch"].Value, out _);
+            return TryParse(version, out _);
         }
 
         /// <exception cref="VersioningEngineException">version is not a valid semantic version</exception>
         public SemanticVersion Parse(string version)
         {
-            if (!IsValidSemanticVersion(version))
+            if (!TryParse(version, out var semanticVersion))
             {
                 throw new VersioningEngineException($"'{version}' is not a valid semantic version in the [major].[minor].[patch] format, eg. 1.1.1 or 1.2.0-MyVersion.");
             }
 
-            var match = SemanticVersionRegex.Match(version);
-            return new SemanticVersion(int.Parse(match.Groups["major"].Value), int.Parse(match.Groups["minor"].Value),
-                int.Parse(match.Groups["patch"].Value), match.Groups["pre"].Value);
+            return semanticVersion;
+        }
+
+        private static bool TryParse(string version, out SemanticVersion semanticVersion)
+        {
+            semanticVersion = null;
+            var match = SemanticVersionRegex.Match(version ?? string.Empty);
+            if (!match.Success || !int.TryParse(match.Groups["major"].Value, out var major)
+                || !int.TryParse(match.Groups["minor"].Value, out var minor) || !int.TryParse(match.Groups["patch"].Value, out var patch))
+            {
+                return false;
+            }
+
+            semanticVersion = new SemanticVersion(major, minor, patch, match.Groups["pre"].Value);
+            return true;
         }
     }
 }
