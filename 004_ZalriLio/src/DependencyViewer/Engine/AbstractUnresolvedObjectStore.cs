@@ -189,7 +189,25 @@ namespace ZalriLio.DependencyViewer.Engine
 			m_DependencyViewerIDsToObjects.Remove ( unresolved.DependencyViewerID );
 		}
 		
-		public abstract void Resolve ( IDatabaseObjectWrapper unresolved, IDatabaseObjectWrapper resolved );
+		/// <summary>
+		/// Points every dependency on the unresolved object at the resolved one instead, through the
+		/// source's database so it is indexed there, and drops the unresolved object from this store.
+		/// </summary>
+		public virtual void Resolve ( IDatabaseObjectWrapper unresolved, IDatabaseObjectWrapper resolved )
+		{
+			lock ( m_Lock )
+			{
+				ArrayList incoming = new ArrayList ( unresolved.IncomingDependencies );
+				( ( AbstractDatabaseObject ) unresolved ).ClearDependencies ( );
+				foreach ( IDependency dependency in incoming )
+				{
+					DependencyFactory factory = ( ( DefaultDatabase ) dependency.Source.Database ).DependencyFactory;
+					factory.RemoveDependency ( dependency );
+					factory.CreateDependency ( dependency.Source, resolved );
+				}
+				Remove ( ( UnresolvedDatabaseObject ) unresolved );
+			}
+		}
 		
 		/// <summary>
 		/// Linear scan returning the first stored name that potentially matches, so the order names

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Resources;
 using ZalriLio.SQLCompare.Engine;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.DependencyViewer.Engine
 {

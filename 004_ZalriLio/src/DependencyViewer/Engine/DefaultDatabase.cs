@@ -7,13 +7,12 @@ using System.Xml;
 using ZalriLio.Legacy.ProgressTasks;
 using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLCompare.Engine.Model.Dependencies;
-using ZalriLio.SQLCompare.Engine.ReadFromFolder;
 using ZalriLio.Shared.ComparisonInterfaces;
 using ZalriLio.Shared.ComparisonInterfaces.TSql;
-using ZalriLio.Shared.SQL;
 using ZalriLio.Util;
 using Database=ZalriLio.SQLCompare.Engine.Database;
 using Queue=ZalriLio.SQLCompare.Engine.Queue;
+using Index=ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.DependencyViewer.Engine
 {

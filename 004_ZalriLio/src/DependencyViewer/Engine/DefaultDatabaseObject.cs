@@ -3,6 +3,7 @@ using System.Xml;
 using System.Resources;
 
 using ZalriLio.SQLCompare.Engine;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 using ZalriLio.Shared.ComparisonInterfaces.TSql;
 using ZalriLio.Shared.ComparisonInterfaces;
 using ZalriLio.Util;

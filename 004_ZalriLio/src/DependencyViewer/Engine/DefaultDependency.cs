@@ -262,6 +262,10 @@ namespace ZalriLio.DependencyViewer.Engine
             get { return this.IsSourceResolved && this.IsTargetResolved; }
         }
 
+        public bool IsInternalDependency => DependencyFlagsHelper.IsInternalDependency(this.Flags);
+        public bool IsInterDatabaseDependency => DependencyFlagsHelper.IsInterDatabaseDependency(this.Flags);
+        public bool IsInterServerDependency => DependencyFlagsHelper.IsInterServerDependency(this.Flags);
+
         /// <summary>
         /// Any set Source supplies an ID, placeholders included.
         /// </summary>

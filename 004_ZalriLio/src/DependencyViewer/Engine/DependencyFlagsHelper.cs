@@ -21,7 +21,7 @@ namespace ZalriLio.DependencyViewer.Engine
             // Each helper tests one bit by masking; a flag is reported only when all of its bits
             // are set in the value, so a combined value such as found by parser plus exists in
             // sysdepends answers true to both checks.
-            return ((int)DependencyFlags.dfExistsInSysDepends & (int)flags) == (int)DependencyFlags.dfExistsInSysDepends;
+            return ((int)DependencyFlags.ExistsInSysDepends & (int)flags) == (int)DependencyFlags.ExistsInSysDepends;
         }
 
         /// <summary>
@@ -29,7 +29,7 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public static bool ExistsInOtherSystemTable(DependencyFlags flags)
         {
-            return ((int)DependencyFlags.dfExistsInOtherSystemTable & (int)flags) == (int)DependencyFlags.dfExistsInOtherSystemTable;
+            return ((int)DependencyFlags.ExistsInOtherSystemTable & (int)flags) == (int)DependencyFlags.ExistsInOtherSystemTable;
         }
 
         /// <summary>
@@ -37,7 +37,7 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public static bool FoundByParser(DependencyFlags flags)
         {
-            return ((int)DependencyFlags.dfFoundByParser & (int)flags) == (int)DependencyFlags.dfFoundByParser;
+            return ((int)DependencyFlags.FoundByParser & (int)flags) == (int)DependencyFlags.FoundByParser;
         }
 
         /// <summary>
@@ -45,7 +45,7 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public static bool AppearsDuplicatedInSysDepends(DependencyFlags flags)
         {
-            return ((int)DependencyFlags.dfAppearsDuplicatedInSysDepends & (int)flags) == (int)DependencyFlags.dfAppearsDuplicatedInSysDepends;
+            return ((int)DependencyFlags.AppearsDuplicatedInSysDepends & (int)flags) == (int)DependencyFlags.AppearsDuplicatedInSysDepends;
         }
 
         /// <summary>
@@ -55,7 +55,7 @@ namespace ZalriLio.DependencyViewer.Engine
         {
             // The internal, other-database and other-server checks are independent bit tests;
             // nothing here prevents more than one of them from being true at once.
-            return ((int)DependencyFlags.dfReferingToInternalDatabase & (int)flags) == (int)DependencyFlags.dfReferingToInternalDatabase;
+            return ((int)DependencyFlags.IsInternalDependency & (int)flags) == (int)DependencyFlags.IsInternalDependency;
         }
 
         /// <summary>
@@ -63,7 +63,7 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public static bool IsInterDatabaseDependency(DependencyFlags flags)
         {
-            return ((int)DependencyFlags.dfReferingToAnotherDatabase & (int)flags) == (int)DependencyFlags.dfReferingToAnotherDatabase;
+            return ((int)DependencyFlags.IsInterDatabaseDependency & (int)flags) == (int)DependencyFlags.IsInterDatabaseDependency;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public static bool IsInterServerDependency(DependencyFlags flags)
         {
-            return ((int)DependencyFlags.dfReferingToAnotherServer & (int)flags) == (int)DependencyFlags.dfReferingToAnotherServer;
+            return ((int)DependencyFlags.IsInterServerDependency & (int)flags) == (int)DependencyFlags.IsInterServerDependency;
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using ZalriLio.SQLCompare.Engine;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.DependencyViewer.Engine
 {

@@ -14,7 +14,6 @@ using ZalriLio.SQLCompare.Engine;
 
 using ZalriLio.Util;
 
-using ZalriLio.Shared.SQL;
 
 namespace ZalriLio.DependencyViewer.Engine {
 	/// <summary>Represents the collection of servers in the <see cref="DependencyViewerEngine"/>.</summary>
@@ -797,6 +796,7 @@ namespace ZalriLio.DependencyViewer.Engine.Reporting {
         {
             var writer = new StreamWriter(output, Encoding.Unicode);
             Report(engine, writer);
+            writer.Flush();
         }
 
         /// <summary>Write a text report about <paramref name="engine"/> to the file given by <paramref name="filename"/>.</summary>

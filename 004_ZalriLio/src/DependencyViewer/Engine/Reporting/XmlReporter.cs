@@ -108,6 +108,7 @@ namespace ZalriLio.DependencyViewer.Engine.Reporting
             // TextWriter stays open for the caller.
             var xmlTextWriter = new XmlTextWriter(writer) {Formatting = System.Xml.Formatting.Indented};
             Report(engine, xmlTextWriter);
+            xmlTextWriter.Flush();
         }
 
         #endregion

@@ -1,0 +1,15 @@
+// Stand-in for the comparison engine's EventNotification (ZalriLio.SQLCompare.Engine): a model object; registration fills only what the dependency viewer reads.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class EventNotification : DatabaseObject
+    {
+        public EventNotification(Database database, string owner, string name) : base(database, owner, name)
+        {
+        }
+
+        public string ServiceName { get; set; }
+
+        public override ObjectType ObjectType { get { return ObjectType.EventNotification; } }
+    }
+}

@@ -1,0 +1,12 @@
+// Stand-in for the comparison engine's ForeignKey (ZalriLio.SQLCompare.Engine): a table's key
+// columns and the table they reference. Registration reads none; the collection stays empty.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class ForeignKey
+    {
+        public string Name { get; set; }
+        public Fields Fields { get; } = new Fields();
+        public Table ReferencedTable { get; set; }
+    }
+}

@@ -1,0 +1,18 @@
+// Stand-in for the comparison engine's Function (ZalriLio.SQLCompare.Engine): a model object; registration fills only what the dependency viewer reads.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class Function : DatabaseObject
+    {
+        public Function(Database database, string owner, string name) : base(database, owner, name)
+        {
+        }
+
+        public Fields ReturnFields { get; set; }
+        public Parameter ReturnParameter { get; set; }
+        public KeyedCollection<Parameter> Parameters { get; } = new KeyedCollection<Parameter>();
+        public bool CLRObject { get; set; }
+
+        public override ObjectType ObjectType { get { return ObjectType.Function; } }
+    }
+}

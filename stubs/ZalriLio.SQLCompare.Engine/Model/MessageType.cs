@@ -1,0 +1,15 @@
+// Stand-in for the comparison engine's MessageType (ZalriLio.SQLCompare.Engine): a model object; registration fills only what the dependency viewer reads.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class MessageType : DatabaseObject
+    {
+        public MessageType(Database database, string owner, string name) : base(database, owner, name)
+        {
+        }
+
+        public XmlSchemaCollection XmlCollection { get; set; }
+
+        public override ObjectType ObjectType { get { return ObjectType.MessageType; } }
+    }
+}

@@ -1,0 +1,13 @@
+// Stand-in for the comparison engine's Rule (ZalriLio.SQLCompare.Engine): a model object; registration fills only what the dependency viewer reads.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class Rule : DatabaseObject
+    {
+        public Rule(Database database, string owner, string name) : base(database, owner, name)
+        {
+        }
+
+        public override ObjectType ObjectType { get { return ObjectType.Rule; } }
+    }
+}

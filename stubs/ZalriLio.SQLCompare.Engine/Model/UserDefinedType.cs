@@ -1,0 +1,17 @@
+// Stand-in for the comparison engine's UserDefinedType (ZalriLio.SQLCompare.Engine): a model object; registration fills only what the dependency viewer reads.
+
+namespace ZalriLio.SQLCompare.Engine
+{
+    public class UserDefinedType : DatabaseObject
+    {
+        public UserDefinedType(Database database, string owner, string name) : base(database, owner, name)
+        {
+        }
+
+        public Table TypeTable { get; set; }
+        public Rule Rule { get; set; }
+        public Default Default { get; set; }
+
+        public override ObjectType ObjectType { get { return ObjectType.UserDefinedType; } }
+    }
+}
