@@ -50,7 +50,7 @@ namespace ZalriLio.Legacy.CommandLine.ArgDefinition
 		public ValueMultiplicity Values
 		{
 			get { 
-				return GetAttributeStringValue(ATTR_VALUES).ToLower() == ValueMultiplicity.Multi.ToString().ToLower()
+				return (GetAttributeStringValue(ATTR_VALUES) ?? "").ToLower() == ValueMultiplicity.Multi.ToString().ToLower()
 				       	? ValueMultiplicity.Multi
 				       	: ValueMultiplicity.Single;
 			}
