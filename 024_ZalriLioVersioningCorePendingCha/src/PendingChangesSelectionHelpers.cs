@@ -11,7 +11,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
         public static void AutoSelectPendingChanges(IEnumerable<IPendingChange> pendingChanges)
         {
             // Changes with no action are left untouched so their selection is never altered here.
-            foreach (var pendingChange in pendingChanges.Where(x => x.Action != ChangeAction.No_Action_Taken))
+            foreach (var pendingChange in pendingChanges.Where(x => x.Action != ChangeAction.None))
             {
                 pendingChange.Select(pendingChange.InitiallySelected);
             }

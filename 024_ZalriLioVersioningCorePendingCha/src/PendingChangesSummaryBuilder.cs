@@ -16,6 +16,22 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             _comparison = comparison;
         }
 
+        /// <summary>
+        /// The comparison's messages for both sides of the difference, one bullet per line.
+        /// </summary>
+        public string BuildMessagesFor(IDatabaseDifference difference)
+        {
+            return BuildFor(difference, _comparison.GetMessages);
+        }
+
+        /// <summary>
+        /// The comparison's warnings for both sides of the difference, one bullet per line.
+        /// </summary>
+        public string BuildWarningsFor(IDatabaseDifference difference)
+        {
+            return BuildFor(difference, _comparison.GetWarnings);
+        }
+
         private static string BuildFor(IDatabaseDifference difference,
             Func<IDatabaseObject, IEnumerable<string>> getMessagesFor)
         {

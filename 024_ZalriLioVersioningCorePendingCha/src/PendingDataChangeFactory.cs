@@ -50,7 +50,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             // No differing rows means nothing to import, so it cannot be selected.
             if (syncObject.DifferencesSummary.DifferenceCount() == 0)
             {
-                pendingChange.Action = ChangeAction.No_Action_Taken;
+                pendingChange.Action = ChangeAction.None;
                 pendingChange.IsSelectable = false;
             }
             else
@@ -61,18 +61,18 @@ namespace ZalriLio.Versioning.Core.PendingChanges
                     && syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Updates) == 0
                     && syncObject.DifferencesSummary.DifferenceCount(DatabaseDataDifferenceType.Identical) == 0)
                 {
-                    pendingChange.Action = ChangeAction.Create;
+                    pendingChange.Action = ChangeAction.AddToProject;
                 }
                 else
                 {
-                    pendingChange.Action = ChangeAction.Alter;
+                    pendingChange.Action = ChangeAction.ModifyInProject;
                 }
 
                 // Data is held back while its table still has a pending structural change, so it
                 // cannot be imported against an old schema.
                 var isRequiredStructuralChangePending = pendingChange.SchemaPendingChange != null &&
                                                         pendingChange.SchemaPendingChange.Action !=
-                                                        ChangeAction.No_Action_Taken;
+                                                        ChangeAction.None;
 
                 if (isRequiredStructuralChangePending)
                     pendingChange.Summary =

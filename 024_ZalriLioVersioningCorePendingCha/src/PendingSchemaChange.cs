@@ -58,7 +58,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             // Under deploy-changes control the underlying difference stays unselected unless
             // forced or the action is a delete, while _selected still records the requested state;
             // deselecting always clears both.
-            SyncObject.Selected = (!IsObjectUnderDeployChangesControl || force || Action == ChangeAction.Delete) && _selected;
+            SyncObject.Selected = (!IsObjectUnderDeployChangesControl || force || Action == ChangeAction.DeleteFromProject) && _selected;
         }
     }
 
@@ -108,7 +108,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             }
             else if (syncObject.Type == DatabaseDifferenceType.Different)
             {
-                pendingChange.Action = ChangeAction.Alter;
+                pendingChange.Action = ChangeAction.ModifyInProject;
                 // Alter replaces the summary with the plain text, dropping any data-loss prefix
                 // while MayCauseDataLoss stays set.
                 pendingChange.Summary = summaryText;
@@ -116,12 +116,12 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             }
             else if (syncObject.Type == DatabaseDifferenceType.InConnection)
             {
-                pendingChange.Action = ChangeAction.Create;
+                pendingChange.Action = ChangeAction.AddToProject;
                 pendingChange.IsSelectable = true;
             }
             else if (syncObject.Type == DatabaseDifferenceType.InScript)
             {
-                pendingChange.Action = ChangeAction.Delete;
+                pendingChange.Action = ChangeAction.DeleteFromProject;
                 pendingChange.IsSelectable = true;
             }
             else

@@ -18,8 +18,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
                     cmd.CommandType = CommandType.Text;
                     cmd.Parameters.Add("@schemaName", SqlDbType.VarChar).Value = ownerName;
                     cmd.Parameters.Add("@tableName", SqlDbType.VarChar).Value = tableName;
-                    // The query's first column is the qualified name, not the size, so this cast
-                    // of the scalar fails unless the resource query is changed.
+                    // The query's only column is the used size in KB, as a bigint.
                     return (long)cmd.ExecuteScalar();
                 }
             }

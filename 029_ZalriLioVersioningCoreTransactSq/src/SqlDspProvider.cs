@@ -8,7 +8,7 @@ namespace ZalriLio.Versioning.Core.TransactSql
     {
         private static readonly IDictionary<SqlDsp, string> SqlDspToProviderMap = new Dictionary<SqlDsp, string>
             {
-                {SqlDsp.SqlAzureV12, "Microsoft.Data.Tools.Schema.Sql.SqlAzureV12DatabaseSchemaProvider"},
+                {SqlDsp.SqlAzure, "Microsoft.Data.Tools.Schema.Sql.SqlAzureV12DatabaseSchemaProvider"},
                 {SqlDsp.Sql140, "Microsoft.Data.Tools.Schema.Sql.Sql140DatabaseSchemaProvider"},
                 {SqlDsp.Sql130, "Microsoft.Data.Tools.Schema.Sql.Sql130DatabaseSchemaProvider"},
                 {SqlDsp.Sql120, "Microsoft.Data.Tools.Schema.Sql.Sql120DatabaseSchemaProvider"},
@@ -22,7 +22,7 @@ namespace ZalriLio.Versioning.Core.TransactSql
         /// </summary>
         private static readonly IDictionary<string, SqlDsp> BackwardsCompatibilitySqlDspToProviderMap = new Dictionary<string, SqlDsp>
             {
-                {"Microsoft.Data.Tools.Schema.Sql.SqlAzureDatabaseSchemaProvider", SqlDsp.SqlAzureV12},
+                {"Microsoft.Data.Tools.Schema.Sql.SqlAzureDatabaseSchemaProvider", SqlDsp.SqlAzure},
             };
 
         /// <summary>

@@ -74,6 +74,6 @@ namespace ZalriLio.Versioning.Core.VersioningProject
         /// deploy-changes import types; throws if SandboxVsShadow has not been set.
         /// </summary>
         public bool AnyProgrammableObjectsInSandbox => SandboxVsShadow.Any(difference =>
-            difference.Type != DatabaseDifferenceType.Match && Settings.DeployChangesImportObjectTypes.Contains(difference.ObjectType));
+            difference.Type != DatabaseDifferenceType.Identical && Settings.DeployChangesImportObjectTypes.Contains(difference.ObjectType));
     }
 }

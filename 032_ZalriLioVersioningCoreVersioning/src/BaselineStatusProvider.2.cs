@@ -3,10 +3,7 @@ using System.Collections.Generic;
 using ZalriLio.Versioning.Core.Connections;
 using ZalriLio.Versioning.Core.VersioningProject;
 using ZalriLio.Versioning.Core.VersioningProjectMigrations.MigrationLogState;
-using ZalriLio.Versioning.Core.VersioningProjectMigrations.ProjectChangeChecker;
-using ZalriLio.Versioning.Engine.Api.Logging;
 using ZalriLio.Versioning.Engine.Api.VersioningProject;
-using ZalriLio.Versioning.Engine.Core.DataTypes;
 using Exception = System.Exception;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations

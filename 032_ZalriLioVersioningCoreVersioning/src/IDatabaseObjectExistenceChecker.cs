@@ -1,6 +1,5 @@
 using System.Data.SqlClient;
 using ZalriLio.Versioning.Core.Connections;
-using ZalriLio.Versioning.Engine.Core.ShadowDeployment;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 {

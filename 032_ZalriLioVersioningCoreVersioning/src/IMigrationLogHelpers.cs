@@ -5,7 +5,6 @@ using ZalriLio.Versioning.Core.Connections;
 using ZalriLio.Versioning.Core.VersioningProject;
 using ZalriLio.Versioning.Engine.Api.DatabaseInteraction;
 using ZalriLio.Versioning.Engine.Api.VersioningProject;
-using ZalriLio.Versioning.Engine.Core.ShadowDeployment;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 {

@@ -1,7 +1,6 @@
 using ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PatchScript;
 using ZalriLio.Versioning.Engine.Api.VersioningProject;
 using ZalriLio.Versioning.Engine.Api.DatabaseInteraction;
-using ZalriLio.Versioning.Engine.Api.Logging;
 using System.Security.Cryptography;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations

@@ -2,7 +2,6 @@ using System;
 using System.Data.SqlClient;
 using ZalriLio.Versioning.Core.Connections;
 using ZalriLio.Versioning.Core.VersioningProjectMigrations.MigrationLogState;
-using ZalriLio.Versioning.Engine.Core.DataTypes;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 {

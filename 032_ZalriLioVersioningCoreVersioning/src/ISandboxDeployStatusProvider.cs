@@ -1,4 +1,3 @@
-using ZalriLio.Versioning.Core.ShadowDeployment;
 using ZalriLio.Versioning.Core.VersioningProject;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations

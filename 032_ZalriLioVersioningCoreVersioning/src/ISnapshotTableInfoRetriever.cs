@@ -1,9 +1,5 @@
 using System.Data.SqlClient;
-using ZalriLio.Versioning.Core.ShadowDeployment;
 using ZalriLio.Versioning.Core.Connections;
-using ZalriLio.Versioning.Core.Extensions;
-using ZalriLio.Versioning.Core.Snapshot;
-using ZalriLio.Versioning.Engine.Core.DataTypes;
 
 namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 {

@@ -40,7 +40,7 @@ internal sealed class UnappliedMigrationProvider : IUnappliedMigrationProvider
 		}
 		var migrationFileCount = allMigrations.Count;
 		// A database that does not exist needs every considered item, so no migration log is read.
-		if (migrationLogCreationState == MigrationLogCreationState.DatabaseDoesNotExist)
+		if (migrationLogCreationState == MigrationLogCreationState.NoDatabase)
 		{
 			Log.Debug($"{databaseName}: A full build/deploy of the database will be required as the database does not yet exist. ProjectCount: {migrationFileCount}");
 			buildTypeRequired = DeployType.CreateNewDatabase;

@@ -44,7 +44,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectSqlCompare
                 // Only selected deletions of objects under deploy-changes control count; an empty
                 // or unselected change list leaves the option as the project set it.
                 var hasDropChangesToCriticalObjects =
-                    includedChanges.Any(c => c.Selected && c.IsObjectUnderDeployChangesControl && c.Action == ChangeAction.Delete);
+                    includedChanges.Any(c => c.Selected && c.IsObjectUnderDeployChangesControl && c.Action == ChangeAction.DeleteFromProject);
 
                 if (hasDropChangesToCriticalObjects)
                 {
@@ -167,13 +167,10 @@ namespace ZalriLio.Versioning.Core.VersioningProjectSqlCompare
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreSquareBrackets, settings.SyncOptionIgnoreSquareBrackets);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreWithElementOrder, settings.SyncOptionIgnoreWithElementOrder);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreWithEncryption, settings.SyncOptionIgnoreWithEncryption);
-            // On SQL Server 2000 targets, filegroups are always ignored, whatever the project
-            // setting.
-            _setOption(ref optionsCollection, ComparisonOptions.IgnoreFileGroups, settings.SyncOptionIgnoreDataspaces || sqlDsp == SqlDsp.Sql2000);
+            _setOption(ref optionsCollection, ComparisonOptions.IgnoreFileGroups, settings.SyncOptionIgnoreDataspaces);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreNotForReplication, settings.SyncOptionIgnoreConstraintNotForReplicationAttribute);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreFillFactor, settings.SyncOptionIgnoreFillFactor);
-            // Index lock attributes are likewise always ignored for SQL Server 2000.
-            _setOption(ref optionsCollection, ComparisonOptions.IgnoreIndexLockProperties, settings.SyncOptionIgnoreIndexLockAttributes || sqlDsp == SqlDsp.Sql2000);
+            _setOption(ref optionsCollection, ComparisonOptions.IgnoreIndexLockProperties, settings.SyncOptionIgnoreIndexLockAttributes);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreStatistics, settings.SyncOptionIgnoreStatistics);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreSchemaObjectAuthorization, settings.SyncOptionIgnoreSchemaObjectAuthorization);
             _setOption(ref optionsCollection, ComparisonOptions.IgnoreStatisticsNorecompute, settings.SyncOptionIgnoreStatisticsNorecompute);

@@ -1,5 +1,4 @@
 using Autofac;
-using ZalriLio.Versioning.Core.Container;
 
 namespace ZalriLio.Versioning.Core.SqlCompare.Container
 {

@@ -1,0 +1,44 @@
+// Stand-in for the comparison facade's factories (ReadyRoll.Comparison.Facade): new databases,
+// comparisons, data comparisons, table mappings, SQL providers and connection instructions.
+
+namespace ReadyRoll.Comparison.Facade
+{
+    public static class ComparisonFactory
+    {
+        public static IDatabase CreateDatabase() => new Database();
+
+        public static IComparison CreateComparison() => new Comparison();
+
+        public static IDataComparison CreateDataComparison() => new DataComparison();
+
+        public static ITableMappings CreateTableMappings(IDatabase database1, IDatabase database2) => new TableMappings(database1, database2);
+
+        public static ISqlProvider CreateSqlProvider() => new SqlProvider();
+
+        public static IScriptDatabaseInformation CreateScriptDatabaseInformation() => new ScriptDatabaseInformation();
+    }
+
+    public static class ConnectionPropertiesFactory
+    {
+        public static ILiveConnectionInstructions CreateLiveConnectionInstructions(string connectionString, string password = null)
+        {
+            var builder = new System.Data.SqlClient.SqlConnectionStringBuilder(connectionString);
+            if (password != null)
+                builder.Password = password;
+            return new LiveConnectionInstructions { ConnectionString = builder.ConnectionString };
+        }
+
+        private sealed class LiveConnectionInstructions : ILiveConnectionInstructions
+        {
+            public string ConnectionString { get; set; }
+        }
+    }
+}
+
+namespace ReadyRoll.Comparison
+{
+    public interface ILiveConnectionInstructions
+    {
+        string ConnectionString { get; }
+    }
+}
