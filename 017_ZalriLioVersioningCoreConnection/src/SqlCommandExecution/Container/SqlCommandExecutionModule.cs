@@ -1,0 +1,13 @@
+using Autofac;
+
+namespace ZalriLio.Versioning.Core.SqlCommandExecution.Container
+{
+    public sealed class SqlCommandExecutionModule : Module
+    {
+        protected override void Load(ContainerBuilder builder)
+        {
+            builder.RegisterType<SqlCmdExecutor>().As<ISqlCmdExecutor>().InstancePerLifetimeScope();
+            builder.RegisterType<SqlCmdLoggingStrategy>().As<ISqlCmdLoggingStrategy>().InstancePerLifetimeScope();
+        }
+    }
+}
