@@ -32,7 +32,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations.MigrationLogState
             var additonalLogs = new ReadOnlyCollection<string>( additionalList.Select( ConvertMigrationLogToString ).ToList() );
             var missingLogs = new ReadOnlyCollection<string>( missingList.Select( ConvertMigrationLogToString ).ToList() );
 
-            var result = new MigrationLogStateComparisonResult( equality, additonalLogs, missingLogs );
+            var result = new MigrationLogStateComparisonResult( equality, missingLogs, additonalLogs );
             // Writes to the debug log as a side effect; the result is returned whether or not
             // debug logging is on.
             LogResult( result );
