@@ -37,12 +37,12 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
             // only on when pulling from the source database.
             switch (syncType)
             {
-                case ProjectSyncType.SyncFromSourceDatabase:
+                case ProjectSyncType.DeployChanges:
                     folder = databaseProject.DeployChangesDirectory;
                     objectTypes = databaseProject.Settings.DeployChangesImportObjectTypes;
                     isConvertProjectMode = true;
                     break;
-                case ProjectSyncType.SyncToShadowDatabase:
+                case ProjectSyncType.OfflineSchemaModel:
                     folder = databaseProject.SchemaModelDirectory;
                     objectTypes = databaseProject.Settings.SyncToOfflineSchemaModelObjectTypes;
                     isConvertProjectMode = false;

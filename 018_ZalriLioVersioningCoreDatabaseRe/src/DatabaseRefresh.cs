@@ -73,7 +73,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
                 databaseProject.SandboxDatabaseProperties,
                 out var databaseBaselineMigrations, out var localBaselineMigrations);
 
-            if (baselineSource == BaselineSource.NewDatabase)
+            if (baselineSource == BaselineSource.Unknown)
             {
                 throw new DatabaseDoesNotExistException("Pending changes cannot be viewed because the database doesn't exist yet. Please deploy the project and try again.");
             }
@@ -245,7 +245,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
         {
             // Offline schema sync only runs when the baseline comes from the high-water mark;
             // other baseline sources skip it.
-            return databaseProject.Settings.SyncToOfflineSchemaModel && baselineSource == BaselineSource.Hwm;
+            return databaseProject.Settings.SyncToOfflineSchemaModel && baselineSource == BaselineSource.Tip;
         }
 
         private static bool ShouldPerformDataCompare(IDatabaseProject databaseProject, bool doDataCompare)
@@ -341,7 +341,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
             
             try
             {
-                _databaseProjectSynchronization.SyncDatabaseWithProject(databaseProject, ProjectSyncType.SyncToShadowDatabase, null,  databaseProject.ShadowDatabaseProperties, out newFiles, out modifiedFiles );
+                _databaseProjectSynchronization.SyncDatabaseWithProject(databaseProject, ProjectSyncType.OfflineSchemaModel, null,  databaseProject.ShadowDatabaseProperties, out newFiles, out modifiedFiles );
             }
             catch (ThreadAbortException)
             {

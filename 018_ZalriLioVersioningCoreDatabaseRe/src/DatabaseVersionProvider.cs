@@ -5,24 +5,23 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
     public static class DatabaseVersionProvider
     {
         /// <summary>
-        /// Returns the major version number as text for the metadata file. Default is treated the
-        /// same as Sql2017, and unmapped values give "Unknown".
+        /// Returns the major version number as text for the metadata file. Unmapped values give
+        /// "Unknown".
         /// </summary>
         public static string GetVersionFromSqlDsp(SqlDsp sqlDsp)
         {
             switch (sqlDsp)
             {
-                case SqlDsp.Sql2008:
+                case SqlDsp.Sql100:
                     return "10";
-                case SqlDsp.Sql2012:
+                case SqlDsp.Sql110:
                     return "11";
-                case SqlDsp.Sql2014:
+                case SqlDsp.Sql120:
                     return "12";
-                case SqlDsp.Sql2016:
+                case SqlDsp.Sql130:
                     return "13";
 
-                case SqlDsp.Sql2017:
-                case SqlDsp.Default:
+                case SqlDsp.Sql140:
                     return "14";
 
                 default:

@@ -58,7 +58,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			if (!_databaseExistenceChecker.DatabaseExists(shadowDatabaseConnectionInfo))
 			{
 				Log.Debug($"{logContext}: A full build/deploy of the database will be required as the database does not yet exist. ProjectCount: {projectCount}");
-				return DeployType.FullBuild;
+				return DeployType.CreateNewDatabase;
 			}
 
 			var logs = _migrationLogHelpers.GetAppliedMigrations(shadowDatabaseConnectionInfo, databaseProject.Settings.MigrationLogSchemaName).ToList();
@@ -97,7 +97,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			if (appliedCount > identicalCount)
 			{
 				Log.Debug($"{logContext}: A full drop/build/deploy of the database will be required as the database has more migrations applied than match between the project and the target. {debugMessage}");
-				return DeployType.Rebuild;
+				return DeployType.DropAndRebuild;
 			}
 
 			// Only deploy-once migrations are compared. The applied ones, in log order, must equal
@@ -105,14 +105,14 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			if (!projectMigrationsAppliedOrdered.Where(migr => migr is DeployOnceMigration).SequenceEqual(projectBaseline.Where(migr => migr is DeployOnceMigration)))
 			{
 				Log.Debug($"{logContext}: A full drop/build/deploy of the database will be required as the content or ordering of project scripts has changed. {debugMessage}");
-				return DeployType.Rebuild;
+				return DeployType.DropAndRebuild;
 			}
 
 			// More logged entries than project scripts means trailing scripts were removed.
 			if (appliedCount > projectCount)
 			{
 				Log.Debug($"{logContext}: A full drop/build/deploy of the database will be required as one or more of the trailing scripts has been removed from the project. {debugMessage}");
-				return DeployType.Rebuild;
+				return DeployType.DropAndRebuild;
 			}
 
 			//Check migration ordering
@@ -140,7 +140,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			if (hasChanged)
 			{
 				Log.Debug($"{logContext}: A full drop/build/deploy of the database will be required as the project script sequence has been rearranged since the last deployment. {debugMessage}");
-				return DeployType.Rebuild;
+				return DeployType.DropAndRebuild;
 			}
 
 			// Counts only: any project script not yet logged gives an incremental deploy. Example:
@@ -148,11 +148,11 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			if (projectAppliedCount != projectCount)
 			{
 				Log.Debug($"{logContext}: An incremental build/deploy of the database will be required as there are unapplied migrations. {debugMessage}");
-				return DeployType.IncrementalBuild;
+				return DeployType.BuildOnly;
 			}
 
 			Log.Debug($"{logContext}: No build is required as all migrations have been applied. {debugMessage}");
-			return DeployType.Nothing;
+			return DeployType.None;
 		}
 
 		private bool IsDeployOnceMigration(string scriptFilename)

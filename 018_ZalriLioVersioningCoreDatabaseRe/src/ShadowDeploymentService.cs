@@ -75,7 +75,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			var buildTypeRequired = _shadowDeployTypeProvider.GetDeployTypeForShadow(databaseProject, baseline);
 			// When the shadow is already up to date, nothing is logged, no temp file is made and
 			// no connection strategy is created.
-			if (buildTypeRequired == DeployType.Nothing)
+			if (buildTypeRequired == DeployType.None)
 				return;
 
 			_logger.Info($"    {EnumExtensions.GetDescription(ProgressStage.EnsuringShadowDatabaseUpdated)}");
@@ -86,13 +86,13 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			// On Azure only incremental deploys are allowed, because a full build, rebuild or
 			// rollback needs the database dropped or created on the server. This check runs before
 			// anything is dropped.
-			if (buildTypeRequired != DeployType.IncrementalBuild && connectionStrategy.IsAzure)
+			if (buildTypeRequired != DeployType.BuildOnly && connectionStrategy.IsAzure)
 				throw new DeploymentException(Resources.ShadowNotSupportedOnAzureMessage);
 
 			// The drop uses the strategy from before the drop. The strategy is then replaced with
 			// one that treats the database as not existing, so that script generation and the
 			// migration log state reflect an empty target.
-			if (buildTypeRequired == DeployType.Rebuild || buildTypeRequired == DeployType.Rollback)
+			if (buildTypeRequired == DeployType.DropAndRebuild || buildTypeRequired == DeployType.DropAndRebuildForDbChanges)
 			{
 				DropShadowDatabase(databaseProject.ShadowDatabaseProperties, databaseProject.Settings, databaseProject.ProjectRootFolder.FullName, cancellationToken, loggingStrategy);
 
@@ -129,7 +129,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 
 				// Baseline deploys get their own generation info. Every other deployType shares
 				// the standard one.
-				var generationInfo = deployType == DeployType.Baseline
+				var generationInfo = deployType == DeployType.BaselineExistingDatabase
 					? _scriptGenerationInfoFactory.GetShadowDeploymentScriptWithBaselineGenerationInfo(connectionStrategy, scripts, projectRoot, databaseProject.Settings)
 					: _scriptGenerationInfoFactory.GetShadowDeploymentScriptGenerationInfo(connectionStrategy, scripts, projectRoot, databaseProject.Settings);
 
@@ -169,7 +169,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			// BuildOptionBackupShadowDatabase is on.
 			var shouldSkipBackup = settings.BuildOptionSkipLocalSqlBackup && _localDbChecker.IsLocalInstance(instance);
 			// SqlLocalDb instances are never backed up, whatever the settings say.
-			var shouldDoBackup = settings.BuildOptionBackupShadowDatabase && !_localDbChecker.IsSqlLocalDb(instance) && !shouldSkipBackup;
+			var shouldDoBackup = settings.BuildOptionBackupShadowDatabase && !_localDbChecker.IsLocalInstance(instance) && !shouldSkipBackup;
 			var resetMessagePart = shouldDoBackup ? "Backing-up Shadow database... (Specify BuildOptionBackupShadowDatabase=False to skip this step)" : "Resetting Shadow database...";
 			_logger.Info($"        {resetMessagePart}");
 			DropDatabase(shadowConnectionInfo, projectFolderPath, cancellationToken, loggingStrategy, shouldDoBackup);
@@ -180,13 +180,13 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			string statusText;
 			switch (buildTypeRequired)
 			{
-				case DeployType.Rebuild:
+				case DeployType.DropAndRebuild:
 					statusText = "Redeploying Shadow database to verify project changes...";
 					break;
-				case DeployType.Rollback:
+				case DeployType.DropAndRebuildForDbChanges:
 					statusText = "Redeploying Shadow database to rollback recent changes...";
 					break;
-				case DeployType.FullBuild:
+				case DeployType.CreateNewDatabase:
 					statusText = "Deploying Shadow database...";
 					break;
 				default:

@@ -116,7 +116,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRevert
             DeployType deployType = _shadowDeployTypeProvider.GetDeployTypeForShadow(databaseProject, databaseProject.BaselineMigrations);
             // Only a shadow deployed from migration scripts is accepted as the reference for a
             // revert; any other deploy type throws RefreshNeededException.
-            if (deployType != DeployType.MigrationScripts)
+            if (deployType != DeployType.None)
             {
                 throw new RefreshNeededException();
             }

@@ -41,9 +41,9 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
                 return;
             }
 
-            _logger.Info("    " + ProgressStage.CalculatingChangesInFilesystem.GetDescription());
+            _logger.Info("    " + ProgressStage.UpdateOsmFiles.GetDescription());
             _databaseProjectSynchronization.SyncDatabaseWithProject(databaseProject, 
-                ProjectSyncType.ProjectObjectsOnly, 
+                ProjectSyncType.OfflineSchemaModel, 
                 modifiedObjectChanges, 
                 databaseProject.SandboxDatabaseProperties, out newFiles, out modifiedFiles);
         }

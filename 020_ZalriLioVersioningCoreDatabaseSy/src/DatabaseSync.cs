@@ -174,7 +174,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
             var anyUneligibleForTransactions = differences.Any(diff => diff.Selected && !diff.PermitsTransaction());
             // One selected difference that cannot run in a transaction makes the whole migration
             // run without one, overriding the project default.
-            var transactionHandlingMode = anyUneligibleForTransactions ? TransactionHandlingMode.NoTransaction : databaseProject.Settings.DefaultTransactionHandlingMode;
+            var transactionHandlingMode = anyUneligibleForTransactions ? TransactionHandlingMode.Custom : databaseProject.Settings.DefaultTransactionHandlingMode;
 
             var projectFileSystemInfo = new ProjectFileSystemInfo(databaseProject.ProjectRootFolder.FullName, databaseProject.Settings);
             var compareSql = GenerateSyncSql(databaseProject, includedChanges, differences, differencesSelected, dataDifferencesExist, anyUneligibleForTransactions);
@@ -222,7 +222,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
             {
                 _databaseProjectSynchronization.SyncDatabaseWithProject(
                     databaseProject,
-                    ProjectSyncType.SourceControlOnly,
+                    ProjectSyncType.DeployChanges,
                     objectChanges,
                     targetConnProperties,
                     out  newFiles, out modifiedFiles);
@@ -268,7 +268,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
         private void ThrowErrorIfRefreshNeeded(IDatabaseProject databaseProject, IEnumerable<IMigration> baselineToValidate)
         {
             var deployType = _shadowDeployTypeProvider.GetDeployTypeForShadow(databaseProject, baselineToValidate);
-            if (deployType != DeployType.ExistingBaseline)
+            if (deployType != DeployType.None)
             {
                 throw new RefreshNeededException();
             }
@@ -310,7 +310,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
             {
                 // Only selected data changes with the Execute action are scripted.
                 var selectedChanges = includedChanges
-                    .Where(c => c.Selected && c is PendingDataChange && c.Action == ChangeAction.Execute);
+                    .Where(c => c.Selected && c is PendingDataChange && c.Action != ChangeAction.None);
 
                 var dataMigrationSql = _staticDataSynchronizer.GenerateDataSyncSql(
                     DatabaseProject.SandboxVsShadowData,

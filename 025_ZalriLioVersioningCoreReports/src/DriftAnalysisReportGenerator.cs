@@ -161,7 +161,7 @@ namespace ZalriLio.Versioning.Core.Reports
             var numDropped = 0;
             foreach (var difference in snapshotDifferences)
             {
-                if (difference.Type != DatabaseDifferenceType.Exists) continue;
+                if (difference.Type != DatabaseDifferenceType.InScript) continue;
                 difference.Selected = false;
                 // Every entry starts with ", "; Substring(1) below strips just the comma, leaving
                 // a leading space, e.g. " Exists Table: dbo.T".

@@ -216,7 +216,7 @@ namespace ZalriLio.Versioning.Core.Reports
                             // Every difference always gets two object elements, id 1 then id 2.
                             // For Add only side 1 has a name, and side 2 is written empty with a
                             // blank owner.
-                            case DatabaseDifferenceType.Add:
+                            case DatabaseDifferenceType.InConnection:
                                 writer.WriteStartElement("object");
                                 writer.WriteAttributeString("owner", difference.ObjectIn1.Owner);
                                 writer.WriteAttributeString("id", "1");
@@ -229,7 +229,7 @@ namespace ZalriLio.Versioning.Core.Reports
                                 writer.WriteEndElement(); // object
                                 break;
                             // For Delete only side 2 has a name, and side 1 is written empty.
-                            case DatabaseDifferenceType.Delete:
+                            case DatabaseDifferenceType.InScript:
                                 writer.WriteStartElement("object");
                                 writer.WriteAttributeString("owner", "");
                                 writer.WriteAttributeString("id", "1");

@@ -4,7 +4,7 @@ using ZalriLio.Versioning.Core.Connections.ConnectionStrategies;
 using ZalriLio.Versioning.Core.VersioningProject;
 using ZalriLio.Versioning.Engine.Api.VersioningProject;
 using ZalriLio.Versioning.Engine.Core.DatabaseInteraction.Connection;
-using RenbeDor.Comparison;
+using ReadyRoll.Comparison;
 using System.IO;
 
 namespace ZalriLio.Versioning.Core.Reports

@@ -85,13 +85,13 @@ namespace ZalriLio.Versioning.Core.Reports
                 {
                     // Red marks possible data loss or a change, green a create, and black anything
                     // else.
-                    var color = item.MayCauseDataLoss || item.Action == ChangeAction.Change
+                    var color = item.MayCauseDataLoss || item.Action == ChangeAction.ModifyInProject
                         ? "red"
-                        : item.Action == ChangeAction.Create
+                        : item.Action == ChangeAction.AddToProject
                             ? "green"
                             : "black";
 
-                    var actionIcon = item.Action == ChangeAction.Change ? "<<" : item.Action == ChangeAction.Create ? ">>" : "<>";
+                    var actionIcon = item.Action == ChangeAction.ModifyInProject ? "<<" : item.Action == ChangeAction.AddToProject ? ">>" : "<>";
                     var objectType = includeObjectType ? $"*({item.ObjectType.EscapeMarkdown()})*" : "";
 
                     stb.AppendLine($"<br/> <span style=\"color : {color}; font-weight : bold; font-family : Consolas\"> {actionIcon.EscapeMarkdown()} </span> {objectType} {item.QualifiedObjectName.EscapeMarkdown()}");
@@ -117,15 +117,15 @@ namespace ZalriLio.Versioning.Core.Reports
                 {
                     // Red marks a delete or a table change with warnings, green an add, and black
                     // anything else. Delete is shown as "<<" and Add as ">>".
-                    var color = MayCauseDataLoss(comparison, item) || item.Type == DatabaseDifferenceType.Delete
+                    var color = MayCauseDataLoss(comparison, item) || item.Type == DatabaseDifferenceType.InScript
                         ? "red"
-                        : item.Type == DatabaseDifferenceType.Add
+                        : item.Type == DatabaseDifferenceType.InConnection
                             ? "green"
                             : "black";
 
-                    var actionIcon = item.Type == DatabaseDifferenceType.Delete
+                    var actionIcon = item.Type == DatabaseDifferenceType.InScript
                         ? "<<"
-                        : item.Type == DatabaseDifferenceType.Add
+                        : item.Type == DatabaseDifferenceType.InConnection
                             ? ">>"
                             : "<>";
 
@@ -146,7 +146,7 @@ namespace ZalriLio.Versioning.Core.Reports
         {
             // Warnings from both sides of the comparison are combined, but they only flag data
             // loss for tables.
-            var warnings = comparison.GetWarningsFor(item.ObjectIn1).Union(comparison.GetWarningsFor(item.ObjectIn2));
+            var warnings = comparison.GetWarnings(item.ObjectIn1).Union(comparison.GetWarnings(item.ObjectIn2));
 
             return item.ObjectType == DatabaseObjectType.Table && warnings.Any();
         }

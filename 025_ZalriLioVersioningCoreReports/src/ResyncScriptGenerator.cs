@@ -17,8 +17,8 @@ using ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.DriftCorrection
 using ZalriLio.Versioning.Engine.Core.Filesystem.Metadata;
 using ZalriLio.Versioning.Engine.Core.TransactSqlValidation.ChangeScriptValidation;
 using ZalriLio.Versioning.Engine.Core.TransactSqlValidation.SqlCompare;
-using RenbeDor.Comparison;
-using RenbeDor.Comparison.Facade;
+using ReadyRoll.Comparison;
+using ReadyRoll.Comparison.Facade;
 
 namespace ZalriLio.Versioning.Core.Reports
 {
@@ -61,7 +61,7 @@ namespace ZalriLio.Versioning.Core.Reports
             var resyncComparison = ComparisonFactory.CreateComparison();                      
             var preserveComparison = ComparisonFactory.CreateComparison();
 
-            RenbeDor.Comparison.IComparisonOptions resyncOptions = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
+            ReadyRoll.Comparison.IComparisonOptions resyncOptions = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
             resyncComparison.BuildFromDifferences(filteredDatabaseDifferences, resyncOptions, applyGreenCone: true);
 
             // Greening/mocking does not support existence checks, so building a second comparison with them enabled to apply them to the remaining steps.
@@ -71,7 +71,7 @@ namespace ZalriLio.Versioning.Core.Reports
             try
             {
                 databaseProject.Settings.SyncOptionIncludeExistenceChecks = true;
-                RenbeDor.Comparison.IComparisonOptions preserveOptions = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
+                ReadyRoll.Comparison.IComparisonOptions preserveOptions = CompareOptionsProvider.CreateCompareOptionsForProject(databaseProject);
                 preserveComparison.BuildFromDifferences(filteredDatabaseDifferences, preserveOptions, applyGreenCone: false);
             }
             finally
@@ -153,8 +153,8 @@ namespace ZalriLio.Versioning.Core.Reports
         /// </summary>
         private static bool MayCauseDataLoss(IComparison comparison, IDatabaseDifference item)
         {
-            var warnings = comparison.GetWarningsFor(item.ObjectIn1)
-                .Union(comparison.GetWarningsFor(item.ObjectIn2));
+            var warnings = comparison.GetWarnings(item.ObjectIn1)
+                .Union(comparison.GetWarnings(item.ObjectIn2));
 
             return item.ObjectType == DatabaseObjectType.Table &&
                    warnings.Any();

@@ -1,7 +1,8 @@
 // Stand-in for the comparison facade's schema comparison (ReadyRoll.Comparison.IComparison):
 // BuildFromDifferences turns the differences against a scripts folder into file actions that
 // write the first database's object scripts (or delete the files of objects it lacks), keeping a
-// log and the messages and warnings for each object.
+// log and the messages and warnings for each object; its execution block drops what the second
+// database has and creates what the first has, for each difference.
 
 using System;
 using System.Collections.Generic;
@@ -41,7 +42,18 @@ namespace ReadyRoll.Comparison
     {
         IScriptSynchronizationActions ScriptSynchronizationActions { get; }
 
-        void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options, bool selectedOnly, IScriptDatabaseInformation information);
+        /// <summary>The script that makes the second database like the first.</summary>
+        IExecutionBlock ExecutionBlock { get; }
+
+        /// <summary>
+        /// The stand-in writes no change categories and applies no green cone, so those two flags
+        /// change nothing.
+        /// </summary>
+        void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options, bool selectedOnly = true,
+            IScriptDatabaseInformation information = null, bool createCategories = false, bool applyGreenCone = false);
+
+        /// <summary>The script files of a folder-registered database's objects, each after those it depends on.</summary>
+        IList<FileInfo> GetProgrammableObjectDeploymentOrder(IDatabase database);
 
         IEnumerable<string> GetLog();
 
@@ -52,6 +64,23 @@ namespace ReadyRoll.Comparison
 
     public sealed class ScriptDatabaseInformation : IScriptDatabaseInformation
     {
+    }
+
+    public interface IExecutionBlock
+    {
+        Stream GetStream();
+    }
+
+    public sealed class ExecutionBlock : IExecutionBlock
+    {
+        private readonly string m_Sql;
+
+        public ExecutionBlock(string sql)
+        {
+            m_Sql = sql;
+        }
+
+        public Stream GetStream() => new MemoryStream(Encoding.UTF8.GetBytes(m_Sql));
     }
 
     public sealed class ScriptSynchronizationAction : IScriptSynchronizationAction
@@ -100,15 +129,26 @@ namespace ReadyRoll.Comparison
 
         public IScriptSynchronizationActions ScriptSynchronizationActions { get; } = new ScriptSynchronizationActions();
 
-        public void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options, bool selectedOnly, IScriptDatabaseInformation information)
+        public IExecutionBlock ExecutionBlock { get; private set; } = new ExecutionBlock(string.Empty);
+
+        public void BuildFromDifferences(IDatabaseDifferences differences, IComparisonOptions options, bool selectedOnly = true,
+            IScriptDatabaseInformation information = null, bool createCategories = false, bool applyGreenCone = false)
         {
             var folder = (differences as DatabaseDifferences)?.Database2?.ScriptFolder;
-            if (folder == null)
-                throw new InvalidOperationException("Scripts can only be built from differences against a scripts folder.");
+            var sql = new StringBuilder();
             foreach (var difference in differences.Where(d => d.Type != DatabaseDifferenceType.Identical && (d.Selected || !selectedOnly)))
             {
                 var source = (DatabaseObject)difference.ObjectIn1;
                 var target = (DatabaseObject)difference.ObjectIn2;
+                if (target != null)
+                    sql.Append($"DROP {DropKeyword(difference.ObjectType)} {target.FullyQualifiedName}\r\nGO\r\n");
+                if (source != null)
+                    sql.Append(source.ScriptObject(options)).Append("\r\nGO\r\n");
+                if (folder == null)
+                {
+                    _add(m_Messages, difference.ObjectIn1 ?? difference.ObjectIn2, $"{(source == null ? "Dropping" : target == null ? "Creating" : "Altering")} {difference.Name}");
+                    continue;
+                }
                 var fileName = target?.FileName ?? Path.Combine(folder, TypeFolder(difference.ObjectType),
                     (source.HasOwner() ? source.Owner + "." : string.Empty) + source.Name + ".sql");
                 ScriptSynchronizationActions.SynchronizationActions[fileName] = new ScriptSynchronizationAction
@@ -123,6 +163,40 @@ namespace ReadyRoll.Comparison
                         _add(m_Warnings, target, $"The column [{column.Name}] on table {target.FullyQualifiedName} will be dropped; the data in it will be lost.");
                 }
             }
+            ExecutionBlock = new ExecutionBlock(sql.ToString());
+        }
+
+        public IList<FileInfo> GetProgrammableObjectDeploymentOrder(IDatabase database)
+        {
+            var objects = database.GetObjectMap().ToDictionary(p => p.Key, p => (DatabaseObject)p.Value);
+            var dependsOn = database.GetDependsOnRelationships().ToLookup(p => p.Key, p => p.Value);
+            var ordered = new List<FileInfo>();
+            var visited = new HashSet<int>();
+            void Visit(int id)
+            {
+                if (!visited.Add(id) || !objects.TryGetValue(id, out var obj))
+                    return;
+                foreach (var dependency in dependsOn[id])
+                    Visit(dependency);
+                if (obj.FileName != null && ordered.All(f => f.FullName != Path.GetFullPath(obj.FileName)))
+                    ordered.Add(new FileInfo(obj.FileName));
+            }
+            foreach (var id in objects.Keys.OrderBy(k => k))
+                Visit(id);
+            return ordered;
+        }
+
+        /// <summary>The keyword that names the object's kind in a DROP statement.</summary>
+        private static string DropKeyword(DatabaseObjectType type)
+        {
+            switch (type)
+            {
+                case DatabaseObjectType.StoredProcedure: return "PROCEDURE";
+                case DatabaseObjectType.UserDefinedType: return "TYPE";
+                case DatabaseObjectType.DdlTrigger: return "TRIGGER";
+                case DatabaseObjectType.SecurityPolicy: return "SECURITY POLICY";
+            }
+            return type.ToString().ToUpperInvariant();
         }
 
         public IEnumerable<string> GetLog() => m_Log;

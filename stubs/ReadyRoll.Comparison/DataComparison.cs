@@ -47,6 +47,9 @@ namespace ReadyRoll.Comparison
 
     public interface ITableMappings : IEnumerable<ITableMapping>
     {
+        IDataComparisonOptions Options { get; set; }
+
+        void CreateMappings(IEnumerable<ITable> tables1, IEnumerable<ITable> tables2);
     }
 
     public interface IDifferencesSummary
@@ -101,11 +104,22 @@ namespace ReadyRoll.Comparison
     {
         private readonly List<ITableMapping> m_Mappings = new List<ITableMapping>();
 
-        /// <summary>Pairs the tables of two databases by name, and their columns by name.</summary>
+        public TableMappings()
+        {
+        }
+
         public TableMappings(IDatabase database1, IDatabase database2)
         {
-            var second = database2.Tables.ToList();
-            foreach (var table in database1.Tables)
+            CreateMappings(database1.Tables, database2.Tables);
+        }
+
+        public IDataComparisonOptions Options { get; set; }
+
+        /// <summary>Pairs the tables of two databases by name, and their columns by name.</summary>
+        public void CreateMappings(IEnumerable<ITable> tables1, IEnumerable<ITable> tables2)
+        {
+            var second = tables2.ToList();
+            foreach (var table in tables1)
             {
                 var other = second.FirstOrDefault(t => string.Equals(t.FullyQualifiedName, table.FullyQualifiedName, StringComparison.OrdinalIgnoreCase));
                 second.Remove(other);

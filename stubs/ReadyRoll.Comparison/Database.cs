@@ -20,7 +20,15 @@ namespace ReadyRoll.Comparison
     {
         IEnumerable<ITable> Tables { get; }
 
+        /// <summary>The server, or the scripts folder for a model registered from one.</summary>
+        string ServerName { get; }
+
+        string DatabaseName { get; }
+
         void RegisterForSchemaComparison(ILiveConnectionInstructions instructions, IComparisonOptions options);
+
+        /// <summary>Reads the tables and columns whose rows a data comparison then reads.</summary>
+        void RegisterForDataComparison(ILiveConnectionInstructions instructions, IComparisonOptions options);
 
         void Register(string scriptFolder, IScriptDatabaseInformation information, IComparisonOptions options);
 
@@ -107,6 +115,12 @@ namespace ReadyRoll.Comparison
             ConnectionString = instructions.ConnectionString;
             m_Model = model;
         }
+
+        public string ServerName => ConnectionString == null ? ScriptFolder : new SqlConnectionStringBuilder(ConnectionString).DataSource;
+
+        public string DatabaseName => ConnectionString == null ? string.Empty : new SqlConnectionStringBuilder(ConnectionString).InitialCatalog;
+
+        public void RegisterForDataComparison(ILiveConnectionInstructions instructions, IComparisonOptions options) => RegisterForSchemaComparison(instructions, options);
 
         public void Register(string scriptFolder, IScriptDatabaseInformation information, IComparisonOptions options)
         {

@@ -37,6 +37,8 @@ namespace ReadyRoll.Comparison
 
     public interface IDatabaseDifferences : IEnumerable<IDatabaseDifference>
     {
+        /// <summary>The first (source) database of the comparison.</summary>
+        IDatabase Database1 { get; }
     }
 
     public sealed class DatabaseDifference : IDatabaseDifference
@@ -80,6 +82,8 @@ namespace ReadyRoll.Comparison
         public Database Database1 { get; }
 
         public Database Database2 { get; }
+
+        IDatabase IDatabaseDifferences.Database1 => Database1;
 
         public void Add(IDatabaseDifference difference) => m_Differences.Add(difference);
 

@@ -39,6 +39,22 @@ namespace ReadyRoll.Comparison
         IEnumerable<IField> Fields { get; }
     }
 
+    /// <summary>One block of an object's script.</summary>
+    public sealed class ScriptBlock
+    {
+        public string Sql { get; set; }
+    }
+
+    public static class DatabaseObjectExtensions
+    {
+        /// <summary>The object's script as blocks; none for a missing object (the absent side of a difference).</summary>
+        public static IEnumerable<ScriptBlock> ScriptObject(this IDatabaseObject databaseObject, IComparisonOptions options)
+        {
+            var script = (databaseObject as ITSqlObject)?.ScriptObject(options);
+            return script == null ? new ScriptBlock[0] : new[] { new ScriptBlock { Sql = script } };
+        }
+    }
+
     public sealed class Field : IField
     {
         public string Name { get; set; }

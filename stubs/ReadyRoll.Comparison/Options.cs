@@ -199,3 +199,12 @@ namespace ReadyRoll.Comparison.Facade
         public static IDataComparisonOptions DefaultFor(string name) => new DataComparisonOptions(name);
     }
 }
+
+namespace ReadyRoll.Comparison.Facade
+{
+    public static class DefaultSqlCompareOptions
+    {
+        /// <summary>Whether a new comparison starts with the option on.</summary>
+        public static bool DefaultFor(IComparisonOptions option) => ComparisonOptions.Default.Contains(option);
+    }
+}

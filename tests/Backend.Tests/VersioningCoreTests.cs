@@ -16,6 +16,7 @@ using ZalriLio.Versioning.Core.Infrastructure.Container;
 using ZalriLio.Versioning.Core.PendingChanges;
 using ZalriLio.Versioning.Core.SqlCommandExecution;
 using ZalriLio.Versioning.Core.SqlCommandExecution.Container;
+using ZalriLio.Versioning.Core.SqlCommandExecution.Logging;
 using ZalriLio.Versioning.Core.SqlCompare;
 using ZalriLio.Versioning.Core.SqlCompare.Container;
 using ZalriLio.Versioning.Core.TransactSql;

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Threading;
 using ZalriLio.Versioning.Core.Connections;
+using ZalriLio.Versioning.Core.SqlCommandExecution.Logging;
 
 namespace ZalriLio.Versioning.Core.SqlCommandExecution
 {

@@ -1,4 +1,4 @@
-namespace ZalriLio.Versioning.Core.SqlCommandExecution
+namespace ZalriLio.Versioning.Core.SqlCommandExecution.Logging
 {
     /// <summary>
     /// Where the output of a SQLCMD-mode script goes: PRINT and server messages, and errors.

@@ -7,6 +7,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using ZalriLio.Versioning.Core.Connections;
+using ZalriLio.Versioning.Core.SqlCommandExecution.Logging;
 
 namespace ZalriLio.Versioning.Core.SqlCommandExecution
 {

@@ -1,6 +1,6 @@
 using ZalriLio.Versioning.Engine.Api;
 
-namespace ZalriLio.Versioning.Core.SqlCommandExecution
+namespace ZalriLio.Versioning.Core.SqlCommandExecution.Logging
 {
     /// <summary>
     /// Sends script output to the engine's logger.

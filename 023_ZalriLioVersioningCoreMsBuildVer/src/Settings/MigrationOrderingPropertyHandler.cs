@@ -39,8 +39,8 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings
                 if (settings.DeployOnceUseSemver.HasValue)
                 {
                     settings.MigrationOrdering = settings.DeployOnceUseSemver.Value
-                        ? ApiVersioningProject.Settings.MigrationOrderingStrategy.Semver
-                        : ApiVersioningProject.Settings.MigrationOrderingStrategy.Ordinal;
+                        ? ApiVersioningProject.Settings.MigrationOrderingStrategy.SemanticVersioning
+                        : ApiVersioningProject.Settings.MigrationOrderingStrategy.FileName;
                 }
             }
 
@@ -51,13 +51,13 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings
             // This compares a nullable value, so a null ordering counts as not Ordinal. With
             // SemverInitialBaseline true and no ordering set at all, this branch still chooses
             // EntireHistory.
-            if (settings.SemverInitialBaseline.HasValue && settings.SemverInitialBaseline.Value && settings.MigrationOrdering != ApiVersioningProject.Settings.MigrationOrderingStrategy.Ordinal)
+            if (settings.SemverInitialBaseline.HasValue && settings.SemverInitialBaseline.Value && settings.MigrationOrdering != ApiVersioningProject.Settings.MigrationOrderingStrategy.FileName)
             {
-                settings.Baselining = ApiVersioningProject.Settings.BaseliningStrategy.EntireHistory;
+                settings.Baselining = ApiVersioningProject.Settings.BaseliningStrategy.FolderBased;
             }
-            else if (!string.IsNullOrEmpty(settings.BaselineUpToMigrationId) && settings.MigrationOrdering == ApiVersioningProject.Settings.MigrationOrderingStrategy.Ordinal)
+            else if (!string.IsNullOrEmpty(settings.BaselineUpToMigrationId) && settings.MigrationOrdering == ApiVersioningProject.Settings.MigrationOrderingStrategy.FileName)
             {
-                settings.Baselining = ApiVersioningProject.Settings.BaseliningStrategy.Id;
+                settings.Baselining = ApiVersioningProject.Settings.BaseliningStrategy.FileBased;
             }
         }
     }

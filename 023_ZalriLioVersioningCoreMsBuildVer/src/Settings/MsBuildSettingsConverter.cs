@@ -184,14 +184,12 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings
 
         private static void SetMigrationVersioningStrategy(Engine.Api.VersioningProject.DatabaseProjectSettings settings)
         {
-            // Only ByFolders selects folder versioning. Every other ordering value gives
-            // FileVersioned, including one added later to the enum. For example, an ordering of
-            // ByFolders gives FolderVersioned, and any other ordering gives FileVersioned. Nothing
-            // here reads a versioning value from the build file, so whatever the defaults held for
+            // Only SemanticVersioning ordering selects semantic versioning; every other ordering
+            // gives None. Nothing here reads a versioning value from the build file, so whatever the defaults held for
             // MigrationVersioningStrategy is always overwritten.
-            settings.MigrationVersioningStrategy = settings.MigrationOrderingStrategy == MigrationOrderingStrategy.ByFolders
-                ? MigrationVersioningStrategy.FolderVersioned
-                : MigrationVersioningStrategy.FileVersioned;
+            settings.MigrationVersioningStrategy = settings.MigrationOrderingStrategy == MigrationOrderingStrategy.SemanticVersioning
+                ? MigrationVersioningStrategy.SemanticVersioning
+                : MigrationVersioningStrategy.None;
         }
     }
 }

@@ -45,9 +45,9 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings
 			// This runs after the properties are written, so the derived versioning strategy
 			// changes only the caller's object and is never written to the file itself.
 			settings.MigrationVersioningStrategy = settings.MigrationOrderingStrategy ==
-												   MigrationOrderingStrategy.Timestamps
-				? MigrationVersioningStrategy.Timestamps
-				: MigrationVersioningStrategy.Version;
+												   MigrationOrderingStrategy.SemanticVersioning
+				? MigrationVersioningStrategy.SemanticVersioning
+				: MigrationVersioningStrategy.None;
 
 			// When nothing changed, the file is not saved and legacy properties are left in place,
 			// so merely opening and saving settings never rewrites an untouched project.

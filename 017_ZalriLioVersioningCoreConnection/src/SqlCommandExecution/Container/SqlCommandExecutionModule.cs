@@ -1,4 +1,5 @@
 using Autofac;
+using ZalriLio.Versioning.Core.SqlCommandExecution.Logging;
 
 namespace ZalriLio.Versioning.Core.SqlCommandExecution.Container
 {

@@ -1,0 +1,6 @@
+namespace ZalriLio.Versioning.Core.BuildExecution.Patching
+{
+    public class PatchTaskResult : TaskResult
+    {
+    }
+}
