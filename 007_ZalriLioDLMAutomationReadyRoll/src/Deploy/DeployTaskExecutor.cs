@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Threading;
 using ZalriLio.DLMAutomation.Shared.Errors;
-using ZalriLio.DLMAutomation.Shared.Publish;
 using ZalriLio.Versioning.Core.BuildExecution.Deploying;
 using ZalriLio.Versioning.Core.VersioningProject;
 

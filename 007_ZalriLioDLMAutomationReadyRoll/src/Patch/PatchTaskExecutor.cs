@@ -4,7 +4,6 @@ using System.Text;
 using System.Threading;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.OS.Temp;
-using ZalriLio.DLMAutomation.Shared.Publish;
 using ZalriLio.Shared.OSAbstractions.File;
 using ZalriLio.Versioning.Core.BuildExecution.Patching;
 using ZalriLio.Versioning.Core.VersioningProject;

@@ -4,7 +4,6 @@ using Microsoft.Build.Evaluation;
 using Microsoft.Build.Execution;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.OS.Temp;
-using ZalriLio.DLMAutomation.Shared.Publish;
 using ZalriLio.DLMAutomation.Shared.OS;
 
 namespace ZalriLio.DLMAutomation.ReadyRoll.Project

@@ -4,7 +4,6 @@ using System.IO;
 using Microsoft.Build.Execution;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.OS.Temp;
-using ZalriLio.DLMAutomation.Shared.Publish;
 using ZalriLio.Versioning.Core.Connections;
 using ZalriLio.Versioning.Core.VersioningProject;
 

@@ -22,6 +22,15 @@ namespace ZalriLio.DLMAutomation.Shared.Errors
             return new TerminatingException(error, innerException, targetObject);
         }
 
+        /// <summary>
+        /// The untyped form, for callers that name the message arguments or give the error alone.
+        /// </summary>
+        public static TerminatingException New(ErrorBase error, Exception innerException = null,
+            object targetObject = null, params object[] exceptionMessageArguments)
+        {
+            return new TerminatingException(error, innerException, targetObject, exceptionMessageArguments);
+        }
+
         public static TerminatingException New<T1>(Error<T1> error, Exception innerException, object targetObject,
             T1 firstFormatArg)
         {
