@@ -10,7 +10,7 @@ using System.Xml.Linq;
 
 namespace ZalriLio.Compare.Report
 {
-    public class DefaultHtmlReportGenerator
+    public class DefaultHtmlReportGenerator : IHtmlReportGenerator
     {
         public string FeedbackUrl { get; set; }
 

@@ -8,7 +8,6 @@ using ZalriLio.DLMAutomation.Compare.Validation;
 using ZalriLio.DLMAutomation.Shared;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.Extensions;
-using ZalriLio.DLMAutomation.Shared.Extensions.Enumerable;
 using ZalriLio.DLMAutomation.Shared.FUR;
 using ZalriLio.DLMAutomation.Shared.Logging;
 using ZalriLio.DLMAutomation.Shared.OS.Temp;
@@ -188,7 +187,7 @@ namespace ZalriLio.DLMAutomation.Compare.Commands
 
             _log.Info($"Updates to {deployTo.Description} were deployed. Current schema now matches the schema of {sourceScriptsFolder.Description} (created at {sourceScriptsFolder.Timestamp}).");
             
-            _productUsageReporter.ReportProductUsage(ProductUsageType.InvokeDatabaseUpdate);
+            _productUsageReporter.ReportProductUsage(ProductUsageType.UseDatabaseRelease);
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace ZalriLio.DLMAutomation.Compare.Commands
                 ignoreParserErrors);
 
             // Usage is only reported after a release is built. Any earlier throw skips it.
-            _productUsageReporter.ReportProductUsage(ProductUsageType.Compare);
+            _productUsageReporter.ReportProductUsage(ProductUsageType.NewDatabaseRelease);
             return releaseArtifact;
         }
 

@@ -243,13 +243,13 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
             string server;
             switch (description.Type)
             {
-                case SchemaSourceType.DatabaseConnection:
+                case SchemaSourceType.Database:
                     source = "live";
                     server = description.Server;
                     break;
                 case SchemaSourceType.ScriptsFolder:
                 case SchemaSourceType.PackageFile:
-                case SchemaSourceType.ScriptsFolderPath:
+                case SchemaSourceType.Package:
                     source = "folder";
                     server = @"Scripts";
                     break;

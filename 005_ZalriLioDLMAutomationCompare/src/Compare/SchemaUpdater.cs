@@ -83,7 +83,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
             // The existence check lets cleaning work on databases that never had the metadata
             // table.
             _sqlExecutor.ExecuteNonQuery(database.DatabaseConnection, @"IF OBJECT_ID (N'ZalriLioLocal.DeploymentMetadata', N'U') IS NOT NULL
-    TRUNCATE TABLE ZalriLioLocal.DeploymentMetadata;");
+    TRUNCATE TABLE ZalriLioLocal.DeploymentMetadata;", NoTimeout);
         }
     }
 }

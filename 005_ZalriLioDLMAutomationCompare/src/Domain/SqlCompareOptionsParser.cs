@@ -29,13 +29,13 @@ namespace ZalriLio.DLMAutomation.Compare.Domain
             var parameterOptions = new Options(optionsString, baseOptions.CompareOptions);
 
             if (parameterOptions.InvalidOptions.Any())
-                throw TerminatingException.New(CoreErrors.InvalidSqlCompareOptionsParameter, optionValue: optionsString,
-                    parameter: string.Join(", ", parameterOptions.InvalidOptions));
+                throw TerminatingException.New(CoreErrors.InvalidSqlCompareOptionsParameter, null, optionsString,
+                    string.Join(", ", parameterOptions.InvalidOptions));
 
             // AddDatabaseUseStatement is rejected even when otherwise valid, so a user string can
             // never turn it on.
             if (parameterOptions.CompareOptions.Contains("AddDatabaseUseStatement"))
-                throw TerminatingException.New(CoreErrors.ForbiddenAddDatabaseUseStatementOption, optionValue: optionsString);
+                throw TerminatingException.New(CoreErrors.ForbiddenAddDatabaseUseStatementOption, null, optionsString);
 
             // Ambiguous options do not stop the run; each yields one warning line stating whether
             // it ends up included or excluded.

@@ -176,7 +176,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting
             LogResults(testResults);
             // Usage is reported only after the results have been parsed and logged, so a run that
             // throws reports nothing.
-            _productUsageReporter.ReportProductUsage(ProductUsageType.SchemaTest);
+            _productUsageReporter.ReportProductUsage(ProductUsageType.TestDatabase);
             return testResults;
         }
 
@@ -195,7 +195,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting
 
             if (connection != null)
             {
-                _databaseConnectionValidator.Validate(connection, argumentName: "InputObject");
+                _databaseConnectionValidator.Validate(connection, parameterName: "InputObject");
             }
 
             // For an existing database the request for test data only produces a warning, and the

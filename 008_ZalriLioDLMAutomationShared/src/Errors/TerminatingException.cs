@@ -31,6 +31,15 @@ namespace ZalriLio.DLMAutomation.Shared.Errors
             return new TerminatingException(error, innerException, targetObject, exceptionMessageArguments);
         }
 
+        /// <summary>
+        /// The schema check form: the check that failed and the two schemas it found different.
+        /// </summary>
+        public static TerminatingException New(Error<string, string, string> error, string scriptName,
+            string sourceDescription, string targetDescription)
+        {
+            return new TerminatingException(error, null, null, scriptName, sourceDescription, targetDescription);
+        }
+
         public static TerminatingException New<T1>(Error<T1> error, Exception innerException, object targetObject,
             T1 firstFormatArg)
         {

@@ -71,7 +71,7 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts.Folder
             // the package had no scripts.
             _fileSystem.CreateDirectory(path: scriptsFolderDirectory);
 
-            _fileSystem.WriteAllBytes(path: ignoredFileCopyPath, contents: new byte[] {});
+            _fileSystem.WriteAllBytes(path: ignoredFileCopyPath, bytes: new byte[] {});
         }
     }
 }

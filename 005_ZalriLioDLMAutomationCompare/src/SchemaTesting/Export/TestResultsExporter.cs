@@ -40,14 +40,14 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
             var extension = Path.GetExtension(exportPath);
             // Auto only switches to MSTest on an exact lowercase ".trx" extension; anything else,
             // including ".TRX", is written as JUnit.
-            if (format == TestResultsFormat.Auto && extension == ".trx")
+            if (format == TestResultsFormat.Default && extension == ".trx")
                 format = TestResultsFormat.MsTest;
 
             string content;
             switch (format)
             {
-                case TestResultsFormat.Auto:
-                case TestResultsFormat.Junit:
+                case TestResultsFormat.Default:
+                case TestResultsFormat.JUnit:
                     content = testResults.SourceXml;
                     break;
                 case TestResultsFormat.MsTest:

@@ -133,7 +133,7 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts.NuGet.PublishToFeed
             }
 
             _log.Verbose("Successfully sent package to DLM Dashboard.");
-            _productUsageReporter.ReportProductUsage(ProductUsageType.SentToDlmDashboard);
+            _productUsageReporter.ReportProductUsage(ProductUsageType.PublishDatabasePackageToDlmDashboard);
         }
     }
 }
