@@ -1,4 +1,5 @@
 using Autofac;
+using Microsoft.Build.Locator;
 
 namespace ZalriLio.DLMAutomation.MsBuild
 {
@@ -6,6 +7,11 @@ namespace ZalriLio.DLMAutomation.MsBuild
     {
         protected override void Load(ContainerBuilder builder)
         {
+            // MSBuild's assemblies are the installed SDK's; they must be located before any is loaded.
+            if (!MSBuildLocator.IsRegistered && MSBuildLocator.CanRegister)
+            {
+                MSBuildLocator.RegisterDefaults();
+            }
             // Registered with Autofac defaults, so every resolve gets a new loader and runner and
             // nothing is shared between callers.
             builder.RegisterType<MsBuildProjectLoader>().As<IMsBuildProjectLoader>();
