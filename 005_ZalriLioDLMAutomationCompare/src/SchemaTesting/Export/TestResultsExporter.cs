@@ -38,7 +38,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
                 throw TerminatingException.New(CoreErrors.DirectoryWithSameNameAsFileAlreadyExists, null, exportPath, exportPath);
 
             var extension = Path.GetExtension(exportPath);
-            // Auto only switches to MSTest on an exact lowercase ".trx" extension; anything else,
+            // Default only switches to MSTest on an exact lowercase ".trx" extension; anything else,
             // including ".TRX", is written as JUnit.
             if (format == TestResultsFormat.Default && extension == ".trx")
                 format = TestResultsFormat.MsTest;
