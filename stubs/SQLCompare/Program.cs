@@ -3,7 +3,7 @@
 // object's status, writes the XML report and the update script where asked, and writes a scripts
 // folder with /makescripts. Exit codes: 0 differences found, 63 identical, 79 not identical under
 // /assertidentical, 62 unparsable script, 64 bad command line, 69 cannot connect, 74 file or folder
-// error, 402 serial activation refused.
+// error, 35 serial activation refused (exit codes are 8-bit here, so not 402).
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
@@ -16,7 +16,7 @@ namespace SQLCompare
     internal static class Program
     {
         private const int Different = 0, Identical = 63, NotIdentical = 79, ParserError = 62, UsageError = 64,
-            CannotConnect = 69, UnhandledError = 70, IoError = 74, NotLicensed = 402;
+            CannotConnect = 69, UnhandledError = 70, IoError = 74, InvalidLicense = 35;
 
         private static int Main(string[] args)
         {
@@ -44,7 +44,7 @@ namespace SQLCompare
                 Console.WriteLine(switches.ContainsKey("activateSerial") ? "Activating serial number." : "Deactivating serial number.");
                 Console.WriteLine(new string('=', 78));
                 Console.WriteLine("Serial numbers are activated through the licensing service, which this build does not include.");
-                return Fail(NotLicensed, "Serial number activation refused: no licensing service is available.");
+                return Fail(InvalidLicense, "Serial number activation refused: no licensing service is available.");
             }
             if (flags.Contains("?"))
             {

@@ -112,7 +112,7 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts
             // db folders sit at the zip root where the importer expects them.
             _zipper.CreateFromDirectory(sourceFolder, path, CompressionLevel.Optimal, false, Encoding.UTF8);
 
-            return fileName;
+            return path;
         }
 
         private string ExportAsNuGetFromFolder(string sourceFolder, string outputDirectory, string id, string version, string packageDescription, bool overwrite)

@@ -33,7 +33,7 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts.NuGet
                                                                 { "version", version.ToString() },
                                                                 { "id", packageId },
                                                                 { "description", description },
-                                                                { "packageFolderPath", @"**\*"}
+                                                                { "packageFolderPath", Path.Combine("**", "*")}
                                                             });
 
             // By specifying a property provider, we can add properties to the template (nuspec) and overwrite.

@@ -71,7 +71,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
             var outputBuilder = new StringBuilder();
             _log.Debug("Transforming junit to MsTest format.");
             using (var reader = XmlReader.Create(new StringReader(junitXml)))
-            using (var writer = XmlWriter.Create(outputBuilder))
+            using (var writer = XmlWriter.Create(outputBuilder, new XmlWriterSettings { OmitXmlDeclaration = true, Indent = true }))
             {
                 var argumentList = new XsltArgumentList();
                 // Only the first 24 characters of the GUID are passed, e.g.
