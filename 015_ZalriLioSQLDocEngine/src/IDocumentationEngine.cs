@@ -7,6 +7,7 @@ using ZalriLio.SQLDoc.Engine.Attributes;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
 using ZalriLio.SQLDoc.Engine.Project;
 using ZalriLio.SQLDoc.Engine.Utils;
+using ZalriLio.Shared.SQL.Server;
 
 namespace ZalriLio.SQLDoc.Engine
 {

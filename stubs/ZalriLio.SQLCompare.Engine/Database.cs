@@ -11,6 +11,7 @@ using System.Data.SqlClient;
 using System.Xml;
 using ZalriLio.Legacy.ProgressTasks;
 using ZalriLio.SQLCompare.Engine.Model.Dependencies;
+using ZalriLio.SQLCompare.Engine.Model.DatabaseObjects.Meta;
 using ZalriLio.Shared.ComparisonInterfaces;
 
 namespace ZalriLio.SQLCompare.Engine
@@ -36,6 +37,12 @@ namespace ZalriLio.SQLCompare.Engine
         public string Name { get; private set; }
         public bool IsCaseSensitive { get; private set; }
         public ConnectionProperties ConnectionProperties { get; private set; }
+        public Metadata Metadata { get; } = new Metadata();
+        public ExtendedProperties ExtendedProperties { get; } = new ExtendedProperties();
+        public Permissions Permissions { get; } = new Permissions();
+        public bool IsAzure { get; set; }
+        public SQLVersion MajorVersion { get; set; }
+        public SQLVersion ServerMajorVersion { get; set; }
         public DependenciesGraph DependenciesGraph { get; private set; } = new DependenciesGraph();
 
         public Tables Tables { get; } = new Tables();
@@ -64,7 +71,7 @@ namespace ZalriLio.SQLCompare.Engine
         public KeyedCollection<Schema> Schemas { get; } = new KeyedCollection<Schema>();
         public KeyedCollection<SearchPropertyList> SearchPropertyLists { get; } = new KeyedCollection<SearchPropertyList>();
         public KeyedCollection<Sequence> Sequences { get; } = new KeyedCollection<Sequence>();
-        public KeyedCollection<Service> Services { get; } = new KeyedCollection<Service>();
+        public Services Services { get; } = new Services();
         public KeyedCollection<ServiceBinding> ServiceBindings { get; } = new KeyedCollection<ServiceBinding>();
         public KeyedCollection<SymmetricKey> SymmetricKeys { get; } = new KeyedCollection<SymmetricKey>();
         public KeyedCollection<XmlSchemaCollection> XmlSchemaCollections { get; } = new KeyedCollection<XmlSchemaCollection>();
@@ -94,19 +101,21 @@ namespace ZalriLio.SQLCompare.Engine
         {
             ConnectionProperties = connectionProperties;
             Name = connectionProperties.DatabaseName;
+            Metadata.SetMetadata(new DatabaseName(Name));
+            Metadata.SetMetadata(new ServerName(connectionProperties.ServerName));
             IsCaseSensitive = (options & Options.CaseSensitiveObjectDefinition) != 0;
             OnStatus("Connecting to " + connectionProperties.ServerName, 0);
             using (SqlConnection connection = new SqlConnection(connectionProperties.ConnectionString))
             {
                 connection.Open();
                 OnStatus("Reading objects", 20);
-                Dictionary<int, DatabaseObject> byId = new Dictionary<int, DatabaseObject>();
+                Dictionary<int, ScriptableDatabaseObject> byId = new Dictionary<int, ScriptableDatabaseObject>();
                 using (SqlCommand command = new SqlCommand(ObjectsSql, connection))
                 using (SqlDataReader reader = command.ExecuteReader())
                 {
                     while (reader.Read())
                     {
-                        DatabaseObject obj = Add(reader.GetString(3).Trim(), reader.GetString(1), reader.GetString(2));
+                        ScriptableDatabaseObject obj = Add(reader.GetString(3).Trim(), reader.GetString(1), reader.GetString(2));
                         obj.SysobjectID = reader.GetInt32(0);
                         obj.IsSystemObject = reader.GetBoolean(4);
                         obj.Definition = reader.IsDBNull(5) ? null : reader.GetString(5);
@@ -119,7 +128,7 @@ namespace ZalriLio.SQLCompare.Engine
                 {
                     while (reader.Read())
                     {
-                        DatabaseObject parent;
+                        ScriptableDatabaseObject parent;
                         if (byId.TryGetValue(reader.GetInt32(0), out parent))
                             AddField((ViewTableSuperClass)parent, reader.GetString(1));
                     }
@@ -157,14 +166,14 @@ namespace ZalriLio.SQLCompare.Engine
         {
             StringComparison comparison = (options & Options.CaseSensitiveObjectDefinition) != 0
                 ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
-            Dictionary<string, DatabaseObject> right = new Dictionary<string, DatabaseObject>(StringComparer.OrdinalIgnoreCase);
-            foreach (DatabaseObject obj in other.AllObjects)
+            Dictionary<string, ScriptableDatabaseObject> right = new Dictionary<string, ScriptableDatabaseObject>(StringComparer.OrdinalIgnoreCase);
+            foreach (ScriptableDatabaseObject obj in other.AllObjects)
                 right[obj.ObjectType + obj.FullyQualifiedName] = obj;
 
             Differences differences = new Differences();
-            foreach (DatabaseObject left in AllObjects)
+            foreach (ScriptableDatabaseObject left in AllObjects)
             {
-                DatabaseObject match;
+                ScriptableDatabaseObject match;
                 string key = left.ObjectType + left.FullyQualifiedName;
                 if (!right.TryGetValue(key, out match))
                 {
@@ -175,7 +184,7 @@ namespace ZalriLio.SQLCompare.Engine
                 bool same = string.Equals(left.Definition, match.Definition, comparison);
                 differences.Add(new Difference(same ? DifferenceType.Same : DifferenceType.Different, left, match));
             }
-            foreach (DatabaseObject obj in right.Values)
+            foreach (ScriptableDatabaseObject obj in right.Values)
                 differences.Add(new Difference(DifferenceType.RightOnly, null, obj));
             return differences;
         }
@@ -189,7 +198,7 @@ namespace ZalriLio.SQLCompare.Engine
                 writer.WriteAttributeString("name", Name ?? "");
                 writer.WriteAttributeString("server", ConnectionProperties == null ? "" : ConnectionProperties.ServerName);
                 writer.WriteAttributeString("caseSensitive", IsCaseSensitive ? "true" : "false");
-                foreach (DatabaseObject obj in AllObjects)
+                foreach (ScriptableDatabaseObject obj in AllObjects)
                 {
                     writer.WriteStartElement("Object");
                     writer.WriteAttributeString("type", obj.ObjectType.ToString());
@@ -235,10 +244,12 @@ namespace ZalriLio.SQLCompare.Engine
             Name = root.GetAttribute("name");
             IsCaseSensitive = root.GetAttribute("caseSensitive") == "true";
             ConnectionProperties = new ConnectionProperties { ServerName = root.GetAttribute("server"), DatabaseName = Name };
+            Metadata.SetMetadata(new DatabaseName(Name));
+            Metadata.SetMetadata(new ServerName(ConnectionProperties.ServerName));
             foreach (XmlElement element in root.SelectNodes("Object"))
             {
                 ObjectType type = (ObjectType)Enum.Parse(typeof(ObjectType), element.GetAttribute("type"));
-                DatabaseObject obj = Add(TypeCode(type), element.GetAttribute("owner"), element.GetAttribute("name"));
+                ScriptableDatabaseObject obj = Add(TypeCode(type), element.GetAttribute("owner"), element.GetAttribute("name"));
                 obj.SysobjectID = int.Parse(element.GetAttribute("id"));
                 obj.IsSystemObject = element.GetAttribute("system") == "true";
                 XmlNode definition = element.SelectSingleNode("Definition");
@@ -263,7 +274,7 @@ namespace ZalriLio.SQLCompare.Engine
         }
 
         /// <summary>The objects registration fills, in a fixed order.</summary>
-        internal IEnumerable<DatabaseObject> AllObjects
+        internal IEnumerable<ScriptableDatabaseObject> AllObjects
         {
             get
             {
@@ -274,7 +285,7 @@ namespace ZalriLio.SQLCompare.Engine
             }
         }
 
-        private DatabaseObject Add(string typeCode, string owner, string name)
+        private ScriptableDatabaseObject Add(string typeCode, string owner, string name)
         {
             switch (typeCode)
             {

@@ -6,9 +6,27 @@ namespace ZalriLio.SQLCompare.Engine
     public enum SqlType
     {
         Unknown,
-        BuiltIn,
+        Binary,
+        Char,
+        DateTime2,
+        DateTimeOffset,
+        Decimal,
+        Image,
+        NChar,
+        NText,
+        NVarChar,
+        Numeric,
+        Text,
+        Time,
+        UniqueIdentifier,
+        VarBinary,
+        VarChar,
         Xml,
         Udt,
+        CLRUserDefinedType,
         TableType,
+        DataTable,
+        CustomType,
+        PartialType,
     }
 }

@@ -10,7 +10,7 @@ namespace ZalriLio.SQLCompare.Engine
         public Regions ScriptObject(IDatabaseObject obj, Options options)
         {
             Regions regions = new Regions();
-            DatabaseObject databaseObject = obj as DatabaseObject;
+            ScriptableDatabaseObject databaseObject = obj as ScriptableDatabaseObject;
             if (databaseObject != null && databaseObject.Definition != null)
                 regions.Add(new Region(obj.FullyQualifiedName, databaseObject.Definition));
             return regions;

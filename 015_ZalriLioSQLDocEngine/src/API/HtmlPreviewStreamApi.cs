@@ -4,6 +4,7 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using ZalriLio.SQLCompare.Engine;
+using ZalriLio.SQLDoc.Engine.ContentRender;
 
 namespace ZalriLio.SQLDoc.Engine.API
 {
@@ -51,10 +52,10 @@ namespace ZalriLio.SQLDoc.Engine.API
             var projectNode = renderContext.RootNode;
             Aver.True(projectNode is ObjectTree.ProjectNode, "projectNode is ProjectNode");
             Aver.True(projectNode.Nodes.Count == 1, "projectNode has one ServerNode");
-            // Child 0 of the server node is taken as the Database collection and child 1 as every
-            // other collection; the assertions after this line check that layout against the
+            // Child 0 of the server node is the System collection and child 1 the User collection,
+            // as CreateTree adds them; the assertions after this line check that layout against the
             // requested collection.
-            var collectionNode = projectNode.Nodes[0].Nodes[databaseCollection == Project.DatabaseCollection.Database ? 0 : 1] as ObjectTree.DatabaseCollectionNode;
+            var collectionNode = projectNode.Nodes[0].Nodes[databaseCollection == Project.DatabaseCollection.System ? 0 : 1] as ObjectTree.DatabaseCollectionNode;
             Aver.True(collectionNode != null, "collectionNode is DatabaseCollectionNode");
             Aver.True(collectionNode.Collection == databaseCollection, "collectionNode.Collection == databaseCollection");
             return APIResponse.Success(PreviewRenderNode(renderContext, collectionNode));
@@ -247,7 +248,7 @@ namespace ZalriLio.SQLDoc.Engine.API
         {
             // Progress and error templates are looked up next to the executing assembly, which can
             // differ from the AppDomain base directory that GetResource uses.
-            return new Uri(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), @"Style1\Style\PreviewStyle\" + fileName));
+            return new Uri(Path.Combine(Path.GetDirectoryName(Assembly.GetExecutingAssembly().Location), "Style1", "Style", "PreviewStyle", fileName));
         }
         #endregion
 

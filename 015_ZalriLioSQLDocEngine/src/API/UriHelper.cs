@@ -28,32 +28,10 @@ namespace ZalriLio.SQLDoc.Engine.API
 			if (uri == null)
 				return null;
 
+			// Uri on .NET keeps an escaped '/' escaped in the path, and En wraps every name in
+			// brackets, so an escaped dot never forms a "." or ".." segment of its own: a fresh Uri
+			// from OriginalString keeps each encoded name as one segment.
 			var result = new Uri(uri.OriginalString);
-
-			// This reads private fields of the framework's Uri and UriParser types by reflection.
-			// If a runtime does not have them, a MissingFieldException is thrown, so building such
-			// a URI fails rather than quietly giving a path that splits differently.
-			var fieldInfo = result.GetType().GetField("m_Syntax", BindingFlags.Instance | BindingFlags.NonPublic);
-
-			if (fieldInfo == null)
-				throw new MissingFieldException("'m_Syntax' field not found");
-
-			object uriParser = fieldInfo.GetValue(result);
-
-			var fieldInfo2 = typeof(UriParser).GetField("m_Flags", BindingFlags.Instance | BindingFlags.NonPublic);
-
-			if (fieldInfo2 == null)
-				throw new MissingFieldException("'m_Flags' field not found");
-
-			var uriSyntaxFlags = (int)fieldInfo2.GetValue(uriParser);
-
-			// Clearing these two parser flags stops Uri from unescaping encoded dots and slashes
-			// in the path. Without this, an encoded '/' inside an object name would turn back into
-			// a real separator and split one name into two path segments.
-			uriSyntaxFlags &= ~0x2000000;   // UnEscapeDotsAndSlashes
-			uriSyntaxFlags &= ~0x20000;     // ConvertPathSlashes
-
-			fieldInfo2.SetValue(uriParser, uriSyntaxFlags);
 
 			return result;
 		}

@@ -61,7 +61,7 @@ namespace ZalriLio.SQLDoc.Engine.Descriptions
                     "end ";
             }
 
-            ServerVersion version = project.SQLQueryExecutor.GetVersion(project);
+            SQLServerVersion version = project.SQLQueryExecutor.GetVersion(project);
 
             string convertedType0 = info.Type0;
             // Major version below 9 means SQL Server 2000, which names the level-0 type USER.
@@ -212,13 +212,13 @@ namespace ZalriLio.SQLDoc.Engine.Descriptions
                     , SQLDocObjectType.None, null);
             }
 
-            return GetExtendedPropertyInfo(serverName, dbo.GetDatabaseNode().Name, dbo.ObjectType, dbo.SqlCompareObject);
+            return GetExtendedPropertyInfo(serverName, dbo.GetDatabaseNode().Name, dbo.ObjectType, (IDatabaseObject)dbo.SqlCompareObject);
         }
 
         public static ExtendedPropertyInfo GetExtendedPropertyInfo(string serverName, 
             DatabaseObjectNode dbo, SQLDocObjectType subobjectType, string subobjectName)
         {
-            return GetExtendedPropertyInfo(serverName, dbo.GetDatabaseNode().Name, dbo.ObjectType, dbo.SqlCompareObject, 
+            return GetExtendedPropertyInfo(serverName, dbo.GetDatabaseNode().Name, dbo.ObjectType, (IDatabaseObject)dbo.SqlCompareObject, 
                 subobjectType, subobjectName);
         }
 

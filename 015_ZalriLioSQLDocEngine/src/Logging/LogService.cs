@@ -10,6 +10,7 @@ using log4net.Filter;
 using log4net.Layout;
 using log4net.Repository.Hierarchy;
 using ZalriLio.SQLCompare.Engine.Log;
+using Logger = ZalriLio.SQLCompare.Engine.Log.Logger;
 
 namespace ZalriLio.SQLDoc.Engine.Logging
 {

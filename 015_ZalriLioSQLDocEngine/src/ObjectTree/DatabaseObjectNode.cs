@@ -6,18 +6,13 @@ using ZalriLio.SQLCompare.Engine;
 using ZalriLio.DependencyViewer.Engine;
 using ZalriLio.SQLDoc.Engine.Attributes;
 using Database = ZalriLio.SQLCompare.Engine.Database;
-using ZalriLio.SQLCompare.Engine.Composition;
 using ZalriLio.SQLDoc.Engine.ContentRender;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ContentRender.Transform;
 using ZalriLio.SQLDoc.Engine.Project;
-using ZalriLio.SQLDoc.Engine.Interfaces;
 using ZalriLio.SQLDoc.Engine.API;
 using ZalriLio.Shared.SQL;
-using ZalriLio.Shared.SQL.ExecutionPlan;
-using ZalriLio.Shared.SQL.ExecutionPlan.Xml;
-using ZalriLio.SQLDoc.Engine.Extensibility;
 
 namespace ZalriLio.SQLDoc.Engine.ObjectTree
 {

@@ -1,16 +1,12 @@
 using System.Collections.Generic;
 using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLDoc.Engine.Project;
-using ZalriLio.SQLCompare.Engine.Composition;
 using ZalriLio.SQLDoc.Engine.ContentRender;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ContentRender.Transform;
-using ZalriLio.SQLDoc.Engine.Interfaces;
 using ZalriLio.SQLDoc.Engine.API;
 using ZalriLio.Shared.SQL;
-using ZalriLio.Shared.SQL.ExecutionPlan;
-using ZalriLio.Shared.SQL.ExecutionPlan.Xml;
 
 namespace ZalriLio.SQLDoc.Engine.ObjectTree
 {

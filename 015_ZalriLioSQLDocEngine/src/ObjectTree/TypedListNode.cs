@@ -4,13 +4,7 @@ namespace ZalriLio.SQLDoc.Engine.ObjectTree
 
 	using System.Collections.Generic;
 
-	using ZalriLio.SQLDoc.Model;
-	using ZalriLio.SQLDoc.Model.ExtendedProperties;
-	using ZalriLio.SQLDoc.Model.Parameters;
-	using ZalriLio.SQLDoc.Model.StatusItems;
 
-	using ZalriLio.Shared.SQL.ExecutionBlock;
-	using ZalriLio.Shared.Controls;
 
     #endregion
 

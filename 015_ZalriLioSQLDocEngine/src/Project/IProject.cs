@@ -8,6 +8,7 @@ using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.Attributes;
 using ZalriLio.SQLDoc.Engine.Utils;
 using Aspose.Words;
+using Section = ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Section;
 
 namespace ZalriLio.SQLDoc.Engine.Project
 {

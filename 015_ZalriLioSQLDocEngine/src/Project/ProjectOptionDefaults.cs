@@ -7,7 +7,6 @@ using System.IO;
 using System.Linq;
 using ZalriLio.SQLDoc.Engine.Attributes;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
-using ZalriLio.SQLDoc.Engine.Project.Customisations;
 using Path = System.IO.Path;
 
 namespace ZalriLio.SQLDoc.Engine.Project

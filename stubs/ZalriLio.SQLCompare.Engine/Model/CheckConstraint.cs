@@ -6,5 +6,9 @@ namespace ZalriLio.SQLCompare.Engine
     public class CheckConstraint
     {
         public string Name { get; set; }
+        public string Text { get; set; }
+        public bool NoCheck { get; set; }
+        public bool NotForReplication { get; set; }
+        public Fields Fields { get; } = new Fields();
     }
 }

@@ -4,14 +4,14 @@ using System.Collections.Generic;
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Contract : DatabaseObject
+    public class Contract : ScriptableDatabaseObject
     {
         public Contract(Database database, string owner, string name) : base(database, owner, name)
         {
         }
 
         public List<MessageUsage> Usages { get; } = new List<MessageUsage>();
-        public List<Service> Services { get; } = new List<Service>();
+        public Services Services { get; } = new Services();
 
         public override ObjectType ObjectType { get { return ObjectType.Contract; } }
     }

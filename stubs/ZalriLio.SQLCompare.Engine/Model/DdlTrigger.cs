@@ -2,11 +2,13 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class DdlTrigger : DatabaseObject
+    public class DdlTrigger : ScriptableDatabaseObject
     {
         public DdlTrigger(Database database, string owner, string name) : base(database, owner, name)
         {
         }
+
+        public EventTypes EventTypes { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.DdlTrigger; } }
     }

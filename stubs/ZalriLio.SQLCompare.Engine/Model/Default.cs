@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Default : DatabaseObject
+    public class Default : SchemaObject
     {
         public Default(Database database, string owner, string name) : base(database, owner, name)
         {

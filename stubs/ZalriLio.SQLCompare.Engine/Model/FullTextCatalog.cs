@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class FullTextCatalog : DatabaseObject
+    public class FullTextCatalog : ScriptableDatabaseObject
     {
         public FullTextCatalog(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -12,6 +12,10 @@ namespace ZalriLio.SQLCompare.Engine
 
         public string FileGroup { get; set; }
         public List<ViewTableSuperClass> ViewsAndTables { get; } = new List<ViewTableSuperClass>();
+
+        public bool IsAccentSensitive { get; set; }
+        public bool IsDefault { get; set; }
+        public string Path { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.FullTextCatalog; } }
     }

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class FullTextStoplist : DatabaseObject
+    public class FullTextStoplist : ScriptableDatabaseObject
     {
         public FullTextStoplist(Database database, string owner, string name) : base(database, owner, name)
         {

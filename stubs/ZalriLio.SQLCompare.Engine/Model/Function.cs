@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Function : DatabaseObject
+    public class Function : SchemaObject
     {
         public Function(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -10,8 +10,9 @@ namespace ZalriLio.SQLCompare.Engine
 
         public Fields ReturnFields { get; set; }
         public Parameter ReturnParameter { get; set; }
-        public KeyedCollection<Parameter> Parameters { get; } = new KeyedCollection<Parameter>();
-        public bool CLRObject { get; set; }
+        public Parameters Parameters { get; } = new Parameters();
+
+        public bool NullOnNullInput { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.Function; } }
     }

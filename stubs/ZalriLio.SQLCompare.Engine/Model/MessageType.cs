@@ -2,13 +2,15 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class MessageType : DatabaseObject
+    public class MessageType : ScriptableDatabaseObject
     {
         public MessageType(Database database, string owner, string name) : base(database, owner, name)
         {
         }
 
         public XmlSchemaCollection XmlCollection { get; set; }
+
+        public MessageTypeValidation Validation { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.MessageType; } }
     }

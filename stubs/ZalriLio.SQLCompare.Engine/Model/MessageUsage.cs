@@ -6,5 +6,7 @@ namespace ZalriLio.SQLCompare.Engine
     public class MessageUsage
     {
         public MessageType MessageType { get; set; }
+        public bool SentByInitiator { get; set; }
+        public bool SentByTarget { get; set; }
     }
 }

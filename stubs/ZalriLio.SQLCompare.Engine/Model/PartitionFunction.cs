@@ -2,11 +2,14 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class PartitionFunction : DatabaseObject
+    public class PartitionFunction : ScriptableDatabaseObject
     {
         public PartitionFunction(Database database, string owner, string name) : base(database, owner, name)
         {
         }
+
+        public bool OnRight { get; set; }
+        public object Values { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.PartitionFunction; } }
     }

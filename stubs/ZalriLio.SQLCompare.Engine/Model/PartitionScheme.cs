@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class PartitionScheme : DatabaseObject
+    public class PartitionScheme : ScriptableDatabaseObject
     {
         public PartitionScheme(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -2,16 +2,23 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Queue : DatabaseObject
+    public class Queue : SchemaObject
     {
         public Queue(Database database, string owner, string name) : base(database, owner, name)
         {
         }
 
         public EventNotifications EventNotifications { get; } = new EventNotifications();
-        public KeyedCollection<Service> Services { get; } = new KeyedCollection<Service>();
+        public Services Services { get; } = new Services();
         public string FileGroup { get; set; }
         public string ActivationProcedure { get; set; }
+
+        public bool ActivationEnabled { get; set; }
+        public bool EnqueueEnabled { get; set; }
+        public bool ReceiveEnabled { get; set; }
+        public bool RetentionEnabled { get; set; }
+        public ExecuteAs ExecuteAsType { get; set; }
+        public int MaxReaders { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.Queue; } }
     }

@@ -9,6 +9,12 @@ namespace ZalriLio.SQLCompare.Engine
         {
         }
 
+        public IReadOnlyDictionary<int, DataCompression> DataCompressionPartitions { get; set; }
         public bool PrimaryKey { get; set; }
+        public bool Clustered { get; set; }
+        public bool Unique { get; set; }
+        public bool UniqueConstraint { get; set; }
+        public string Filter { get; set; }
+        public Field PartitionedField { get; set; }
     }
 }

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Role : DatabaseObject
+    public class Role : ScriptableDatabaseObject
     {
         public Role(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -12,6 +12,8 @@ namespace ZalriLio.SQLCompare.Engine
 
         public string DefaultSchema { get; set; }
         public List<IDatabaseObject> Members { get; } = new List<IDatabaseObject>();
+
+        public DatabaseLevelPermissions DatabaseLevelPermissions { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.Role; } }
     }

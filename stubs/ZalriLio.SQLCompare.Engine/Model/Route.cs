@@ -2,13 +2,19 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Route : DatabaseObject
+    public class Route : ScriptableDatabaseObject
     {
         public Route(Database database, string owner, string name) : base(database, owner, name)
         {
         }
 
         public string RemoteServiceName { get; set; }
+
+        public string Address { get; set; }
+        public string BrokerInstance { get; set; }
+        public string MirrorAddress { get; set; }
+        public bool HasLifeTime { get; set; }
+        public System.DateTime Lifetime { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.Route; } }
     }

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Rule : DatabaseObject
+    public class Rule : SchemaObject
     {
         public Rule(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Schema : DatabaseObject
+    public class Schema : ScriptableDatabaseObject
     {
         public Schema(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class SearchPropertyList : DatabaseObject
+    public class SearchPropertyList : ScriptableDatabaseObject
     {
         public SearchPropertyList(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Sequence : DatabaseObject
+    public class Sequence : SchemaObject
     {
         public Sequence(Database database, string owner, string name) : base(database, owner, name)
         {

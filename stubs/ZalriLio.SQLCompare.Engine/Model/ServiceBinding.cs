@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class ServiceBinding : DatabaseObject
+    public class ServiceBinding : ScriptableDatabaseObject
     {
         public ServiceBinding(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -10,6 +10,8 @@ namespace ZalriLio.SQLCompare.Engine
 
         public string UserName { get; set; }
         public string RemoteService { get; set; }
+
+        public bool Anonymous { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.ServiceBinding; } }
     }

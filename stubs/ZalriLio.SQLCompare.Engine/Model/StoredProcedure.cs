@@ -2,14 +2,13 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class StoredProcedure : DatabaseObject
+    public class StoredProcedure : SchemaObject
     {
         public StoredProcedure(Database database, string owner, string name) : base(database, owner, name)
         {
         }
 
-        public KeyedCollection<Parameter> Parameters { get; } = new KeyedCollection<Parameter>();
-        public bool CLRObject { get; set; }
+        public Parameters Parameters { get; } = new Parameters();
 
         public override ObjectType ObjectType { get { return ObjectType.StoredProcedure; } }
     }

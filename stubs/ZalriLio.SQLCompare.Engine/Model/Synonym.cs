@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class Synonym : DatabaseObject
+    public class Synonym : SchemaObject
     {
         public Synonym(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -12,6 +12,7 @@ namespace ZalriLio.SQLCompare.Engine
 
         public ForeignKeys ForeignKeys { get; } = new ForeignKeys();
         public CheckConstraints CheckConstraints { get; } = new CheckConstraints();
+        public IReadOnlyDictionary<int, DataCompression> DataCompressionPartitions { get; set; }
         public bool HasFullTextIndex { get; set; }
         public Index KeyIndexForFullTextIndex { get; set; }
         public bool IsPartitioned { get; set; }
@@ -19,6 +20,13 @@ namespace ZalriLio.SQLCompare.Engine
         public string FileGroup { get; set; }
         public string FilestreamFileGroup { get; set; }
         public string TextFileGroup { get; set; }
+
+        public FullTextCatalog CatalogUsedForFullTextIndex { get; set; }
+        public string HistoryTableFullyQualifiedName { get; set; }
+        public bool IsMemoryOptimized { get; set; }
+        public Field PartitionedField { get; set; }
+        public Model.DatabaseObjects.TablesViews.Enums.RemoteDataArchiveState RemoteDataArchiveState { get; set; }
+        public Model.DatabaseObjects.TablesViews.Enums.TemporalType TemporalType { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.Table; } }
     }

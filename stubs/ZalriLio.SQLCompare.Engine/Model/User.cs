@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class User : DatabaseObject
+    public class User : ScriptableDatabaseObject
     {
         public User(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -11,6 +11,10 @@ namespace ZalriLio.SQLCompare.Engine
         public string DefaultSchema { get; set; }
         public string Certificate { get; set; }
         public string AsymmetricKey { get; set; }
+
+        public DatabaseLevelPermissions DatabaseLevelPermissions { get; set; }
+        public string LoginName { get; set; }
+        public string UserType { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.User; } }
     }

@@ -2,7 +2,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class UserDefinedType : DatabaseObject
+    public class UserDefinedType : SchemaObject
     {
         public UserDefinedType(Database database, string owner, string name) : base(database, owner, name)
         {
@@ -11,6 +11,11 @@ namespace ZalriLio.SQLCompare.Engine
         public Table TypeTable { get; set; }
         public Rule Rule { get; set; }
         public Default Default { get; set; }
+
+        public bool AllowNulls { get; set; }
+        public string BaseTypeName { get; set; }
+        public int Length { get; set; }
+        public SqlType SqlType { get; set; }
 
         public override ObjectType ObjectType { get { return ObjectType.UserDefinedType; } }
     }

@@ -3,7 +3,7 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public abstract class ViewTableSuperClass : DatabaseObject
+    public abstract class ViewTableSuperClass : SchemaObject
     {
         protected ViewTableSuperClass(Database database, string owner, string name) : base(database, owner, name)
         {

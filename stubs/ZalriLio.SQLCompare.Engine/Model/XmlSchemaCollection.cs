@@ -4,7 +4,7 @@ using System.Collections.Generic;
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public class XmlSchemaCollection : DatabaseObject
+    public class XmlSchemaCollection : SchemaObject
     {
         public XmlSchemaCollection(Database database, string owner, string name) : base(database, owner, name)
         {

@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Text;
 using log4net;
 using ZalriLio.SQLCompare.Engine;
-using ZalriLio.SQLCompare.Engine.IO;
+using ZalriLio.Util;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
@@ -13,7 +13,6 @@ using ZalriLio.SQLDoc.Engine.ObjectTree;
 using ZalriLio.SQLDoc.Engine.Project;
 using ZalriLio.SQLDoc.Engine.Properties;
 using Prop = ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Prop;
-using Template = ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Template;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {

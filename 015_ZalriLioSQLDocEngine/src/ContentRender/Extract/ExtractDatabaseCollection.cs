@@ -34,6 +34,19 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             return Node.Name;
         }
 
+        public override Content GetDescription()
+        {
+            return Empty();
+        }
+
+        public override void ExtractProperties()
+        {
+        }
+
+        public override void ExtractSummaryTableProperties()
+        {
+        }
+
         protected override Content GetIcon()
         {
             return Image("folder32.png", m_Collection.ToString());

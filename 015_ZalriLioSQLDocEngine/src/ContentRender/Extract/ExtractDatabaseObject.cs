@@ -11,6 +11,7 @@ using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.Descriptions;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
 using ZalriLio.SQLDoc.Engine.Project;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {

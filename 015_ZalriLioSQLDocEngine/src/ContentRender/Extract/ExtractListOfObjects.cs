@@ -177,8 +177,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 		{
 			Content content = GetContentRaw();
 			content = ProcessSectionsAndAddQuickLinks(content);
-			// The tree view is added only for website output.
-			if (Project.OutputStyle == OutputStyle.WebSite)
+			// The tree view is added only for standard (unframed) HTML output.
+			if (Project.OutputStyle == OutputStyle.StandardHTML)
 				content = AddTreeView(content);
 			content = new BasicStyle().Apply(content);
 			return content;

@@ -8,7 +8,7 @@ using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.Descriptions;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
-using ZalriLio.SQLDoc.Engine.Resources;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {

@@ -48,6 +48,19 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             return Node.Name;
         }
 
+        public override Content GetDescription()
+        {
+            return Empty();
+        }
+
+        public override void ExtractProperties()
+        {
+        }
+
+        public override void ExtractSummaryTableProperties()
+        {
+        }
+
         /// <summary>
         /// Fills the server properties table, one row per key returned by the query; keys are
         /// mapped to display properties through Prop.GetProp.

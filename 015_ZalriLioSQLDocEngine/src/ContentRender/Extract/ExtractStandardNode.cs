@@ -303,8 +303,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             result = RemoveEmptyBlocks(result);
             result = ProcessSectionsAndAddQuickLinks(result);
 
-            // The tree view is added only for single-file output.
-            if (Project.OutputStyle == ProjectOptionValues.OutputStyles.OutputStyle.SingleFile)
+            // The tree view is added only for standard (unframed) HTML output.
+            if (Project.OutputStyle == OutputStyle.StandardHTML)
             {
                 result = AddTreeView(result);
             }

@@ -3,7 +3,7 @@ using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
-using ZalriLio.Shared.Utils.Extensions;
+using JetBrains.Annotations;
 using Prop = ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Prop;
 
 

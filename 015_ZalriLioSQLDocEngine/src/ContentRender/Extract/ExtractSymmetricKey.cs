@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;

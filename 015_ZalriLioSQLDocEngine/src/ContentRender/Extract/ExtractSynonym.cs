@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using JetBrains.Annotations;
 using log4net;
 using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLCompare.Engine.Model.DatabaseObjects.TablesViews.Enums;
@@ -8,6 +9,7 @@ using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
 using Sections = ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Sections;
 using Prop=ZalriLio.SQLDoc.Engine.ContentRender.Tagging.Prop;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {

@@ -75,7 +75,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
 					// Folders report their FolderType instead of the generic Folder object type,
 					// so each folder gets its own row key.
-					string objectType = node.ObjectType != SQLDocObjectType.Folder
+					string objectType = node.NodeType != DatabaseObjectNode.NodeTypes.Folder
 						                    ? node.ObjectType.ToString()
 						                    : ((FolderNode) node).FolderType.ToString();
 

@@ -3,6 +3,7 @@ using ZalriLio.SQLCompare.Engine;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {

@@ -9,6 +9,7 @@ using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.SQLQuery;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
+using Index = ZalriLio.SQLCompare.Engine.Index;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 {
@@ -243,7 +244,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                 case SqlType.Image:
                 case SqlType.NText:
                 case SqlType.Text:
-                case SqlType.XML:
+                case SqlType.Xml:
                     definedSize = -1; // works out as max, because you can have binary / text of max size and thus we don't know its size
                     break;
             }
@@ -358,7 +359,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                         typeName = typeName + String.Format(@"({0})", field.Scale);
                     }
                     break;
-                case SqlType.XML:
+                case SqlType.Xml:
                     // A typed XML column links to its schema collection, and that link is returned
                     // before the column set suffix is considered.
                     if (field.XmlSchemaCollection != null)

@@ -1,4 +1,3 @@
-using ZalriLio.SQLDoc.Engine.ContentRender.Rendering;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 
 namespace ZalriLio.SQLDoc.Engine.ContentRender.Tagging

@@ -22,6 +22,12 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Transform
             return ToContent();
         }
 
+        public Content Apply(IList<Content> contents)
+        {
+            Rebuild(contents);
+            return ToContent();
+        }
+
         protected void Rebuild(IList<Content> contents)
         {
             m_Rebuilder.Rebuild(contents);

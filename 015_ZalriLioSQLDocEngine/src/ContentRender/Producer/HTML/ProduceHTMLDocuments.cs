@@ -2,7 +2,6 @@ using ZalriLio.SQLDoc.Engine.Project;
 using ZalriLio.SQLDoc.Engine.ContentRender.Transform;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using System.IO;
-using ZalriLio.SQLDoc.Engine.ContentRender.ContentSource;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using log4net;
 using ZalriLio.SQLDoc.Engine.ContentRender.Extract;

@@ -13,20 +13,18 @@ using Aspose.Words;
 using Aspose.Words.Drawing;
 using Aspose.Words.Saving;
 using Aspose.Words.Tables;
+using Section = Aspose.Words.Section;
 using log4net;
 using ZalriLio.SQLCompare.Engine;
-using ZalriLio.SQLCompare.Engine.IO;
+using ZalriLio.Util;
 using ZalriLio.SQLDoc.Engine.ContentRender.Extract;
 using ZalriLio.SQLDoc.Engine.ContentRender.Model;
 using ZalriLio.SQLDoc.Engine.ContentRender.Styling;
 using ZalriLio.SQLDoc.Engine.ContentRender.Tagging;
 using ZalriLio.SQLDoc.Engine.ContentRender.Transform;
 using ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder;
-using ZalriLio.SQLDoc.Engine.ContentRender.Transform.Rebuilder;
-using ZalriLio.SQLDoc.Engine.Indexing;
 using ZalriLio.SQLDoc.Engine.ObjectTree;
 using ZalriLio.SQLDoc.Engine.Project;
-using ZalriLio.SQLDoc.Engine.Utility;
 using ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML;
 
 #endregion

@@ -1,7 +1,7 @@
-// Stand-in for the comparison engine's IDataSource (ZalriLio.SQLCompare.Engine.Model): where a
+// Stand-in for the comparison engine's IDataSource (ZalriLio.SQLCompare.Engine): where a
 // compared database comes from (a live server, a scripts folder, nothing).
 
-namespace ZalriLio.SQLCompare.Engine.Model
+namespace ZalriLio.SQLCompare.Engine
 {
     public interface IDataSource
     {

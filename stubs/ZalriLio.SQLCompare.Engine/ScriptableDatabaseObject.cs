@@ -3,9 +3,9 @@
 
 namespace ZalriLio.SQLCompare.Engine
 {
-    public abstract class DatabaseObject : IDatabaseObject, ISysobjectIdentifiable, IIsSystemObject
+    public abstract class ScriptableDatabaseObject : IDatabaseObject, ISysobjectIdentifiable, IIsSystemObject
     {
-        protected DatabaseObject(Database database, string owner, string name)
+        protected ScriptableDatabaseObject(Database database, string owner, string name)
         {
             Database = database;
             Owner = owner;
@@ -18,7 +18,16 @@ namespace ZalriLio.SQLCompare.Engine
         public int SysobjectID { get; set; }
         public bool IsSystemObject { get; set; }
 
+        public ExtendedProperties ExtendedProperties { get; } = new ExtendedProperties();
+        public Permissions Permissions { get; } = new Permissions();
         public bool Encrypted { get; set; }
+        public bool AnsiNullsOn { get; set; }
+        public bool QuotedIdentifierOn { get; set; }
+        public bool SchemaBound { get; set; }
+        public bool IsDisabled { get; set; }
+        public bool CLRObject { get; set; }
+        public string AssemblyClass { get; set; }
+        public string AssemblyMethod { get; set; }
         public User ExecuteAs { get; set; }
         public ClrAssembly Assembly { get; set; }
 

@@ -1,0 +1,10 @@
+namespace ZalriLio.Shared.Controls.LoggingSystemMenu
+{
+    public enum LoggingUiLevel
+    {
+        DisableLogging,
+        ExceptionsOnly,
+        ExceedingsConnectionTimeout,
+        VerboseOperation
+    }
+}

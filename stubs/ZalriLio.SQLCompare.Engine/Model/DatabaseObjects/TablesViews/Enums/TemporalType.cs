@@ -1,0 +1,11 @@
+// Stand-in for the comparison engine's TemporalType (ZalriLio.SQLCompare.Engine.Model.DatabaseObjects.TablesViews.Enums): the values its callers name.
+
+namespace ZalriLio.SQLCompare.Engine.Model.DatabaseObjects.TablesViews.Enums
+{
+    public enum TemporalType
+    {
+        None,
+        HistoryTable,
+        SystemVersioned,
+    }
+}
