@@ -149,7 +149,7 @@ namespace ZalriLio.SQLDoc.CommandLine
             {
                 project.OutputStyle = OutputStyleResolver.ResolveEncodingType(outputStyle);
             }
-            if (project.OutputStyle == OutputStyle.Chm)
+            if (project.OutputStyle == OutputStyle.CompiledHelp)
             {
                 VerifyThatCHMCompilerInstalled();
             }
@@ -168,12 +168,10 @@ namespace ZalriLio.SQLDoc.CommandLine
                 project.OutputPath = outputFolder;
             }
 
-            // Unlike SetupNewProject, a saved project keeps its server display name; only the
-            // alias and the file name are replaced.
+            // As in SetupNewProject, the alias replaces the one saved in the project.
             if (!string.IsNullOrWhiteSpace(serverAlias))
             {
                 project.SetOption(ProjectOption.ServerAlias, serverAlias);
-                project.SetOption(ProjectOption.ServerFileName, FileNameSanitizer.Sanitize(serverAlias));
             }
 
             return project;
@@ -249,7 +247,7 @@ namespace ZalriLio.SQLDoc.CommandLine
                         {
                             // Opens the file with its associated program; a failure here is logged
                             // but does not change the exit code.
-                            Process.Start(generatedFile);
+                            Process.Start(new ProcessStartInfo(generatedFile) { UseShellExecute = true });
                         }
                         catch (Win32Exception ex)
                         {
@@ -305,7 +303,7 @@ namespace ZalriLio.SQLDoc.CommandLine
             }
             if (!string.IsNullOrEmpty(paperPageSize))
             {
-                project.SetOption(ProjectOption.PaperSize, paperPageSize);
+                project.SetOption(ProjectOption.WordPaperSize, paperPageSize);
             }
         }
 
@@ -321,20 +319,20 @@ namespace ZalriLio.SQLDoc.CommandLine
             // password.
             if (string.IsNullOrEmpty(username))
             {
-                dataSource.AuthenticationType = AuthenticationType.WindowsAuthentication;
+                dataSource.AuthenticationType = AuthenticationType.WindowsIntegrated;
             }
             else
             {
                 dataSource.UserName = username;
                 dataSource.Password = password ?? "";
-                dataSource.AuthenticationType = AuthenticationType.SqlServerAuthentication;
+                dataSource.AuthenticationType = AuthenticationType.SqlPassword;
             }
 
             // New projects default to HTML when no style is given; SetupProject applies an
             // explicit style later.
             if (string.IsNullOrEmpty(outputStyle))
             {
-                project.OutputStyle = OutputStyle.Html;
+                project.OutputStyle = OutputStyle.StandardHTML;
             }
 
             project.DefaultDataSource = (IDataSource)dataSource;
@@ -360,9 +358,9 @@ namespace ZalriLio.SQLDoc.CommandLine
 
             if (!string.IsNullOrWhiteSpace(serverAlias))
             {
-                project.SetOption(ProjectOption.ServerDisplayName, serverAlias);
+                // The engine has one option for the alias: it names the server node, and the
+                // file names are sanitized from the node names.
                 project.SetOption(ProjectOption.ServerAlias, serverAlias);
-                project.SetOption(ProjectOption.ServerFileName, FileNameSanitizer.Sanitize(serverAlias));
             }
 
             return project;
@@ -438,12 +436,12 @@ namespace ZalriLio.SQLDoc.CommandLine
             {
                 source.UserName = username;
                 source.Password = password;
-                source.AuthenticationType = AuthenticationType.SqlServerAuthentication;
+                source.AuthenticationType = AuthenticationType.SqlPassword;
                 return;
             }
             if (server != null)
             {
-                source.AuthenticationType = AuthenticationType.WindowsAuthentication;
+                source.AuthenticationType = AuthenticationType.WindowsIntegrated;
             }
         }
 

@@ -16,15 +16,15 @@ namespace ZalriLio.SQLDoc.CommandLine
                 case "pdf":
                     return OutputStyle.Pdf;
                 case "docx":
-                    return OutputStyle.Docx;
+                    return OutputStyle.WordDocx;
                 case "doc":
-                    return OutputStyle.Doc;
+                    return OutputStyle.WordDoc;
                 case "html-frames":
-                    return OutputStyle.HtmlFrames;
+                    return OutputStyle.FramedHTML;
                 case "html":
-                    return OutputStyle.Html;
+                    return OutputStyle.StandardHTML;
                 case "chm":
-                    return OutputStyle.Chm;
+                    return OutputStyle.CompiledHelp;
                 // Both "md" and "markdown" give Markdown.
                 case "md":
                 case "markdown":

@@ -7,6 +7,25 @@ namespace ZalriLio.SQLCompare.Engine
 {
     public class ConnectionProperties
     {
+        public ConnectionProperties()
+        {
+        }
+
+        public ConnectionProperties(string serverName, string databaseName)
+        {
+            ServerName = serverName;
+            DatabaseName = databaseName;
+            IntegratedSecurity = true;
+        }
+
+        public ConnectionProperties(string serverName, string databaseName, string userName, string password)
+        {
+            ServerName = serverName;
+            DatabaseName = databaseName;
+            UserName = userName;
+            Password = password;
+        }
+
         public string ServerName { get; set; }
         public string DatabaseName { get; set; }
         public bool IntegratedSecurity { get; set; }
