@@ -44,7 +44,7 @@ namespace ZalriLio.DLMAutomation.PowerShell
 
         protected override IServiceProvider CreateExecutionScope()
         {
-            return _executionScope.Value;
+            return (IServiceProvider)_executionScope.Value;
         }
 
         private void RegisterModules(ContainerBuilder builder)

@@ -85,7 +85,7 @@ namespace ZalriLio.DLMAutomation.PowerShell
             VerboseLogInformation("Machine Information", machineInformation, machineInformation.Keys);
         }
 
-        protected override ErrorRecord HandleError(Exception exception)
+        protected internal override ErrorRecord HandleError(Exception exception)
         {
             // Flush first so log output written before the failure appears ahead of the error
             // record.

@@ -69,7 +69,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         {
             // Resolves the path against the current session state, so relative and PSDrive paths
             // refer to the caller's location.
-            var path = PSPathParser.ParseAndValidateParameterValue(Cmdlet.Path, _sessionState).Value;
+            var path = PSPath.ParseAndValidateParameterValue(Cmdlet.Path, _sessionState).Value;
             var outputFilePath = _buildArtifactExporter.Export(path, Cmdlet.InputObject, Cmdlet.Force, Cmdlet.OutputFormat, CheckStopping);
             // Logs the path the exporter returns, which may differ from the Path given.
             Log.Info($"Database package exported to file '{outputFilePath}'.");

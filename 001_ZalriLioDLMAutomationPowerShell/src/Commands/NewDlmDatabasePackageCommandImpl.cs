@@ -44,7 +44,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
             var buildArtifactMetadata = new BuildArtifactMetadata(packageId.Value, resolvedVersion.ToString(), Cmdlet.PackageDescription);
             var buildArtifact = _buildArtifactCreator.Create(inputObject, buildArtifactMetadata, Cmdlet.Documentation);
             // Usage is reported only after the artifact has been created.
-            _productUsageReporter.ReportProductUsage(ProductUsageType.NewDlmDatabasePackage);
+            _productUsageReporter.ReportProductUsage(ProductUsageType.BuildDatabasePackage);
             Cmdlet.WriteObject(buildArtifact);
         }
 

@@ -52,9 +52,9 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         public SwitchParameter IgnoreParserErrors { get; set; }
 
         /// <summary>
-        /// Defaults to Error when not given.
+        /// Defaults to High when not given.
         /// </summary>
         [Parameter(Mandatory = false, ParameterSetName = "AbortOnWarningLevel")]
-        public WarningSeverity AbortOnWarningLevel { get; set; } = WarningSeverity.Error;
+        public WarningSeverity AbortOnWarningLevel { get; set; } = WarningSeverity.High;
     }
 }

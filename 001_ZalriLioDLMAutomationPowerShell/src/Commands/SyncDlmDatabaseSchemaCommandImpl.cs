@@ -44,7 +44,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
             // then holds its default.
             if (Cmdlet.Force)
             {
-                maxLevel = WarningSeverity.Off;
+                maxLevel = WarningSeverity.None;
             }
 
             var syncResult = _databaseSchemaSynchronizer.SyncSchema(

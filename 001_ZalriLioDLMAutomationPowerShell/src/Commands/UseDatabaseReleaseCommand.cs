@@ -6,9 +6,9 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
     /// <summary>
     /// Old name kept as an alias; behaviour comes from the base command.
     /// </summary>
-    [Cmdlet(VerbsData.Use, Nouns.DatabaseRelease)]
+    [Cmdlet(VerbsOther.Use, Nouns.DatabaseRelease)]
     [OutputType(typeof(void))]
-    [Obsolete("'Use-DatabaseRelease' has been renamed '" + VerbsData.Use + "-Dlm" + Nouns.DatabaseRelease + "'.")]
+    [Obsolete("'Use-DatabaseRelease' has been renamed '" + VerbsOther.Use + "-Dlm" + Nouns.DatabaseRelease + "'.")]
     public class UseDatabaseReleaseCommand : UseDlmDatabaseReleaseCommand
     {}
 }

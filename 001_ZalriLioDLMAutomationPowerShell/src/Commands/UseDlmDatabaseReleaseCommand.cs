@@ -5,7 +5,7 @@ using ZalriLio.DLMAutomation.Shared.Domain;
 
 namespace ZalriLio.DLMAutomation.PowerShell.Commands
 {
-    [Cmdlet(VerbsData.Use, Nouns.DlmPrefix + Nouns.DatabaseRelease)]
+    [Cmdlet(VerbsOther.Use, Nouns.DlmPrefix + Nouns.DatabaseRelease)]
     [OutputType(typeof(void))]
     public class UseDlmDatabaseReleaseCommand : DlmAutomationCommandBase<UseDlmDatabaseReleaseCommand, UseDlmDatabaseReleaseCommandImpl>
     {
@@ -34,7 +34,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         public int QueryBatchTimeout { get; set; }
 
         [Parameter(Mandatory = false, ParameterSetName = "AbortOnWarningLevel")]
-        public WarningSeverity AbortOnWarningLevel { get; set;} = WarningSeverity.Off;
+        public WarningSeverity AbortOnWarningLevel { get; set;} = WarningSeverity.None;
 
         [Parameter]
         public SwitchParameter DisableMonitorAnnotation { get; set; }

@@ -62,7 +62,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
             // Null is rejected with the parameter name so the error points at the offending
             // argument.
             if (parameterValue == null)
-                throw TerminatingException.New(PowershellErrors.ArgumentIsNullOrEmpty, target: null, innerException: null, messageData: parameterName);
+                throw TerminatingException.New(PowershellErrors.ArgumentIsNullOrEmpty, targetObject: null, innerException: null, exceptionMessageArguments: parameterName);
 
             if (parameterValue is PSObject psObject)
                 parameterValue = psObject.BaseObject;
@@ -79,7 +79,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
 
             // catch enumerable stuff thats not elsewhere dealt with and still has array wrappers (ie: no object[] array) - we don't support this pipeline style, given the kind of stuff we do in cmdlets.
             if (LanguagePrimitives.GetEnumerable(parameterValue) != null)
-                throw TerminatingException.New(PowershellErrors.UnsupportedArgumentType, innerException: null, target: parameterValue, messageData: parameterName);
+                throw TerminatingException.New(PowershellErrors.UnsupportedArgumentType, innerException: null, targetObject: parameterValue, exceptionMessageArguments: parameterName);
 
             // can be project (.dlmautomation), build artifact (.nuget.zip), a database, or a connection string or the path to a folder or the path to a build artifact, as a string.
             var parameterValueAsString = parameterValue.ToString();
@@ -92,7 +92,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
                 if (string.IsNullOrWhiteSpace(connection.ServerInstance) ||
                     string.IsNullOrWhiteSpace(connection.Database) ||
                     (connection.SQLServerCredential != null && string.IsNullOrWhiteSpace(connection.SQLServerCredential.UserName)))
-                    throw TerminatingException.New(PowershellErrors.InvalidConnectionString, target: parameterValue, innerException: null, messageData: new object[] { parameterValueAsString, parameterName });
+                    throw TerminatingException.New(PowershellErrors.InvalidConnectionString, targetObject: parameterValue, innerException: null, exceptionMessageArguments: new object[] { parameterValueAsString, parameterName });
 
                 return connection;
             }
@@ -108,20 +108,20 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
             }
             catch (ValidationMetadataException)
             {
-                throw TerminatingException.New(PowershellErrors.UnsupportedArgumentType, innerException: null, target: parameterValue, messageData: parameterName);
+                throw TerminatingException.New(PowershellErrors.UnsupportedArgumentType, innerException: null, targetObject: parameterValue, exceptionMessageArguments: parameterName);
             }
             catch (TerminatingException)
             {
             }
 
-            throw TerminatingException.New(CoreErrors.InvalidConnectionStringOrPathNotFound, innerException: null, target: parameterValueAsString, messageData: new[] { parameterValueAsString, parameterName });
+            throw TerminatingException.New(CoreErrors.InvalidConnectionStringOrPathNotFound, innerException: null, targetObject: parameterValueAsString, exceptionMessageArguments: new[] { parameterValueAsString, parameterName });
         }
 
         private object ParsePath(string path)
         {
             // is it one of our targets or sources? 
             if (!_fileSystem.FileExists(path) && !_fileSystem.DirectoryExists(path))
-                throw TerminatingException.New(CoreErrors.PathNotFound, target: this, innerException: null, messageData: path);
+                throw TerminatingException.New(CoreErrors.PathNotFound, targetObject: this, innerException: null, exceptionMessageArguments: path);
 
             try
             {

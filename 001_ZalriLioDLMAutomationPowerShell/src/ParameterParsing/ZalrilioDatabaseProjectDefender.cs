@@ -34,7 +34,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
                 || testItem.GetType() == typeof (ZalrilioDatabaseReleaseArtifact))
             {
                 // Usage is reported before throwing, so every rejected call is counted.
-                _featureUsageReporter.ReportFeatureUsage("zalrilio-database-project-not-supported");
+                _featureUsageReporter.ReportFeatureUsage("zalrilio-database-project-not-supported", null);
                 throw TerminatingException.New(PowershellErrors.CmdletDoesNotSupportZalrilioDatabaseProject, null, o);
             }
         }

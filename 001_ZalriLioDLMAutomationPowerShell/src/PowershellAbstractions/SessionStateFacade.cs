@@ -31,7 +31,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.PowershellAbstractions
             // throws a terminating error.
             if (providerInfo.ImplementingType != typeof(FileSystemProvider))
             {
-                throw TerminatingException.New(PowershellErrors.PathNotAFileSystemPath, innerException: null, target: path);
+                throw TerminatingException.New(PowershellErrors.PathNotAFileSystemPath, innerException: null, targetObject: path);
             }
             return resolvedPath;
         }

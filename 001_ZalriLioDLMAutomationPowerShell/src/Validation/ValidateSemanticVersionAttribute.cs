@@ -1,6 +1,7 @@
 using System;
 using System.Management.Automation;
 using NuGet;
+using SemanticVersion = NuGet.SemanticVersion;
 
 namespace ZalriLio.DLMAutomation.PowerShell.Validation
 {
