@@ -1,10 +1,13 @@
 // Stand-in for the usage-reporting client's UsageSessionFactory (ZalriLio.Usage.Client). The real
 // client sends usage events to its vendor; this one sends nothing anywhere: each session hands
-// every event to the IUsageLogger it was given.
+// every event to the IUsageLogger it was given, from its own sender thread as a client sending in
+// the background does (the logger may belong to a cmdlet that is no longer running).
 
 using System;
 using System.Collections.Generic;
+using System.Collections.Concurrent;
 using System.Linq;
+using System.Threading;
 using ZalriLio.Usage.Client.Licensing;
 
 namespace ZalriLio.Usage.Client
@@ -34,17 +37,27 @@ namespace ZalriLio.Usage.Client
                 ? ""
                 : string.Join(", ", sessionProperties.Select(p => $"{p.Key}={p.Value}"));
             _logger.Info($"Session started: {_productId} {_version} [{properties}]");
-            return new LoggingUsageSession(_logger);
+            return new LoggingUsageSession(_logger, DisposalTimeOut);
         }
 
         private sealed class LoggingUsageSession : IDisposableUsageSession
         {
             private readonly IUsageLogger _logger;
+            private readonly TimeSpan _disposalTimeOut;
+            private readonly BlockingCollection<string> _outbox = new BlockingCollection<string>();
+            private readonly Thread _sender;
             private bool _disposed;
 
-            public LoggingUsageSession(IUsageLogger logger)
+            public LoggingUsageSession(IUsageLogger logger, TimeSpan disposalTimeOut)
             {
                 _logger = logger;
+                _disposalTimeOut = disposalTimeOut;
+                _sender = new Thread(() =>
+                {
+                    foreach (var message in _outbox.GetConsumingEnumerable())
+                        _logger.Info(message);
+                }) { IsBackground = true, Name = "Usage reporting" };
+                _sender.Start();
             }
 
             public void ReportProductUsage(string eventType, object payload = null)
@@ -78,21 +91,28 @@ namespace ZalriLio.Usage.Client
 
             public void Dispose()
             {
-                if (!_disposed)
+                lock (_outbox)
                 {
+                    if (_disposed)
+                        return;
                     _disposed = true;
-                    _logger.Info("Session ended");
+                    _outbox.CompleteAdding();
                 }
+                _sender.Join(_disposalTimeOut);
+                _logger.Info("Session ended");
             }
 
             private void Record(string message)
             {
-                if (_disposed)
+                lock (_outbox)
                 {
-                    _logger.Error($"Not recorded, the session has ended: {message}", new ObjectDisposedException(nameof(IUsageSession)));
-                    return;
+                    if (!_disposed)
+                    {
+                        _outbox.Add(message);
+                        return;
+                    }
                 }
-                _logger.Info(message);
+                _logger.Error($"Not recorded, the session has ended: {message}", new ObjectDisposedException(nameof(IUsageSession)));
             }
         }
     }

@@ -139,6 +139,9 @@ namespace Backend.Tests
             {
                 container.Resolve<IProductUsageReporter>().ReportProductUsage(ProductUsageType.TestDatabase);
                 container.Resolve<IFeatureUsageReporter>().ReportFeatureUsage("sync.started", null);
+                // The session's sender thread has handed every event on once the session ends.
+                Assert.True(store.TryGetValue<ZalriLio.Usage.Client.IDisposableUsageSession>("StaticUsageSession", out var session));
+                session.Dispose();
 
                 Assert.Single(_log.Messages, m => m.Contains("Session started"));
                 Assert.Contains($"Usage reporting: Licence state: {reported}, serial number given", _log.Messages);

@@ -58,6 +58,8 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts.NuGet.PublishToFeed
                 throw new NotSupportedException("Publishing to file system is not supported.");
             }
 
+            // NuGet.Core looks up the proxy as on .NET Framework.
+            FrameworkWebProxy.Install();
             var packageServer = new global::NuGet.PackageServer(nugetSource.ToString(), UserAgent);
 
             _log.Info($@"Publishing database package to '{nugetSource}'.");
