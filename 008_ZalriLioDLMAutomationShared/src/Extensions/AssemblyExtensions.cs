@@ -10,7 +10,7 @@ namespace ZalriLio.DLMAutomation.Shared.Extensions
         public static string FullLocalPath(this Assembly assembly)
         {
             var uri = new UriBuilder(assembly.CodeBase);
-            return Uri.UnescapeDataString(uri.Path).Replace("/", "\\");
+            return Uri.UnescapeDataString(uri.Path).Replace('/', Path.DirectorySeparatorChar);
         }
 
         public static string Directory(this Assembly assembly)
