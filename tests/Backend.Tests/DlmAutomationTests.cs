@@ -66,24 +66,19 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void ContainerResolvesWhatEveryCmdletImplementationTakes()
+        public void EveryCmdletResolvesItsImplementationFromThePowerShellModule()
         {
-            var services = new[]
+            // Each cmdlet builds its scope with PowerShellModule (and so CompareModule) and resolves
+            // its implementation from it, as it does when pwsh runs it.
+            var cmdlets = typeof(ZalriLio.DLMAutomation.PowerShell.Modules.PowerShellModule).Assembly.GetTypes()
+                .Where(t => !t.IsAbstract && typeof(System.Management.Automation.Cmdlet).IsAssignableFrom(t) && t.GetMethod("ResolveImplementation") != null)
+                .ToList();
+            Assert.Equal(25, cmdlets.Count);
+            foreach (var type in cmdlets)
             {
-                typeof(IValidatedSchemaDocumenter), typeof(IBuildArtifactCreator), typeof(IBuildArtifactExporter),
-                typeof(IBuildArtifactImporter), typeof(ZalriLio.DLMAutomation.Compare.BuildArtifacts.NuGet.PublishToFeed.IBuildArtifactPublisher),
-                typeof(IClock), typeof(IEnvironment), typeof(IErrorReporter), typeof(IFeatureUsageReporter), typeof(IFileSystem),
-                typeof(ILicensingFacade), typeof(IDatabaseConnectionValidator), typeof(IDatabaseReleaseExecutor),
-                typeof(IDatabaseSchemaSynchronizer), typeof(IProductUsageReporter), typeof(IProjectFactory), typeof(IProjectValidator),
-                typeof(IReleaseArtifactExporter), typeof(IReleaseArtifactImporter), typeof(ISchemaSourceTester), typeof(ISessionStore),
-                typeof(ISqlSourceControlReleaseArtifactGenerator), typeof(ITestResultsExporter),
-                typeof(IZalrilioDatabaseReleaseArtifactExecutor), typeof(IZalrilioDatabaseReleaseArtifactGenerator)
-            };
-            using (var scope = m_Container.BeginLifetimeScope())
-            {
-                foreach (var service in services)
+                using (var cmdlet = (IDisposable)Activator.CreateInstance(type))
                 {
-                    Assert.NotNull(scope.Resolve(service));
+                    Assert.NotNull(type.GetMethod("ResolveImplementation").Invoke(cmdlet, null));
                 }
             }
         }
