@@ -205,6 +205,19 @@ namespace Backend.Tests
             Assert.False(checker.IsScriptsFolderIdenticalToScriptsFolder(two, three, null, Options.Default, false, false));
         }
 
+        [Fact]
+        public void StaticDataTablesAreFoundFromTheDataScriptsOfAFolderOnDisk()
+        {
+            var folder = WriteScriptsFolder("static", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int)"),
+                ("Tables/dbo.Town.sql", "CREATE TABLE [dbo].[Town] ([Id] int)"),
+                ("Data/dbo.Country_Data.sql", "INSERT INTO [dbo].[Country] ([Id]) VALUES (1)"));
+            var files = new ZalriLio.Shared.OSAbstractions.File.FileSystem().GetFilesFromDisk(folder);
+            var provider = new StaticDataTableNameProvider();
+
+            Assert.Equal(new[] { "[dbo].[Country]" }, provider.GetStaticDataTableNames(new ScriptsFolder(files, SchemaSourceDescription.ForScriptsFolder(folder), DateTime.Now)));
+            Assert.Equal(Path.Combine("Data", "dbo.Country_Data.sql"), provider.GetStaticDataFilePathFromTableName(files, "[dbo].[Country]"));
+        }
+
         private string WriteScriptsFolder(string name, params (string Path, string Sql)[] files)
         {
             var folder = Path.Combine(m_Folder, name);
