@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Xml;
-using ZalriLio.Legacy.ProgressTasks;
 
 namespace ZalriLio.DependencyViewer.Engine
 {
@@ -11,7 +10,7 @@ namespace ZalriLio.DependencyViewer.Engine
     /// The model of the engine: the servers, their databases and the objects named on servers
     /// that are not in the model. Each stage runs on the servers in their collection's order.
     /// </summary>
-    internal class Network : AbstractDependencyLoader, INetwork, IDependencyFixer, IUnresolvedObjectStoreProvider
+    internal class Network : CompositeDependencyLoader, INetwork, IDependencyFixer, IUnresolvedObjectStoreProvider
     {
         private const string ELEMENT_NETWORK = "Network";
 
@@ -65,138 +64,33 @@ namespace ZalriLio.DependencyViewer.Engine
         }
         #endregion INetwork
 
+        protected override ICollection Members
+        {
+            get { return m_Servers; }
+        }
+
         #region IDependencyLoader
-        public override DependencyLoadStatus LoadStatus
-        {
-            get { return CombineLoadStatus(m_Servers); }
-        }
-
-        public override void LoadObjects(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnObjectLoadingStarted();
-                try
-                {
-                    ForEachServer(server => server.LoadObjects(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnObjectLoadingFailed(e);
-                    throw;
-                }
-                OnObjectLoadingFinished();
-            }
-        }
-
-        public override void ResolveStandardDependencies(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnStandardResolutionStarted();
-                try
-                {
-                    ForEachServer(server => server.ResolveStandardDependencies(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnStandardResolutionFailed(e);
-                    throw;
-                }
-                OnStandardResolutionFinished();
-            }
-        }
-
-        public override void ResolveParsedDependencies(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnParsedResolutionStarted();
-                try
-                {
-                    ForEachServer(server => server.ResolveParsedDependencies(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnParsedResolutionFailed(e);
-                    throw;
-                }
-                OnParsedResolutionFinished();
-            }
-        }
-
-        public override void ClearDependencies()
-        {
-            lock (m_Lock)
-            {
-                foreach (IServer server in new ArrayList(m_Servers))
-                {
-                    server.ClearDependencies();
-                }
-            }
-        }
-
         /// <summary>
         /// Writes the network's XML (its unresolved objects), the number of servers, then each
         /// server in the collection's order.
         /// </summary>
         public override void Save(Stream target)
         {
-            ArrayList servers = new ArrayList(m_Servers);
-            BinaryWriter binaryWriter = new BinaryWriter(target, Encoding.Unicode);
-            WriteXml(binaryWriter, writer =>
+            SaveWithMembers(target, writer =>
             {
                 writer.WriteStartElement(ELEMENT_NETWORK);
                 m_UnresolvedStore.ToXml(writer);
                 writer.WriteEndElement();
             });
-            binaryWriter.Write(servers.Count);
-            binaryWriter.Flush();
-
-            foreach (IServer server in servers)
-            {
-                server.Save(target);
-            }
         }
         #endregion IDependencyLoader
 
         #region IDatabaseObjectWrapperRetriever
         public IDatabaseObjectWrapper GetObjectByDependencyViewerID(long id)
         {
-            IDatabaseObjectWrapper result = m_UnresolvedStore.GetObjectByDependencyViewerID(id);
-            foreach (IServer server in new ArrayList(m_Servers))
-            {
-                if (result != null)
-                    break;
-                result = server.GetObjectByDependencyViewerID(id);
-            }
-            return result;
+            return m_UnresolvedStore.GetObjectByDependencyViewerID(id) ?? GetMemberObjectByDependencyViewerID(id);
         }
         #endregion IDatabaseObjectWrapperRetriever
-
-        #region IDependencyRetriever
-        public IDependency GetDependencyByDependencyViewerID(long id)
-        {
-            IDependency result = null;
-            foreach (IServer server in new ArrayList(m_Servers))
-            {
-                if (result != null)
-                    break;
-                result = server.GetDependencyByDependencyViewerID(id);
-            }
-            return result;
-        }
-        #endregion IDependencyRetriever
-
-        #region IDependencyFixer
-        public void FixupDependencies()
-        {
-            foreach (IServer server in new ArrayList(m_Servers))
-            {
-                (server as IDependencyFixer).FixupDependencies();
-            }
-        }
-        #endregion IDependencyFixer
 
         #region IUnresolvedObjectStoreProvider
         public IUnresolvedObjectStore GetUnresolvedObjectStore()
@@ -225,70 +119,6 @@ namespace ZalriLio.DependencyViewer.Engine
             {
                 m_Disposed = true;
                 m_Servers.ClearAndDisposeOfMembers();
-            }
-        }
-
-        /// <summary>
-        /// The lowest status of the members; where members differ, an "All..." status becomes the
-        /// "Some..." status above it. For example, one database with all objects loaded and one not
-        /// loaded give SomeObjectsLoaded. An empty collection is NotLoaded.
-        /// </summary>
-        internal static DependencyLoadStatus CombineLoadStatus(ICollection loaders)
-        {
-            DependencyLoadStatus lowest = DependencyLoadStatus.AllParsedDependenciesResolved;
-            DependencyLoadStatus highest = DependencyLoadStatus.NotLoaded;
-            foreach (IDependencyLoader loader in new ArrayList(loaders))
-            {
-                DependencyLoadStatus status = loader.LoadStatus;
-                lowest = status < lowest ? status : lowest;
-                highest = status > highest ? status : highest;
-            }
-            if (lowest > highest)
-                return DependencyLoadStatus.NotLoaded;
-            // The "Some..." members sit at odd positions, just above the state they start from.
-            return (lowest == highest || (int)lowest % 2 == 1) ? lowest : lowest + 1;
-        }
-
-        /// <summary>
-        /// Writes an XML block as one length-prefixed string, so a reader takes exactly its bytes
-        /// from the stream.
-        /// </summary>
-        internal static void WriteXml(BinaryWriter binaryWriter, Action<XmlWriter> write)
-        {
-            StringWriter text = new StringWriter();
-            using (XmlTextWriter writer = new XmlTextWriter(text))
-            {
-                write(writer);
-            }
-            binaryWriter.Write(text.ToString());
-        }
-
-        internal static XmlReader ReadXml(BinaryReader binReader)
-        {
-            return new XmlTextReader(new StringReader(binReader.ReadString())) { DtdProcessing = DtdProcessing.Prohibit };
-        }
-
-        /// <summary>
-        /// Runs a stage on each server, relaying its status scaled to the server's share of the
-        /// whole; the first failure ends the stage.
-        /// </summary>
-        private void ForEachServer(Action<IServer> stage)
-        {
-            ArrayList servers = new ArrayList(m_Servers);
-            for (int i = 0; i < servers.Count; i++)
-            {
-                IServer server = (IServer)servers[i];
-                int done = i;
-                StatusEventHandler status = (sender, args) => OnStatus(args.Message, (done * 100 + args.Percentage) / servers.Count);
-                server.Status += status;
-                try
-                {
-                    stage(server);
-                }
-                finally
-                {
-                    server.Status -= status;
-                }
             }
         }
     }

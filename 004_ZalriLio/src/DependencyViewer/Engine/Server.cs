@@ -3,7 +3,6 @@ using System.Collections;
 using System.IO;
 using System.Text;
 using System.Xml;
-using ZalriLio.Legacy.ProgressTasks;
 using ZalriLio.Util;
 
 namespace ZalriLio.DependencyViewer.Engine
@@ -12,7 +11,7 @@ namespace ZalriLio.DependencyViewer.Engine
     /// A SQL Server instance in the model: its connection properties, its databases and the
     /// objects named in databases of this server that are not in the model.
     /// </summary>
-    internal class Server : AbstractDependencyLoader, IServer, IDependencyFixer, IUnresolvedObjectStoreProvider
+    internal class Server : CompositeDependencyLoader, IServer, IDependencyFixer, IUnresolvedObjectStoreProvider
     {
         private const string ELEMENT_SERVER = "Server";
 
@@ -49,7 +48,7 @@ namespace ZalriLio.DependencyViewer.Engine
             : base(owner)
         {
             BinaryReader binReader = new BinaryReader(input, Encoding.Unicode);
-            using (XmlReader xmlReader = Network.ReadXml(binReader))
+            using (XmlReader xmlReader = ReadXml(binReader))
             {
                 xmlReader.ReadStartElement(ELEMENT_SERVER);
                 m_Conn = new ConnectionProperties(xmlReader);
@@ -117,139 +116,34 @@ namespace ZalriLio.DependencyViewer.Engine
         }
         #endregion IComparable
 
+        protected override ICollection Members
+        {
+            get { return m_Databases; }
+        }
+
         #region IDependencyLoader
-        public override DependencyLoadStatus LoadStatus
-        {
-            get { return Network.CombineLoadStatus(m_Databases); }
-        }
-
-        public override void LoadObjects(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnObjectLoadingStarted();
-                try
-                {
-                    ForEachDatabase(database => database.LoadObjects(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnObjectLoadingFailed(e);
-                    throw;
-                }
-                OnObjectLoadingFinished();
-            }
-        }
-
-        public override void ResolveStandardDependencies(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnStandardResolutionStarted();
-                try
-                {
-                    ForEachDatabase(database => database.ResolveStandardDependencies(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnStandardResolutionFailed(e);
-                    throw;
-                }
-                OnStandardResolutionFinished();
-            }
-        }
-
-        public override void ResolveParsedDependencies(LoadBehaviour behaviour)
-        {
-            lock (m_Lock)
-            {
-                OnParsedResolutionStarted();
-                try
-                {
-                    ForEachDatabase(database => database.ResolveParsedDependencies(behaviour));
-                }
-                catch (Exception e)
-                {
-                    OnParsedResolutionFailed(e);
-                    throw;
-                }
-                OnParsedResolutionFinished();
-            }
-        }
-
-        public override void ClearDependencies()
-        {
-            lock (m_Lock)
-            {
-                foreach (IDatabase database in new ArrayList(m_Databases))
-                {
-                    database.ClearDependencies();
-                }
-            }
-        }
-
         /// <summary>
         /// Writes the server's XML (connection properties and unresolved objects), the number of
         /// databases, then each database in the collection's order.
         /// </summary>
         public override void Save(Stream target)
         {
-            ArrayList databases = new ArrayList(m_Databases);
-            BinaryWriter binaryWriter = new BinaryWriter(target, Encoding.Unicode);
-            Network.WriteXml(binaryWriter, writer =>
+            SaveWithMembers(target, writer =>
             {
                 writer.WriteStartElement(ELEMENT_SERVER);
                 m_Conn.ToXml(writer);
                 m_UnresolvedStore.ToXml(writer);
                 writer.WriteEndElement();
             });
-            binaryWriter.Write(databases.Count);
-            binaryWriter.Flush();
-
-            foreach (IDatabase database in databases)
-            {
-                database.Save(target);
-            }
         }
         #endregion IDependencyLoader
 
         #region IDatabaseObjectWrapperRetriever
         public IDatabaseObjectWrapper GetObjectByDependencyViewerID(long id)
         {
-            IDatabaseObjectWrapper result = m_UnresolvedStore.GetObjectByDependencyViewerID(id);
-            foreach (IDatabase database in new ArrayList(m_Databases))
-            {
-                if (result != null)
-                    break;
-                result = database.GetObjectByDependencyViewerID(id);
-            }
-            return result;
+            return m_UnresolvedStore.GetObjectByDependencyViewerID(id) ?? GetMemberObjectByDependencyViewerID(id);
         }
         #endregion IDatabaseObjectWrapperRetriever
-
-        #region IDependencyRetriever
-        public IDependency GetDependencyByDependencyViewerID(long id)
-        {
-            IDependency result = null;
-            foreach (IDatabase database in new ArrayList(m_Databases))
-            {
-                if (result != null)
-                    break;
-                result = database.GetDependencyByDependencyViewerID(id);
-            }
-            return result;
-        }
-        #endregion IDependencyRetriever
-
-        #region IDependencyFixer
-        public void FixupDependencies()
-        {
-            foreach (IDatabase database in new ArrayList(m_Databases))
-            {
-                (database as IDependencyFixer).FixupDependencies();
-            }
-        }
-        #endregion IDependencyFixer
 
         #region IUnresolvedObjectStoreProvider
         public IUnresolvedObjectStore GetUnresolvedObjectStore()
@@ -286,30 +180,6 @@ namespace ZalriLio.DependencyViewer.Engine
             {
                 m_Disposed = true;
                 m_Databases.ClearAndDisposeOfMembers();
-            }
-        }
-
-        /// <summary>
-        /// Runs a stage on each database, relaying its status scaled to the database's share of
-        /// the whole; the first failure ends the stage.
-        /// </summary>
-        private void ForEachDatabase(Action<IDatabase> stage)
-        {
-            ArrayList databases = new ArrayList(m_Databases);
-            for (int i = 0; i < databases.Count; i++)
-            {
-                IDatabase database = (IDatabase)databases[i];
-                int done = i;
-                StatusEventHandler status = (sender, args) => OnStatus(args.Message, (done * 100 + args.Percentage) / databases.Count);
-                database.Status += status;
-                try
-                {
-                    stage(database);
-                }
-                finally
-                {
-                    database.Status -= status;
-                }
             }
         }
     }
