@@ -10,15 +10,12 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http.Headers;
-using System.Net.Sockets;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace DlmDashboard
 {
-    public sealed class Dashboard : IDisposable
+    public sealed class Dashboard : LoopbackListener.LoopbackListener
     {
-        private readonly HttpListener m_Listener = new HttpListener();
         private readonly string m_Folder;
 
         /// <param name="port">0 takes a free port.</param>
@@ -26,47 +23,10 @@ namespace DlmDashboard
         {
             m_Folder = folder;
             Directory.CreateDirectory(folder);
-            Url = $"http://127.0.0.1:{(port == 0 ? FreePort() : port)}/";
-            m_Listener.Prefixes.Add(Url);
-            m_Listener.Start();
-            Task.Run(Serve);
+            Start(port);
         }
 
-        public string Url { get; }
-
-        public void Dispose() => m_Listener.Close();
-
-        private static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private void Serve()
-        {
-            while (m_Listener.IsListening)
-            {
-                HttpListenerContext context;
-                try
-                {
-                    context = m_Listener.GetContext();
-                }
-                catch (Exception exception) when (exception is HttpListenerException || exception is ObjectDisposedException)
-                {
-                    return;
-                }
-                using (var response = context.Response)
-                {
-                    response.StatusCode = Handle(context.Request);
-                    Console.WriteLine($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath} -> {response.StatusCode}");
-                }
-            }
-        }
-
-        private int Handle(HttpListenerRequest request)
+        protected override int Handle(HttpListenerRequest request)
         {
             if (request.HttpMethod != "POST" || !request.Url.AbsolutePath.TrimEnd('/').EndsWith("/api/schemadeclaration", StringComparison.OrdinalIgnoreCase))
                 return 404;

@@ -8,17 +8,14 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using System.Text;
 using System.Threading;
-using System.Threading.Tasks;
 using System.Xml.Linq;
 
 namespace NuGetFeed
 {
-    public sealed class Feed : IDisposable
+    public sealed class Feed : LoopbackListener.LoopbackListener
     {
-        private readonly HttpListener m_Listener = new HttpListener();
         private readonly string m_Folder;
         private readonly string m_ApiKey;
 
@@ -28,55 +25,23 @@ namespace NuGetFeed
             m_Folder = folder;
             m_ApiKey = apiKey;
             Directory.CreateDirectory(folder);
-            Url = $"http://127.0.0.1:{(port == 0 ? FreePort() : port)}/";
-            m_Listener.Prefixes.Add(Url);
-            m_Listener.Start();
-            Task.Run(Serve);
+            Start(port);
         }
 
-        public string Url { get; }
-
-        public void Dispose() => m_Listener.Close();
-
-        private static int FreePort()
+        protected override void Respond(HttpListenerRequest request, HttpListenerResponse response)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
-
-        private void Serve()
-        {
-            while (m_Listener.IsListening)
+            try
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = m_Listener.GetContext();
-                }
-                catch (Exception exception) when (exception is HttpListenerException || exception is ObjectDisposedException)
-                {
-                    return;
-                }
-                using (var response = context.Response)
-                {
-                    try
-                    {
-                        response.StatusCode = Handle(context.Request);
-                    }
-                    catch (Exception exception) when (exception is InvalidDataException || exception is System.Xml.XmlException)
-                    {
-                        response.StatusCode = 400;
-                        response.StatusDescription = "Not a NuGet package: " + exception.Message;
-                    }
-                    Console.WriteLine($"{context.Request.HttpMethod} {context.Request.Url.AbsolutePath} -> {response.StatusCode}");
-                }
+                base.Respond(request, response);
+            }
+            catch (Exception exception) when (exception is InvalidDataException || exception is System.Xml.XmlException)
+            {
+                response.StatusCode = 400;
+                response.StatusDescription = "Not a NuGet package: " + exception.Message;
             }
         }
 
-        private int Handle(HttpListenerRequest request)
+        protected override int Handle(HttpListenerRequest request)
         {
             // NuGet's client first reads the feed's root to follow any redirect.
             if (request.HttpMethod == "GET" && request.Url.AbsolutePath.TrimEnd('/') is "" or "/api/v2")
