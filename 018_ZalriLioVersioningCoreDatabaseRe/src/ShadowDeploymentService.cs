@@ -169,7 +169,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 			// BuildOptionBackupShadowDatabase is on.
 			var shouldSkipBackup = settings.BuildOptionSkipLocalSqlBackup && _localDbChecker.IsLocalInstance(instance);
 			// SqlLocalDb instances are never backed up, whatever the settings say.
-			var shouldDoBackup = settings.BuildOptionBackupShadowDatabase && !_localDbChecker.IsLocalInstance(instance) && !shouldSkipBackup;
+			var shouldDoBackup = settings.BuildOptionBackupShadowDatabase && !_localDbChecker.IsSqlLocalDb(instance) && !shouldSkipBackup;
 			var resetMessagePart = shouldDoBackup ? "Backing-up Shadow database... (Specify BuildOptionBackupShadowDatabase=False to skip this step)" : "Resetting Shadow database...";
 			_logger.Info($"        {resetMessagePart}");
 			DropDatabase(shadowConnectionInfo, projectFolderPath, cancellationToken, loggingStrategy, shouldDoBackup);

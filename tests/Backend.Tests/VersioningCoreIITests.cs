@@ -13,9 +13,11 @@ using ZalriLio.Versioning.Core.BuildExecution;
 using ZalriLio.Versioning.Core.BuildExecution.Deploying;
 using ZalriLio.Versioning.Core.BuildExecution.Patching;
 using ZalriLio.Versioning.Core.Connections;
+using ZalriLio.Versioning.Core.DatabaseRefresh;
 using ZalriLio.Versioning.Core.EngineFacade;
 using ZalriLio.Versioning.Core.MsBuild.VersioningProject.Settings;
 using ZalriLio.Versioning.Core.Reports;
+using ZalriLio.Versioning.Core.SqlCommandExecution.Logging;
 using ZalriLio.Versioning.Core.SnapshotPackaging;
 using ZalriLio.Versioning.Core.VersioningProject;
 using ZalriLio.Versioning.Engine.Api;
@@ -132,6 +134,21 @@ namespace Backend.Tests
             Assert.False(File.Exists(Path.Combine(_folder, "artifacts", "Patch.sql")));
         }
 
+        [Theory]
+        [InlineData("", "localhost,1", "Resetting")]
+        [InlineData("", "127.0.0.1,1", "Backing-up")]
+        [InlineData("<BuildOptionSkipLocalSqlBackup>False</BuildOptionSkipLocalSqlBackup>", "localhost,1", "Backing-up")]
+        [InlineData("<BuildOptionSkipLocalSqlBackup>False</BuildOptionSkipLocalSqlBackup>", @"(localdb)\Dev", "Resetting")]
+        public void ShadowReset_BacksUpUnlessSkippedForALocalServer_AndNeverOnLocalDb(string properties, string server, string expected)
+        {
+            var shadow = $"Data Source={server};Initial Catalog=Shadow;User ID=sa;Password=none;Connect Timeout=2";
+            var project = LoadProject(WriteProject(properties), shadow);
+
+            Assert.ThrowsAny<Exception>(() => _scope.Resolve<IShadowDeploymentService>().DropShadowDatabase(new DatabaseConnectionInfo(shadow, shadow),
+                project.Settings, _folder, CancellationToken.None, _scope.Resolve<ISqlCmdLoggingStrategy>()));
+            Assert.StartsWith(expected, _output.Messages.Single().Trim());
+        }
+
         [Fact]
         public void SimpleReport_ListsSelectedDifferencesWithTheirScripts()
         {
@@ -175,9 +192,11 @@ namespace Backend.Tests
         {
             public List<Exception> Exceptions { get; } = new List<Exception>();
 
+            public List<string> Messages { get; } = new List<string>();
+
             public void Detailed(string message) { }
 
-            public void Info(string message) { }
+            public void Info(string message) => Messages.Add(message);
 
             public void Warn(string message) { }
 

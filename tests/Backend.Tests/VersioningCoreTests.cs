@@ -234,8 +234,11 @@ namespace Backend.Tests
             Assert.Equal("tcp:127.0.0.1,1433", properties.DatabaseServer);
             Assert.Equal("Sales", properties.DatabaseName);
             var localDb = parser.ParseConnectionString(@"Data Source=(localdb)\MSSQLLocalDB;Initial Catalog=Dev");
-            Assert.True(_container.Resolve<ILocalDbChecker>().IsLocalInstance(localDb.DatabaseServer));
-            Assert.False(_container.Resolve<ILocalDbChecker>().IsLocalInstance(properties.DatabaseServer));
+            var checker = _container.Resolve<ILocalDbChecker>();
+            Assert.True(checker.IsLocalInstance(localDb.DatabaseServer) && checker.IsSqlLocalDb(localDb.DatabaseServer));
+            Assert.False(checker.IsLocalInstance(properties.DatabaseServer));
+            Assert.All(new[] { ".", @"(local)\SQLEXPRESS", "tcp:localhost,1433", Environment.MachineName + @"\Dev" },
+                server => Assert.True(checker.IsLocalInstance(server) && !checker.IsSqlLocalDb(server)));
             Assert.Throws<ArgumentException>(() => parser.ParseConnectionString("not a connection string"));
 
             var info = _container.Resolve<IDatabaseConnectionInfoFactory>().GetConnectionProperties("Server=127.0.0.1;Database=Other", "Sales");
