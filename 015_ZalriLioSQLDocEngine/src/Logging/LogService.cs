@@ -21,7 +21,7 @@ namespace ZalriLio.SQLDoc.Engine.Logging
         private static readonly PatternLayout s_LogLayout = new PatternLayout("%date{HH:mm:ss.fff}|%-7.7level|%-20.20logger|%-3.3thread|%message%newline");
 
         private static readonly string s_LogFileName = Path.Combine(
-            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), string.Format(@"ZalriLio\Logs\{0}\", DocumentationOptions.ProductNameAndMajorVersion));
+            Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), string.Format(@"ZalriLio\Logs\{0}\", DocumentationOptions.ProductNameAndMajorVersion).Replace('\\', Path.DirectorySeparatorChar));
 
         private static Hierarchy s_LoggingHierarchy;
 
