@@ -308,7 +308,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
 
             if (performDataSync)
             {
-                // Only selected data changes with the Execute action are scripted.
+                // Only selected data changes that have an action (not None) are scripted.
                 var selectedChanges = includedChanges
                     .Where(c => c.Selected && c is PendingDataChange && c.Action != ChangeAction.None);
 
