@@ -78,10 +78,14 @@ namespace ZalriLio.DependencyViewer.Engine
         }
         #endregion IDependencyFixer
 
-        /// <summary>The first member's object with this ID, or null.</summary>
-        protected IDatabaseObjectWrapper GetMemberObjectByDependencyViewerID(long id)
+        /// <summary>The objects named on the members that are not in the model.</summary>
+        protected abstract AbstractUnresolvedObjectStore UnresolvedStore { get; }
+
+        #region IDatabaseObjectWrapperRetriever
+        /// <summary>The unresolved object with this ID, else the first member's, or null.</summary>
+        public IDatabaseObjectWrapper GetObjectByDependencyViewerID(long id)
         {
-            IDatabaseObjectWrapper result = null;
+            IDatabaseObjectWrapper result = UnresolvedStore.GetObjectByDependencyViewerID(id);
             foreach (IDatabaseObjectWrapperRetriever member in new ArrayList(Members))
             {
                 if (result != null)
@@ -90,6 +94,14 @@ namespace ZalriLio.DependencyViewer.Engine
             }
             return result;
         }
+        #endregion IDatabaseObjectWrapperRetriever
+
+        #region IUnresolvedObjectStoreProvider
+        public IUnresolvedObjectStore GetUnresolvedObjectStore()
+        {
+            return UnresolvedStore;
+        }
+        #endregion IUnresolvedObjectStoreProvider
 
         /// <summary>
         /// Writes the loader's own XML as one length-prefixed string, the number of members, then

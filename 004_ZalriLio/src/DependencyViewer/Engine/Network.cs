@@ -69,6 +69,11 @@ namespace ZalriLio.DependencyViewer.Engine
             get { return m_Servers; }
         }
 
+        protected override AbstractUnresolvedObjectStore UnresolvedStore
+        {
+            get { return m_UnresolvedStore; }
+        }
+
         #region IDependencyLoader
         /// <summary>
         /// Writes the network's XML (its unresolved objects), the number of servers, then each
@@ -84,20 +89,6 @@ namespace ZalriLio.DependencyViewer.Engine
             });
         }
         #endregion IDependencyLoader
-
-        #region IDatabaseObjectWrapperRetriever
-        public IDatabaseObjectWrapper GetObjectByDependencyViewerID(long id)
-        {
-            return m_UnresolvedStore.GetObjectByDependencyViewerID(id) ?? GetMemberObjectByDependencyViewerID(id);
-        }
-        #endregion IDatabaseObjectWrapperRetriever
-
-        #region IUnresolvedObjectStoreProvider
-        public IUnresolvedObjectStore GetUnresolvedObjectStore()
-        {
-            return m_UnresolvedStore;
-        }
-        #endregion IUnresolvedObjectStoreProvider
 
         /// <summary>
         /// Resolves a four-part name: on its server when that server is in the model (a name with

@@ -121,6 +121,11 @@ namespace ZalriLio.DependencyViewer.Engine
             get { return m_Databases; }
         }
 
+        protected override AbstractUnresolvedObjectStore UnresolvedStore
+        {
+            get { return m_UnresolvedStore; }
+        }
+
         #region IDependencyLoader
         /// <summary>
         /// Writes the server's XML (connection properties and unresolved objects), the number of
@@ -137,20 +142,6 @@ namespace ZalriLio.DependencyViewer.Engine
             });
         }
         #endregion IDependencyLoader
-
-        #region IDatabaseObjectWrapperRetriever
-        public IDatabaseObjectWrapper GetObjectByDependencyViewerID(long id)
-        {
-            return m_UnresolvedStore.GetObjectByDependencyViewerID(id) ?? GetMemberObjectByDependencyViewerID(id);
-        }
-        #endregion IDatabaseObjectWrapperRetriever
-
-        #region IUnresolvedObjectStoreProvider
-        public IUnresolvedObjectStore GetUnresolvedObjectStore()
-        {
-            return m_UnresolvedStore;
-        }
-        #endregion IUnresolvedObjectStoreProvider
 
         /// <summary>
         /// Resolves a name with a database part against that database of this server: the objects
