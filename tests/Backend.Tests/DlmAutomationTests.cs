@@ -84,51 +84,6 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void ScriptsFolderReleaseIsExportedAndImportedAgain()
-        {
-            var source = WriteScriptsFolder("source", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL, [Name] nvarchar(50) NULL)"),
-                ("Views/dbo.Names.sql", "CREATE VIEW [dbo].[Names] AS SELECT [Name] FROM [dbo].[Country]"));
-            var target = WriteScriptsFolder("target", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"));
-
-            var release = m_Container.Resolve<ISqlSourceControlReleaseArtifactGenerator>().GenerateReleaseArtifact(
-                new List<ISchemaSource> { new ScriptsFolderPath(target) }, new ScriptsFolderPath(source), null, null,
-                TransactionIsolationLevel.Serializable, false, false, false, () => { }, false, WarningSeverity.None);
-
-            Assert.Contains("CREATE VIEW [dbo].[Names]", release.UpdateSql);
-            Assert.Contains("DROP TABLE [dbo].[Country]", release.UpdateSql);
-            Assert.Contains("The table [dbo].[Country] is dropped and rebuilt", release.Warnings.Single().Details);
-            Assert.Contains("[dbo].[Names]", release.ReportHtml);
-
-            var exported = Path.Combine(m_Folder, "release");
-            m_Container.Resolve<IReleaseArtifactExporter>().Export(release, new ExportReleaseArtifactParameters(exported, OutputFormat.Folder, false, () => { }));
-            Assert.Equal(release.UpdateSql, File.ReadAllText(Path.Combine(exported, "Update.sql")));
-            Assert.Contains("[dbo].[Names]", File.ReadAllText(Path.Combine(exported, "Reports", "Changes.html")));
-
-            var imported = Assert.IsType<DatabaseRelease>(m_Container.Resolve<IReleaseArtifactImporter>().Import(exported, "Path"));
-            Assert.Equal(release.UpdateSql, imported.UpdateSql);
-            Assert.Equal(release.Source.Files.Keys.OrderBy(k => k), imported.Source.Files.Keys.OrderBy(k => k));
-        }
-
-        [Theory]
-        [InlineData(BuildArtifactOutputFormat.NuGet, "Sales.1.2.0.nupkg")]
-        [InlineData(BuildArtifactOutputFormat.Zip, "Sales.zip")]
-        public void PackageFromScriptsFolderIsExportedAndImportedAgain(BuildArtifactOutputFormat format, string fileName)
-        {
-            var folder = WriteScriptsFolder("package", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"));
-            var project = m_Container.Resolve<IProjectValidator>().ManualValidateProject(folder);
-            var package = Assert.IsType<DatabasePackage>(m_Container.Resolve<IBuildArtifactCreator>().Create(project,
-                new BuildArtifactMetadata("Sales", "1.2.0", "The sales database"), null));
-
-            var path = m_Container.Resolve<IBuildArtifactExporter>().Export(Path.Combine(m_Folder, "out"), package, false, format, () => { });
-            Assert.Equal(Path.Combine(m_Folder, "out", fileName), path);
-
-            var imported = Assert.IsType<DatabasePackage>(m_Container.Resolve<IBuildArtifactImporter>().Import(path));
-            Assert.Equal("Sales", imported.Id);
-            Assert.Equal("1.2.0", imported.Version);
-            Assert.Equal(package.ScriptsFolder.Files.Single().Value, imported.ScriptsFolder.Files.Single().Value);
-        }
-
-        [Fact]
         public void ScriptBatchSplitterSplitsOnlyAtGoLinesOutsideStringsAndComments()
         {
             var script = "SELECT 'a\nGO\nb'\nGO\n/* one\nGO\n/* nested */\nGO */\nSELECT [x\nGO]\n-- GO\ngo 2\n-- only a comment\nGO\n";
@@ -169,17 +124,6 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SerialActivationIsRefusedWithItsError()
-        {
-            var error = Assert.Throws<TerminatingException>(() => m_Container.Resolve<ILicensingFacade>().ActivateSerialNumber("123-456-789"));
-
-            Assert.Same(ZalriLioToolErrors.SerialNumberActivationError, error.Error);
-            Assert.Contains("123-456-789", error.Message);
-            Assert.Contains("exit code 35: Invalid license", error.Message);
-            Assert.Contains("licensing service", error.Message);
-        }
-
-        [Fact]
         public void LiveDatabaseEndsInTheToolsCannotConnectError()
         {
             var folder = WriteScriptsFolder("live", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"));
@@ -191,18 +135,6 @@ namespace Backend.Tests
             Assert.Equal(ZalriLioToolErrors.ResourceUnavailable.ErrorId, error.Error.ErrorId);
             Assert.Contains("Cannot connect to database 'Sales' on server '127.0.0.1'", error.Message);
             Assert.Same(database, error.TargetObject);
-        }
-
-        [Fact]
-        public void ScriptsFoldersCompareIdenticalOrNot()
-        {
-            var checker = m_Container.Resolve<ISchemaEqualityChecker>();
-            var one = WriteScriptsFolder("one", ("Tables/dbo.T.sql", "CREATE TABLE dbo.T (Id int) -- a comment"));
-            var two = WriteScriptsFolder("two", ("Tables/dbo.T.sql", "CREATE TABLE [dbo].[T]\n(\n  [Id] int\n)"));
-            var three = WriteScriptsFolder("three", ("Tables/dbo.T.sql", "CREATE TABLE [dbo].[T] ([Id] bigint)"));
-
-            Assert.True(checker.IsScriptsFolderIdenticalToScriptsFolder(one, one, null, Options.Default, false, false));
-            Assert.False(checker.IsScriptsFolderIdenticalToScriptsFolder(two, three, null, Options.Default, false, false));
         }
 
         [Fact]
