@@ -140,7 +140,8 @@ namespace SQLCompare
 
         private static int Compare(Schema source, Schema target, IDictionary<string, string> switches, ISet<string> flags)
         {
-            var keys = source.Objects.Keys.Union(target.Objects.Keys).OrderBy(key => key, StringComparer.OrdinalIgnoreCase).ToList();
+            var keys = source.Objects.Keys.Union(target.Objects.Keys.Where(key => !flags.Contains("exclude:Additional") || source.Objects.ContainsKey(key)))
+                .OrderBy(key => key, StringComparer.OrdinalIgnoreCase).ToList();
             var differences = new List<XElement>();
             var different = 0;
             foreach (var key in keys)

@@ -121,13 +121,18 @@ namespace Backend.Tests
         public void ReleaseBetweenScriptsFoldersAbortsOnItsHighWarningByDefaultAndIsExportedAndImported()
         {
             var source = WriteScriptsFolder("source", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL, [Name] nvarchar(50) NULL)"));
-            var target = WriteScriptsFolder("target", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"));
+            var target = WriteScriptsFolder("target", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"),
+                ("Tables/dbo.OldAudit.sql", "CREATE TABLE [dbo].[OldAudit] ([Id] int NOT NULL)"));
 
             var aborted = Assert.ThrowsAny<RuntimeException>(() => Run("New-DlmDatabaseRelease", ("Source", source), ("Target", target)));
             Assert.StartsWith("AbortOnWarnings,", aborted.ErrorRecord.FullyQualifiedErrorId);
 
             var release = Assert.IsType<DatabaseRelease>(Run("New-DlmDatabaseRelease", ("Source", source), ("Target", target), ("AbortOnWarningLevel", "None")).Single().BaseObject);
             Assert.Contains("DROP TABLE [dbo].[Country]", release.UpdateSql);
+            Assert.Contains("DROP TABLE [dbo].[OldAudit]", release.UpdateSql);
+            var ignoringAdditional = Assert.IsType<DatabaseRelease>(Run("New-DlmDatabaseRelease", ("Source", source), ("Target", target), ("AbortOnWarningLevel", "None"), ("IgnoreAdditional", true)).Single().BaseObject);
+            Assert.Contains("DROP TABLE [dbo].[Country]", ignoringAdditional.UpdateSql);
+            Assert.DoesNotContain("[OldAudit]", ignoringAdditional.UpdateSql);
 
             var exported = Path.Combine(m_Folder, "release");
             Run("Export-DlmDatabaseRelease", ("InputObject", release), ("Path", exported));
