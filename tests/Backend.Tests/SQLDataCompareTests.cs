@@ -111,6 +111,15 @@ namespace Backend.Tests
                 File.ReadAllText(Path.Combine(m_B, "Data", "dbo.Country_Data.sql")));
             Assert.Equal(ColourData, File.ReadAllText(Path.Combine(m_B, "Data", "dbo.Colour_Data.sql")));
             Assert.Equal(63, Run("/scripts1:" + m_A, "/scripts2:" + m_B));
+
+            // A rowversion column is left out of the rows; rows in a table script are not the folder's data.
+            const string KeptTable = "CREATE TABLE [dbo].[Kept] ([Id] [int] NOT NULL PRIMARY KEY, [V] [nvarchar] (10) NULL, [RV] [rowversion])\nGO\n";
+            File.WriteAllText(Path.Combine(m_A, "Tables", "dbo.Kept.sql"), KeptTable);
+            File.WriteAllText(Path.Combine(m_A, "Data", "dbo.Kept_Data.sql"), "INSERT INTO [dbo].[Kept] ([Id], [V]) VALUES (2, N'b')\n");
+            File.WriteAllText(Path.Combine(m_B, "Tables", "dbo.Kept.sql"), KeptTable + "INSERT INTO [dbo].[Kept] ([Id], [V]) VALUES (1, N'a')\n");
+            Assert.Equal(0, Run("/scripts1:" + m_A, "/scripts2:" + m_B, "/sync"));
+            Assert.Equal(new[] { "INSERT INTO [dbo].[Kept] ([Id], [V]) VALUES (2, N'b')" }, File.ReadAllLines(Path.Combine(m_B, "Data", "dbo.Kept_Data.sql")));
+            Assert.Equal(63, Run("/scripts1:" + m_A, "/scripts2:" + m_B));
         }
 
         [Fact]

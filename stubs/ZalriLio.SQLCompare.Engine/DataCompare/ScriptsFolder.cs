@@ -1,7 +1,7 @@
 // Stand-in for the comparison engine's data comparison (SQL Data Compare's engine): a scripts
 // folder as a data source. Its scripts are parsed with ScriptDom: CREATE TABLE (and ALTER TABLE ADD
-// primary key) statements give the tables, columns and keys; INSERT ... VALUES statements give the
-// rows. Synchronizing rewrites the data scripts Data/<schema>.<table>_Data.sql.
+// primary key) statements give the tables, columns and keys; INSERT ... VALUES statements in a table's
+// data script Data/<schema>.<table>_Data.sql give its rows. Synchronizing rewrites those data scripts.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -98,7 +98,7 @@ namespace ZalriLio.SQLCompare.Engine.DataCompare
             foreach (ColumnDefinition column in create.Definition.ColumnDefinitions)
             {
                 var type = column.DataType as SqlDataTypeReference;
-                if (column.ComputedColumnExpression != null || (type != null && type.SqlDataTypeOption == SqlDataTypeOption.Timestamp))
+                if (column.ComputedColumnExpression != null || (type != null && (type.SqlDataTypeOption == SqlDataTypeOption.Timestamp || type.SqlDataTypeOption == SqlDataTypeOption.Rowversion)))
                 {
                     continue;
                 }
@@ -135,6 +135,10 @@ namespace ZalriLio.SQLCompare.Engine.DataCompare
             if (table == null)
             {
                 throw new InvalidDataException(string.Format("{0}({1}): the scripts folder has no CREATE TABLE script for the table {2}.", file, insert.StartLine, target.SchemaObject.BaseIdentifier.Value));
+            }
+            if (!string.Equals(file, Path.Combine("Data", table.FullName + "_Data.sql"), StringComparison.OrdinalIgnoreCase))
+            {
+                return;
             }
 
             IList<ColumnReferenceExpression> columns = insert.InsertSpecification.Columns;
