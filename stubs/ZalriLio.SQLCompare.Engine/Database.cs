@@ -139,10 +139,7 @@ namespace ZalriLio.SQLCompare.Engine
                 {
                     while (reader.Read())
                     {
-                        int referencing = reader.GetInt32(0);
-                        if (!reader.IsDBNull(1))
-                            DependenciesGraph.AddDependency(referencing, reader.GetInt32(1));
-                        AddDependencyName(referencing, new string[]
+                        AddExpressionDependency(reader.GetInt32(0), reader.IsDBNull(1) ? (int?)null : reader.GetInt32(1), new string[]
                         {
                             reader.IsDBNull(5) ? null : reader.GetString(5),
                             reader.IsDBNull(4) ? null : reader.GetString(4),
@@ -322,6 +319,18 @@ namespace ZalriLio.SQLCompare.Engine
         private void AddField(ViewTableSuperClass parent, string name)
         {
             parent.Fields.Add(new Field(this, parent.FullyQualifiedName, name));
+        }
+
+        /// <summary>
+        /// One sys.sql_expression_dependencies row: the referenced object's parents in the graph are the
+        /// objects that depend on it (as the dependency viewer reads them), and the referencing object
+        /// keeps the referenced name (last part first).
+        /// </summary>
+        internal void AddExpressionDependency(int referencing, int? referenced, string[] referencedName)
+        {
+            if (referenced.HasValue)
+                DependenciesGraph.AddDependency(referenced.Value, referencing);
+            AddDependencyName(referencing, referencedName);
         }
 
         private void AddDependencyName(int objectId, string[] parts)

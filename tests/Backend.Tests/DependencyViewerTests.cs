@@ -6,6 +6,8 @@ using System.Xml;
 using Xunit;
 using ZalriLio.DependencyViewer.Engine;
 using ZalriLio.DependencyViewer.Engine.Reporting;
+using ZalriLio.Util;
+using Model = ZalriLio.SQLCompare.Engine;
 
 namespace Backend.Tests
 {
@@ -110,6 +112,34 @@ namespace Backend.Tests
                 XmlNode server = report.DocumentElement.SelectSingleNode("*[Name='alpha']");
                 Assert.NotNull(server);
                 Assert.Contains("2016", server.InnerText);
+            }
+        }
+
+        [Fact]
+        public void Dependencies_AViewOverATableDependsOnTheTable_StandardAndParsedMerged()
+        {
+            // The model a registration reads: a view (id 2) whose catalog row references a table (id 1).
+            var model = new Model.Database();
+            model.Tables.Add(new Model.Table(model, "dbo", "Orders") { SysobjectID = 1 });
+            model.Views.Add(new Model.View(model, "dbo", "OrderList") { SysobjectID = 2 });
+            model.AddExpressionDependency(2, 1, new[] { "Orders", "dbo", null, null });
+            ConnectionProperties conn = KnownConnection("alpha", "DependencyDirection");
+            SqlCompareDatabaseCache.GetInstance().GetDatabaseFor(conn).SetDatabase(model);
+
+            using (var engine = new DependencyViewerEngine())
+            {
+                IServer server = engine.Network.CreateAndAddServer(conn);
+                var database = new DefaultDatabase(engine, conn, TriState.False);
+                database.SetServer(server);
+                server.Databases.AddDatabase(database);
+                engine.LoadObjects(LoadBehaviour.NotLoadedOnly);
+                engine.ResolveStandardDependencies(LoadBehaviour.NotLoadedOnly);
+                engine.ResolveParsedDependencies(LoadBehaviour.NotLoadedOnly);
+
+                var objects = engine.GetDatabaseObjects().Cast<IDatabaseObjectWrapper>().ToList();
+                IDependency dependency = Assert.Single(objects.Single(o => o.ShortName == "OrderList").OutgoingDependencies.Cast<IDependency>());
+                Assert.Equal("Orders", dependency.Target.ShortName);
+                Assert.Empty(objects.Single(o => o.ShortName == "Orders").OutgoingDependencies);
             }
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the comparison engine's DependenciesGraph (ZalriLio.SQLCompare.Engine.Model.Dependencies):
-// which object ids each object refers to, as the catalog's expression dependencies record them.
+// per object id, the ids of the objects that refer to it (its parents), from the catalog's expression dependencies.
 
 using System.Collections;
 using System.Collections.Generic;
@@ -10,16 +10,16 @@ namespace ZalriLio.SQLCompare.Engine.Model.Dependencies
     {
         private readonly Dictionary<int, ArrayList> m_Parents = new Dictionary<int, ArrayList>();
 
-        public void AddDependency(int objectId, int referencedId)
+        public void AddDependency(int objectId, int parentId)
         {
             ArrayList parents;
             if (!m_Parents.TryGetValue(objectId, out parents))
                 m_Parents[objectId] = parents = new ArrayList();
-            if (!parents.Contains(referencedId))
-                parents.Add(referencedId);
+            if (!parents.Contains(parentId))
+                parents.Add(parentId);
         }
 
-        /// <summary>The ids <paramref name="objectId"/> refers to directly, or null for none.</summary>
+        /// <summary>The ids of the objects that refer to <paramref name="objectId"/> directly, or null for none.</summary>
         public IList GetShallowParents(int objectId)
         {
             ArrayList parents;
