@@ -50,7 +50,7 @@ namespace DependencyViewerExample
                 }
 
                 string report = Path.Combine(Path.GetTempPath(), "dependencies.xml");
-                new XmlReporter().Report(engine, report);
+                new XmlReporter { IncludeOnlySelected = false }.Report(engine, report);
                 string model = Path.Combine(Path.GetTempPath(), "dependencies.dvm");
                 using (FileStream output = File.Create(model))
                     engine.Save(output);
