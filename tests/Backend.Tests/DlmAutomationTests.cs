@@ -22,6 +22,8 @@ using ZalriLio.DLMAutomation.Compare.SchemaTesting;
 using ZalriLio.DLMAutomation.Compare.SchemaTesting.Export;
 using ZalriLio.DLMAutomation.Compare.SchemaValidation;
 using ZalriLio.DLMAutomation.Compare.Validation;
+using ZalriLio.DLMAutomation.MsBuild;
+using ZalriLio.DLMAutomation.ReadyRoll.Project;
 using ZalriLio.DLMAutomation.Shared.Domain;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.Errors.Reporting;
@@ -194,6 +196,30 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void MigrationsProjectBuildWithUnreachableShadowEndsInTheSchemaValidationErrorAndCleanRemovesItsOutput()
+        {
+            var folder = WriteScriptsFolder("migrations", ("Shop.sqlproj", "<Project><PropertyGroup><DSP>Microsoft.Data.Tools.Schema.Sql.Sql140DatabaseSchemaProvider</DSP>" +
+                "<DeployOnceSubFolder>Migrations</DeployOnceSubFolder></PropertyGroup><Import Project=\"$(ReadyRollTargetsPath)\" /></Project>"),
+                ("Migrations/0001_Customer.sql", "-- <Migration ID=\"11111111-1111-1111-1111-111111111111\" />\nCREATE TABLE dbo.Customer (Id int NOT NULL)"),
+                ("bin/Output/Shop_Package.sql", "-- an earlier build"));
+            var project = Path.Combine(folder, "Shop.sqlproj");
+            var log = new WarningLog();
+            using (var scope = m_Container.BeginLifetimeScope(b => b.RegisterInstance<ILog>(log)))
+            {
+                var properties = scope.Resolve<ReadyRollProjectPropertiesBuilder>().WithShadowServer("127.0.0.1,1").WithShadowName("Shop_Shadow")
+                    .WithShadowUserName("sa").WithShadowPassword("pw").WithBackupShadowDatabase(false).WithBuildArtifacts().Build();
+                var runner = scope.Resolve<IMsBuildTaskRunner>();
+
+                var error = Assert.Throws<TerminatingException>(() => runner.PerformBuild(project, properties));
+                Assert.Same(CoreErrors.SchemaValidationError, error.Error);
+                Assert.Contains(log.Warnings, w => w.Contains("ERROR") && w.Contains("error occurred while establishing a connection to SQL Server"));
+
+                runner.PerformClean(project, properties);
+                Assert.False(Directory.Exists(Path.Combine(folder, "bin", "Output")));
+            }
+        }
+
+        [Fact]
         public void ScriptsFoldersCompareIdenticalOrNot()
         {
             var checker = m_Container.Resolve<ISchemaEqualityChecker>();
@@ -228,6 +254,29 @@ namespace Backend.Tests
                 File.WriteAllText(path, file.Sql);
             }
             return folder;
+        }
+
+        private sealed class WarningLog : ILog
+        {
+            public List<string> Warnings { get; } = new List<string>();
+
+            public void Debug(string text)
+            {
+            }
+
+            public void Verbose(string text)
+            {
+            }
+
+            public void Info(string text)
+            {
+            }
+
+            public void Warning(string text) => Warnings.Add(text);
+
+            public void Progress(string activity, string status, int percentComplete)
+            {
+            }
         }
 
         private sealed class NullLog : ILog
