@@ -87,7 +87,8 @@ namespace Backend.Tests
         [Fact]
         public void PackageIsExportedImportedAndPublishedToTheFeedAndTheDashboard()
         {
-            var folder = WriteScriptsFolder("source", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"));
+            var folder = WriteScriptsFolder("source", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int NOT NULL)"),
+                ("Stored Procedures/dbo.GetCountry.sql", "CREATE PROCEDURE [dbo].[GetCountry] AS SELECT [Id] FROM [dbo].[Country]"));
             var validated = Run("New-DlmManualDatabaseSchemaValidation", ("InputObject", folder)).Single();
             var package = Run("New-DlmDatabasePackage", ("InputObject", validated), ("PackageId", "Sales"), ("PackageVersion", "1.2.0")).Single();
 
@@ -95,8 +96,9 @@ namespace Backend.Tests
             {
                 var exported = Path.Combine(m_Folder, format);
                 Run("Export-DlmDatabasePackage", ("InputObject", package), ("Path", exported), ("OutputFormat", format));
-                var imported = Assert.IsAssignableFrom<IBuildArtifact>(Run("Import-DlmDatabasePackage", ("Path", Path.Combine(exported, file))).Single().BaseObject);
+                var imported = Assert.IsType<DatabasePackage>(Run("Import-DlmDatabasePackage", ("Path", Path.Combine(exported, file))).Single().BaseObject);
                 Assert.Equal(("Sales", "1.2.0"), (imported.Id, imported.Version));
+                Assert.Equal(new[] { "Stored Procedures/dbo.GetCountry.sql", "Tables/dbo.Country.sql" }, imported.ScriptsFolder.Files.Keys.OrderBy(k => k));
             }
 
             var feedFolder = Path.Combine(m_Folder, "feed");

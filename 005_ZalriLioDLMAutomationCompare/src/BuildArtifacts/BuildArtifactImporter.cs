@@ -99,7 +99,7 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts
 
             using (var tempFolder = _temporaryFolderFactory.CreateFolder())
             {
-                _zipper.ExtractToDirectory(packageFilePath, tempFolder.FullPath);
+                package.ExtractContents(new global::NuGet.PhysicalFileSystem(tempFolder.FullPath), ".");
                 // The artifact is built while the temporary folder still exists, because its
                 // contents are read from disk during that call.
                 return CreateBuildArtifactFromFolder(packageFilePath, tempFolder, metadata);
