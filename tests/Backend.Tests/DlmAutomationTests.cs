@@ -22,6 +22,8 @@ using ZalriLio.DLMAutomation.Compare.SchemaTesting;
 using ZalriLio.DLMAutomation.Compare.SchemaTesting.Export;
 using ZalriLio.DLMAutomation.Compare.SchemaValidation;
 using ZalriLio.DLMAutomation.Compare.Validation;
+using ZalriLio.DLMAutomation.MsBuild;
+using ZalriLio.DLMAutomation.ReadyRoll.Project;
 using ZalriLio.DLMAutomation.Shared.Domain;
 using ZalriLio.DLMAutomation.Shared.Errors;
 using ZalriLio.DLMAutomation.Shared.Errors.Reporting;
@@ -45,6 +47,7 @@ namespace Backend.Tests
     public class DlmAutomationTests : IDisposable
     {
         private readonly string m_Folder = Path.Combine(Path.GetTempPath(), "DlmAutomationTests-" + Guid.NewGuid().ToString("N"));
+        private readonly WarningLog m_Log = new WarningLog();
         private readonly IContainer m_Container;
 
         public DlmAutomationTests()
@@ -55,7 +58,7 @@ namespace Backend.Tests
             // manager of the module's assembly (here the tests', for its App.config) and a log.
             builder.RegisterModule<CompareModule>();
             builder.RegisterInstance(new DefaultConfigurationManager(typeof(DlmAutomationTests).Assembly)).As<IConfigurationManager>();
-            builder.RegisterInstance<ILog>(new NullLog());
+            builder.RegisterInstance<ILog>(m_Log);
             m_Container = builder.Build();
         }
 
@@ -138,6 +141,25 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void MigrationsProjectBuildWithUnreachableShadowEndsInTheSchemaValidationErrorAndCleanRemovesItsOutput()
+        {
+            var folder = WriteScriptsFolder("migrations", ("Shop.sqlproj", "<Project><PropertyGroup><DSP>Microsoft.Data.Tools.Schema.Sql.Sql140DatabaseSchemaProvider</DSP>" +
+                "<DeployOnceSubFolder>Migrations</DeployOnceSubFolder></PropertyGroup><Import Project=\"$(ReadyRollTargetsPath)\" /></Project>"),
+                ("Migrations/0001_Customer.sql", "-- <Migration ID=\"11111111-1111-1111-1111-111111111111\" />\nCREATE TABLE dbo.Customer (Id int NOT NULL)"),
+                ("bin/Output/Shop_Package.sql", "-- an earlier build"));
+            var project = Path.Combine(folder, "Shop.sqlproj");
+            var properties = m_Container.Resolve<ReadyRollProjectPropertiesBuilder>().WithShadowServer("127.0.0.1,1").WithShadowName("Shop_Shadow")
+                .WithShadowUserName("sa").WithShadowPassword("pw").WithBackupShadowDatabase(false).WithBuildArtifacts().Build();
+            var runner = m_Container.Resolve<IMsBuildTaskRunner>();
+
+            var error = Assert.Throws<TerminatingException>(() => runner.PerformBuild(project, properties));
+            Assert.Same(CoreErrors.SchemaValidationError, error.Error);
+            Assert.Contains(m_Log.Warnings, w => w.Contains("ERROR") && w.Contains("error occurred while establishing a connection to SQL Server"));
+
+            runner.PerformClean(project, properties);
+            Assert.False(Directory.Exists(Path.Combine(folder, "bin", "Output")));
+        }
+
         public void StaticDataTablesAreFoundFromTheDataScriptsOfAFolderOnDisk()
         {
             var folder = WriteScriptsFolder("static", ("Tables/dbo.Country.sql", "CREATE TABLE [dbo].[Country] ([Id] int)"),
@@ -162,8 +184,10 @@ namespace Backend.Tests
             return folder;
         }
 
-        private sealed class NullLog : ILog
+        private sealed class WarningLog : ILog
         {
+            public List<string> Warnings { get; } = new List<string>();
+
             public void Debug(string text)
             {
             }
@@ -176,9 +200,7 @@ namespace Backend.Tests
             {
             }
 
-            public void Warning(string text)
-            {
-            }
+            public void Warning(string text) => Warnings.Add(text);
 
             public void Progress(string activity, string status, int percentComplete)
             {
