@@ -57,7 +57,7 @@ namespace ZalriLio.DLMAutomation.PowerShell
             // A cmdlet taking pipeline input only has its parameter values in ProcessRecord, so
             // this flag moves logging and usage reporting there.
             _hasPipelineParameter = parameters
-                .Select(mi => mi.GetCustomAttribute<ParameterAttribute>())
+                .SelectMany(mi => mi.GetCustomAttributes<ParameterAttribute>())
                 .Any(pa => pa.ValueFromPipeline || pa.ValueFromPipelineByPropertyName);
 
             // Member names must match the keys returned by GetAllParametersWithValuesForLogging,
