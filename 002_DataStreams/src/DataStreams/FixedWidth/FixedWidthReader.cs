@@ -392,7 +392,6 @@ namespace DataStreams.FixedWidth
 				if (rec.length > 0)
 				{
 					moreEols = true;
-					char prevChar = '\0';
 					do
 					{
 						if (rec.position == rec.length)
@@ -402,15 +401,12 @@ namespace DataStreams.FixedWidth
 						else
 						{
 							char curChar = rec.chars[rec.position];
-							// A single line break is consumed only after a non-newline character,
-							// so "\r\n" counts as one end of line while "\n\n" leaves the second
-							// newline in the buffer, where it becomes the start of the next
-							// record.
-							if ((curChar == '\n' && prevChar != '\n') || (curChar == '\r' && prevChar != '\n' && prevChar != '\r'))
+							// Every consecutive line break character is consumed, so "\r\n" pairs
+							// and blank lines never become the start of the next record.
+							if (curChar == '\n' || curChar == '\r')
 							{
 								rec.position++;
 								rec.recordStart = rec.position;
-								prevChar = curChar;
 								moreEols = true;
 							}
 							else
