@@ -349,7 +349,7 @@ namespace DataStreams.FixedWidth
 				{
 					encoding = null;
 				}
-				if (initialized)
+				if (disposing && initialized)
 				{
 					// Disposing the writer also disposes the TextWriter that was passed in or
 					// created by the constructor.
