@@ -204,11 +204,11 @@ namespace ZalriLio.DependencyViewer.Engine
 
 			m_IsCaseSensitiveInstance = (TriState) Enum.Parse(typeof(TriState), reader.ReadElementString(ELEMENT_CASESENSITIVE));
 
-			// The hashcode and flag are restored exactly as saved. If the flag was True, the
-			// object is immutable at once and the call below does no work. If it was False, the
-			// call below computes the hash, which may connect to the server.
-			m_Hashcode = Int32.Parse(reader.ReadElementString(ELEMENT_HASHCODE));
-			m_HasCalculatedHashcode = Boolean.Parse(reader.ReadElementString(ELEMENT_HASCALCULATEDHASHCODE));
+			// The saved hashcode and flag are read but not used, since string hashcodes can
+			// differ between processes. The call below computes the hash afresh, which may
+			// connect to the server if case sensitivity is unknown.
+			reader.ReadElementString(ELEMENT_HASHCODE);
+			reader.ReadElementString(ELEMENT_HASCALCULATEDHASHCODE);
 
 			reader.ReadEndElement();
 
@@ -394,8 +394,8 @@ namespace ZalriLio.DependencyViewer.Engine
 			writer.WriteElementString(ELEMENT_SQLSERVERVERSION, m_Version.ToString());
 			writer.WriteElementString(ELEMENT_CULTURELCID, Culture.LCID.ToString());
 			writer.WriteElementString(ELEMENT_CASESENSITIVE, m_IsCaseSensitiveInstance.ToString());
-			// The hashcode and its flag are saved so that a reloaded object can compare equal to
-			// live ones without querying the server again.
+			// The hashcode and its flag are still written to keep the format; a reloaded object
+			// computes its own hashcode.
 			writer.WriteElementString(ELEMENT_HASHCODE, m_Hashcode.ToString());
 			writer.WriteElementString(ELEMENT_HASCALCULATEDHASHCODE, m_HasCalculatedHashcode.ToString());
 
@@ -610,7 +610,7 @@ namespace ZalriLio.DependencyViewer.Engine
 				try
 				{
 					rdr = cmd.ExecuteReader();
-					if (rdr.NextResult())
+					if (rdr.Read())
 					{
 						int ordinal = -1;
 						int count = rdr.FieldCount;
