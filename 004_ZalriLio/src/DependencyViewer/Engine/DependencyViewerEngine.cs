@@ -27,16 +27,7 @@ namespace ZalriLio.DependencyViewer.Engine
 
             // The network's loading and resolution events are re-raised as this loader's own
             // events, so clients subscribe once on the engine and never on the network.
-            m_Network.ObjectLoadingStarted += HandleObjectLoadingStarted;
-            m_Network.ObjectLoadingFinished += HandleObjectLoadingFinished;
-            m_Network.ObjectLoadingFailed += HandleObjectLoadingFailed;
-            m_Network.StandardResolutionStarted += HandleStandardResolutionStarted;
-            m_Network.StandardResolutionFinished += HandleStandardResolutionFinished;
-            m_Network.StandardResolutionFailed += HandleStandardResolutionFailed;
-            m_Network.ParsedResolutionStarted += HandleParsedResolutionStarted;
-            m_Network.ParsedResolutionFinished += HandleParsedResolutionFinished;
-            m_Network.ParsedResolutionFailed += HandleParsedResolutionFailed;
-            m_Network.Status += HandleStatus;
+            AttachNetworkHandlers();
 
             // Temporary files belong to the engine and are released in Dispose before the network
             // is disposed.
@@ -54,12 +45,26 @@ namespace ZalriLio.DependencyViewer.Engine
             // it with one read from the decompressed stream.
             using (CustomZlibDeompressor inflater = new CustomZlibDeompressor(source))
             {
-                // Handlers attached in the chained constructor stay on the first network, not this
-                // one, so events raised by the restored network do not reach the engine's
-                // handlers.
+                // Handlers attached in the chained constructor stay on the first network, so the
+                // engine's handlers are attached to the restored network here as well.
                 m_Network = new Network(this, inflater);
             }
+            AttachNetworkHandlers();
             ((Network)m_Network).FixupDependencies();
+        }
+
+        private void AttachNetworkHandlers()
+        {
+            m_Network.ObjectLoadingStarted += HandleObjectLoadingStarted;
+            m_Network.ObjectLoadingFinished += HandleObjectLoadingFinished;
+            m_Network.ObjectLoadingFailed += HandleObjectLoadingFailed;
+            m_Network.StandardResolutionStarted += HandleStandardResolutionStarted;
+            m_Network.StandardResolutionFinished += HandleStandardResolutionFinished;
+            m_Network.StandardResolutionFailed += HandleStandardResolutionFailed;
+            m_Network.ParsedResolutionStarted += HandleParsedResolutionStarted;
+            m_Network.ParsedResolutionFinished += HandleParsedResolutionFinished;
+            m_Network.ParsedResolutionFailed += HandleParsedResolutionFailed;
+            m_Network.Status += HandleStatus;
         }
 
         /// <summary>
@@ -474,10 +479,12 @@ namespace ZalriLio.DependencyViewer.Engine
                         {
                             if (wrapper.IsUnresolvedReference)
                             {
-                                // This Add has no Contains check, so it throws if a target of an
-                                // earlier wrapper in the same pass is also held directly by a
-                                // later database.
-                                refUnWrappers.Add(wrapper, wrapper);
+                                // A wrapper already added as a target of an earlier wrapper in
+                                // the same pass is not added again.
+                                if (!refUnWrappers.Contains(wrapper))
+                                {
+                                    refUnWrappers.Add(wrapper, wrapper);
+                                }
                             }
                             else
                             {
