@@ -199,13 +199,16 @@ namespace ZalriLio.DependencyViewer.Engine
             // the result do not affect this collection.
             if (MessageCategory.All == category) return this;
             var result = new Messages();
-            result.m_Threshold = m_Threshold;
-            // Reads m_AllMessages without taking the lock.
-            foreach (Message m in m_AllMessages)
+            lock (SyncRoot)
             {
-                if (m.MatchesCategory(category))
+                result.m_Threshold = m_Threshold;
+                // Reads m_AllMessages while holding the lock.
+                foreach (Message m in m_AllMessages)
                 {
-                    result.m_AllMessages.Add(m);
+                    if (m.MatchesCategory(category))
+                    {
+                        result.m_AllMessages.Add(m);
+                    }
                 }
             }
             result.FilterFromAllMessages();
