@@ -143,11 +143,11 @@ namespace ZalriLio.Util
         {
             if (disposing)
             {
-                // A second Dispose throws instead of doing nothing, so the frame is written to the
-                // output stream exactly once.
+                // A second Dispose does nothing, so the frame is written to the output stream
+                // exactly once.
                 if (m_Disposed)
                 {
-                    throw new ObjectDisposedException("CustomZlibCompressor");
+                    return;
                 }
                 m_Disposed = true;
                 // The compressor must be disposed before ToArray, so that its final block is in
