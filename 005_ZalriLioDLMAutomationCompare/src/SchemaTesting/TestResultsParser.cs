@@ -39,9 +39,9 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting
         private string GetMessage(XElement testCase)
         {
             // Every descendant of the case is read, and an element without a message attribute
-            // throws before the null check applies.
+            // is skipped by the null check.
             var messages = from msg in testCase.Descendants()
-                           let value = msg.Attribute("message").Value
+                           let value = (string)msg.Attribute("message")
                            where value != null
                            select value;
 
