@@ -19,13 +19,13 @@ namespace ZalriLio.DLMAutomation.Shared.Extensions
         }
 
         /// <summary>
-        /// Prefers AssemblyFileVersion. Without it, exactly one AssemblyVersion attribute is
-        /// required, or Single throws.
+        /// Prefers AssemblyFileVersion. Without it, the version from the assembly name is
+        /// returned.
         /// </summary>
         public static string GetFileVersion(this Assembly assembly)
         {
             return assembly.FirstValueOrDefault<AssemblyFileVersionAttribute, string>(attr => attr.Version) ??
-                   assembly.SingleValue<AssemblyVersionAttribute, string>(attr => attr.Version);
+                   assembly.GetName().Version.ToString();
         }
 
         public static string GetProductName(this Assembly assembly)
