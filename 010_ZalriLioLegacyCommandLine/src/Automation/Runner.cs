@@ -85,6 +85,7 @@ namespace ZalriLio.Legacy.CommandLine.Automation
 			if (process.WaitForExit(timeout))
 			{
 				// Process completed without timing out
+				process.WaitForExit();
 				return;
 			}
 
@@ -108,6 +109,7 @@ namespace ZalriLio.Legacy.CommandLine.Automation
 
 			// Failed try to close at all
 			process.Kill();
+			process.WaitForExit();
 		}
 
 		private void OutputDataReceived(object sender, DataReceivedEventArgs e)
