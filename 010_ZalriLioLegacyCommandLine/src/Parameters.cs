@@ -566,7 +566,7 @@ namespace ZalriLio.Legacy.CommandLine {
 
 				object val = null;
 
-				if(spec != null && !m_Parameters.TryGetValue(param, out val) && spec.HasDefault) {
+				if(!m_Parameters.TryGetValue(param, out val) && spec != null && spec.HasDefault) {
 					val = spec.Default;
 				}
 
@@ -1019,7 +1019,10 @@ namespace ZalriLio.Legacy.CommandLine {
 			}
 
 			foreach (KeyValuePair<string, object> val in m_Parameters) {
-				var spec = m_Spec.Arguments[val.Key];
+				ArgumentMetaDefinition spec;
+				if(!m_Spec.Arguments.TryGetValue(val.Key, out spec)) {
+					continue;
+				}
 				if(spec.IsDeprecated) {
 					Logger.Warn( spec.GetChildElementText("additionalText"));
 				}
@@ -1331,9 +1334,13 @@ namespace ZalriLio.Legacy.CommandLine {
 						if(obj is ICollection){
 							builder.Append(">\n");
 							foreach(object o in (ICollection) obj) {
-								builder.Append("        <value>");
-								builder.Append(o.ToString());
-								builder.Append("</value>\n");
+								// A compound occurrence is a list of parts, and each part is written as a value.
+								ICollection parts = o as ICollection;
+								foreach(object p in (parts ?? new object[] { o })) {
+									builder.Append("        <value>");
+									builder.Append(p.ToString());
+									builder.Append("</value>\n");
+								}
 							}
 							builder.Append("    </");
 							builder.Append(arg);
@@ -1373,12 +1380,19 @@ namespace ZalriLio.Legacy.CommandLine {
 						foreach(object o in collection) {
 							if(o != null) {
 								include = o.ToString();
+								int split = include.IndexOf(":");
+								if(split < 0) {
+									builder.Append("    <include>");
+									builder.Append(include);
+									builder.Append("</include>\n");
+									continue;
+								}
 								builder.Append("    <include objecttype=\"");
-								// Each stored include is assumed to hold "objecttype:matches" and
-								// is split at the first ':'.
-								builder.Append(include.Substring(0, include.IndexOf(":")));
+								// An include holding "objecttype:matches" is split at the first ':'.
+								// Any other text is written as inner text.
+								builder.Append(include.Substring(0, split));
 								builder.Append("\" matches=\"");
-								builder.Append(include.Substring(include.IndexOf(":") + 1));
+								builder.Append(include.Substring(split + 1));
 								builder.Append("\"/>\n");
 							}
 						}
