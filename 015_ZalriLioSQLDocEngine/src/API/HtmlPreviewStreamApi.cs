@@ -39,11 +39,11 @@ namespace ZalriLio.SQLDoc.Engine.API
 
             var serializedException = ExceptionSerialization.Serialize(exception);
             // The error page is a template file next to the assembly; its placeholders are filled
-            // by plain string replacement, so the message is inserted without escaping.
+            // by plain string replacement, so the message is escaped before it is inserted.
             return APIResponse.Failure(File.ReadAllText(GetProgressErrorFile(c_ErrorPageName).LocalPath, Encoding.UTF8)
                 .Replace("{{reportUri}}", m_Engine.UriHelper.UriForErrorSubmission().ToString())
                 .Replace("{{exceptionData}}", serializedException)
-                .Replace("{{exceptionMessage}}", exception.Message));
+                .Replace("{{exceptionMessage}}", ToHtmlEscapedString(exception.Message ?? string.Empty)));
         }
 
         public APIResponse GetDatabaseCollection(Project.DatabaseCollection databaseCollection)
@@ -121,20 +121,30 @@ namespace ZalriLio.SQLDoc.Engine.API
             if (expand)
             {
                 var preregistrationTask = m_Engine.DatabaseManager.RegisterDatabase(projectItem.DatabaseName, new BasicCancellable())
-                    .ContinueWith(_ =>
+                    .ContinueWith(t =>
                     {
+                        if (t.IsFaulted)
+                        {
+                            s_Log.Error("Could not register database " + databaseName, t.Exception);
+                            if (callbacks != null)
+                                callbacks.UpdateStatusText("Database registration failed.");
+                            return false;
+                        }
                         if (callbacks != null)
                             callbacks.UpdateStatusText("Calculating \"Used By\" dependencies...");
                         // ensure all dependencies have run
                         m_Engine.DependencyViewerManager.ResolveDependencies(false);
+                        return true;
                     });
                 if (callbacks != null)
                 {
                     // The completion callback is chained to the continuation that resolves
                     // dependencies, so it fires only after the "Used By" data has been calculated.
-                    preregistrationTask.ContinueWith(_ =>
-                        callbacks.RegistrationCompleted(renderContext.UriHelper.UriForDatabase(null, databaseName))
-                        );
+                    preregistrationTask.ContinueWith(t =>
+                    {
+                        if (!t.IsFaulted && !t.IsCanceled && t.Result)
+                            callbacks.RegistrationCompleted(renderContext.UriHelper.UriForDatabase(null, databaseName));
+                    });
                 }
 
                 return APIResponse.RedirectToGet(renderContext.UriHelper.UriForDatabase(null, databaseName).ToString());
