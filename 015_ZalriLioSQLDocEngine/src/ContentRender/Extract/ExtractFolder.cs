@@ -101,7 +101,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                 if (node is FolderNode)
                     sections = new ExtractFolder(Render, (FolderNode) node).GetSections();
                 else if (node is TypedListNode)
-                    sections = new ExtractListOfObjects(Render, (TypedListNode) node).GetSections(Node);
+                    sections = new ExtractListOfObjects(Render, (TypedListNode) node).GetSections((TypedListNode) node);
                 else
                     throw new InvalidOperationException();
 
@@ -109,7 +109,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                 // below change that child's sets in place.
                 if (results == null)
                     results = sections;
-                else
+                else if (sections != null)
                     MergeSections(results, sections, union: false);
             }
 
