@@ -836,7 +836,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                     {
                         if (pair.Value.DatabaseObject.ShortName == typename)
                         {
-                            result = pair.Value;
+                            result = pair.Key;
                             count++;
                             if (count > 1)
                             {
