@@ -21,9 +21,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Model
 
         public bool Equals(ITagged other)
         {
-            // Only a TaggedEditableDescription on the other side can match, so two toggles or two
-            // dropdowns never compare equal.
-            var otherTagged = other as TaggedEditableDescription;
+            // Any option editor with the same tag, Uri and value matches.
+            var otherTagged = other as TaggedOptionBase;
             return otherTagged != null
                 && otherTagged.Tag == Tag
                 && otherTagged.Uri == Uri
