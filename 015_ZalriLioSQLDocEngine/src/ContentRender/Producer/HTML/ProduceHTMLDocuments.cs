@@ -77,7 +77,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML
             string pathToResources = m_Render.IsPreview ? m_Render.PathToResources : pathToRoot;
 
             Content content = Content.New(new TaggedNode(node));
-            new ProduceHTML(m_Render, pathToRoot, pathToResources).Produce(content, writer);
+            new ProduceHTML(m_Render, pathToResources, pathToRoot).Produce(content, writer);
         }
 
         void DoNode(Content content)
