@@ -212,9 +212,9 @@ SERVERPROPERTY('instancedefaultlogpath') AS [logpath]";
                 {
                     while (reader.Read())
                     {
-                        // GetString throws if description or created_by is NULL.
+                        // GetString throws if created_by is NULL. A NULL description is read as an empty string.
                         var thisAssembly = new TrustedAssembly(reader.GetSqlBytes(0).Value,
-                                reader.GetString(1),
+                                reader.IsDBNull(1) ? "" : reader.GetString(1),
                                 reader.GetDateTime(2),
                                 reader.GetString(3));
                         trustedAssemblies.Add(thisAssembly);
@@ -749,7 +749,8 @@ WHERE  sys.databases.name=@databaseName";
                 if (serverVersion != null && serverVersion.Major == SQL_SERVER_2000)
                 {
                     sqlbfInfo = @"SELECT groupname, sysfiles.name,sysfiles.filename, sysfiles.size,
-(CASE WHEN sysfilegroups.groupid IS NULL THEN 'log' ELSE 'rows' END) AS type_desc
+(CASE WHEN sysfilegroups.groupid IS NULL THEN 'log' ELSE 'rows' END) AS type_desc, sysfiles.maxsize, sysfiles.growth,
+CAST(CASE WHEN (sysfiles.status & 0x100000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_percent_growth
 FROM sysfiles
 LEFT OUTER JOIN sysfilegroups	ON (sysfilegroups.groupid = sysfiles.groupid)";
                 }
