@@ -20,7 +20,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Tagging
         public static readonly Tags ProjectAuthor = New("projectAuthor");
         public static readonly Tags MethodSignature = New("methodSignature");
         public static readonly Tags Title = New("Title");
-        public static readonly Tag Wrapper = New("wrap");
+        public static readonly Tags Wrapper = New("wrap");
         /// <summary>
         /// Tags built with Node.New are children of Node, so IsA(Node) is true for every entry
         /// below.
