@@ -17,7 +17,10 @@ namespace ZalriLio.SQLDoc.Engine.Descriptions
             m_Deprecated = deprecated;
             // The base constructor refreshes only the current address, so the deprecated one is
             // refreshed here.
-            UpdateExtendedPropertyInfo(props, m_Deprecated);
+            if (props != null)
+            {
+                UpdateExtendedPropertyInfo(props, m_Deprecated);
+            }
         }
 
         public override string Text
