@@ -85,16 +85,17 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
         {
             foreach (var fileInfo in projectFilesToParse)
             {
+                TSqlScript tSqlScript;
+                bool haveChanges;
                 using (var streamReader = new StreamReader(fileInfo.FullName))
                 {
                     Log.Debug($"Parsing Model Definition to ensure validity '{fileInfo.Name}'...");
-                    TSqlScript tSqlScript;
                     // The true argument and the parse results decide if a rewrite is needed. A
                     // file is rewritten only when making it rerunnable changed it.
-                    var haveChanges = _rerunnableTransactSqlScriptParser.MakeScriptRerunnable(streamReader, sqlDsp, true, out tSqlScript);
-                    if (haveChanges)
-                        _transactSqlWriter.WriteFragmentToFile(tSqlScript, fileInfo);
+                    haveChanges = _rerunnableTransactSqlScriptParser.MakeScriptRerunnable(streamReader, sqlDsp, true, out tSqlScript);
                 }
+                if (haveChanges)
+                    _transactSqlWriter.WriteFragmentToFile(tSqlScript, fileInfo);
                 // This line is logged for every parsed file, even when nothing was rewritten.
                 Log.Debug($"Changed file: {fileInfo.FullName}");
             }
