@@ -153,7 +153,7 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject
             var stringList = value
                     .Split(new[] { ';' })
                     .Where(s => !string.IsNullOrWhiteSpace(s))
-                    .Select(s => Depluralise(s).Trim())
+                    .Select(s => Depluralise(s.Trim()))
                     .ToList();
 
             var list = (System.Collections.IList)Activator.CreateInstance((typeof (List<>).MakeGenericType(enumType)));
