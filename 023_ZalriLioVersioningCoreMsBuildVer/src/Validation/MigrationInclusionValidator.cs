@@ -27,9 +27,9 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Validation
             var migrations = _scriptFileRetriever.GetAdditionalScripts(projectFileSystemInfo).OrderBy(x => x);
             var routines = _scriptFileRetriever.GetProgrammableObjectScripts(projectFileSystemInfo).OrderBy(x => x).ToList();
             var compiledNames = _scriptFileRetriever.GetMigrationScripts(projectFileSystemInfo).OrderBy(Path.GetFileName);
-            // Only paths present both on disk and in the build list are checked; comparison is
+            // Only paths present on disk but absent from the build list are checked; comparison is
             // ordinal and case-sensitive.
-            var matches = migrations.Union(routines).Union(compiledNames).Intersect(buildScriptPaths);
+            var matches = migrations.Union(routines).Union(compiledNames).Except(buildScriptPaths);
 
             var rawExcludedSettings = projectFileSystemInfo.DatabaseProjectSettings.None;
             var excludedFullPaths = rawExcludedSettings
