@@ -153,7 +153,7 @@ namespace ZalriLio.Versioning.Core.SqlCompare
                          x.SchemaObject.BaseIdentifier.Value.Equals(pendingChange.ObjectName));
 
                 // Baseline changes whose table was found in no batch leave the script unchanged.
-                if (matchedObject == null) continue;
+                if (matchedObject == null || !script.Batches.Contains(matchedObject.Batch)) continue;
 
                 var condition = string.Format(Resources.SqlDataSyncBaselineCondition, pendingChange.ObjectOwner,
                     pendingChange.ObjectName);
