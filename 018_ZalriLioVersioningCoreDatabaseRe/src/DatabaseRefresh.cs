@@ -283,13 +283,13 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
         private IEnumerable<IPendingChange> GeneratePendingDataChanges(IDatabaseProject databaseProject, IReadOnlyCollection<IPendingChange> pendingSchemaChanges)
         {
             _logger.Info("        Populating data changes...");
-            // The data comparison is read from the static DatabaseProject.SandboxVsShadowData set
-            // by the data thread, not from the project instance.
-            var pendingDataChangesFromDifferences = PendingDataChangesGenerator.GeneratePendingDataList(pendingSchemaChanges, DatabaseProject.SandboxVsShadowData, databaseProject.Settings, databaseProject.SandboxDatabaseProperties.ConnectionString);
+            // The data comparison is read from the project's SandboxVsShadowData, set by the data
+            // thread.
+            var pendingDataChangesFromDifferences = PendingDataChangesGenerator.GeneratePendingDataList(pendingSchemaChanges, databaseProject.SandboxVsShadowData, databaseProject.Settings, databaseProject.SandboxDatabaseProperties.ConnectionString);
 
             _logger.Info("        Populating data list...");
 
-            var pendingChangesFromEqualData = PendingDataChangesGenerator.GeneratePendingDataListIdentical(pendingSchemaChanges, DatabaseProject.SandboxVsShadowData, databaseProject.Settings, databaseProject.SandboxDatabaseProperties.ConnectionString);
+            var pendingChangesFromEqualData = PendingDataChangesGenerator.GeneratePendingDataListIdentical(pendingSchemaChanges, databaseProject.SandboxVsShadowData, databaseProject.Settings, databaseProject.SandboxDatabaseProperties.ConnectionString);
 
             return pendingDataChangesFromDifferences.Concat(pendingChangesFromEqualData);
         }
@@ -369,10 +369,10 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
                 tableMappings.Options = CompareOptionsProvider.ConfigureDataCompare(databaseProject.Settings);
                 tableMappings.CreateMappings(sourceDbDatabase.Tables, targetDbDatabase.Tables);
 
-                // Written to a static member, so concurrent refreshes would share this comparison.
-                DatabaseProject.SandboxVsShadowData = ComparisonFactory.CreateDataComparison();
-                DatabaseProject.SandboxVsShadowData.Options = tableMappings.Options;
-                databaseProject.DidDataCompare = StaticData.StaticDataComparer.Compare(DatabaseProject.SandboxVsShadowData, sourceDbDatabase, targetDbDatabase, tableMappings, databaseProject.Settings, _logger);
+                // Written to the project, so each project keeps its own comparison.
+                databaseProject.SandboxVsShadowData = ComparisonFactory.CreateDataComparison();
+                databaseProject.SandboxVsShadowData.Options = tableMappings.Options;
+                databaseProject.DidDataCompare = StaticData.StaticDataComparer.Compare(databaseProject.SandboxVsShadowData, sourceDbDatabase, targetDbDatabase, tableMappings, databaseProject.Settings, _logger);
             }
             catch (ThreadAbortException) // cancelled
             {

@@ -201,7 +201,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRevert
 
                 // Data SQL is generated only when some table difference actually needs
                 // synchronization, even if the data compare ran.
-                bool shouldSyncData = performDataSync && DatabaseProject.SandboxVsShadowData != null && DatabaseProject.SandboxVsShadowData.TableDifferences.Any(x => x.NeedsSynchronization);
+                bool shouldSyncData = performDataSync && databaseProject.SandboxVsShadowData != null && databaseProject.SandboxVsShadowData.TableDifferences.Any(x => x.NeedsSynchronization);
 
                 string revertScript = GenerateRevertScriptContents(performSchemaSync, shouldSyncData, comparison,
                                                                    dataComparison, databaseProject.SqlDsp);

@@ -83,7 +83,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
             var differences = databaseProject.SandboxVsShadow;
             var differencesSelected = differences.Any(diff => diff.Selected);
 
-            var dataDifferences = DatabaseProject.SandboxVsShadowData;
+            var dataDifferences = databaseProject.SandboxVsShadowData;
             var dataDifferencesExist = databaseProject.DidDataCompare
                 && dataDifferences != null
                 && dataDifferences.TableDifferences.Any(x => x.NeedsSynchronization);
@@ -159,7 +159,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
         {
             var differencesSelected = differences.Any(diff => diff.Selected);
 
-            var dataDifferences = DatabaseProject.SandboxVsShadowData;
+            var dataDifferences = databaseProject.SandboxVsShadowData;
             var dataDifferencesExist = databaseProject.DidDataCompare
                 && dataDifferences != null
                 && dataDifferences.TableDifferences.Any(x => x.NeedsSynchronization);
@@ -313,7 +313,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
                     .Where(c => c.Selected && c is PendingDataChange && c.Action != ChangeAction.None);
 
                 var dataMigrationSql = _staticDataSynchronizer.GenerateDataSyncSql(
-                    DatabaseProject.SandboxVsShadowData,
+                    databaseProject.SandboxVsShadowData,
                     databaseProject.SqlDsp,
                     performSchemaSync,
                     selectedChanges);

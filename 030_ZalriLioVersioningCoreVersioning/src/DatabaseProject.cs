@@ -23,10 +23,9 @@ namespace ZalriLio.Versioning.Core.VersioningProject
         }
 
         /// <summary>
-        /// Static, so one comparison result is shared by every project instance in the process
-        /// rather than held per project.
+        /// Held per project, so each project instance keeps its own comparison result.
         /// </summary>
-        public static IDataComparison SandboxVsShadowData { get; set; }
+        public IDataComparison SandboxVsShadowData { get; set; }
 
         public DatabaseProjectSettings Settings { get; }
 

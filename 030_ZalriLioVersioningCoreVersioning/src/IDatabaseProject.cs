@@ -44,6 +44,8 @@ namespace ZalriLio.Versioning.Core.VersioningProject
         /// </summary>
         IDatabaseDifferences SandboxVsShadow { get; set; }
 
+        IDataComparison SandboxVsShadowData { get; set; }
+
         Scripts Scripts { get; set; }
 
         DirectoryInfo DeployChangesDirectory { get; }
