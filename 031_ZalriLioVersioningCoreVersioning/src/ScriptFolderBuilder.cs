@@ -32,7 +32,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectFilesystem
             var comparison = ComparisonFactory.CreateComparison();
             comparison.BuildFromDifferences(differences, options, true, scriptDatabaseInformation);
 
-            if (syncType == ProjectSyncType.DeployChanges && !databaseProject.Settings.DeployChangesInitialImportDone)
+            if (syncType == ProjectSyncType.DeployChanges && databaseProject.Settings.DeployChangesInitialImportDone)
             {
                 // Filter for changes that cannot be performed on a schema with active dependent objects.
                 var unsupportedDifferences = differences
