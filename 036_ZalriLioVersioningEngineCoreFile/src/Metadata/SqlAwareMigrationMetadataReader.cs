@@ -51,10 +51,9 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.Metadata
             var commentPrefixPattern = _migrationMetadataScriptHeaderWrapper.GetSqlScriptCommentPrefixRegexPattern();
             var metadataPattern = _migrationMetadataRegexPatternProvider.GetMigrationMetadataRegexPattern();
 
-            // No Multiline option, so ^ in the comment prefix anchors to the start of the whole
-            // script; the header must therefore be on the first line, possibly after leading
-            // whitespace.
-            return new Regex(commentPrefixPattern + $"(?<{MetadataCaptureGroup}>" + metadataPattern + ")");
+            // Multiline option, so ^ in the comment prefix anchors to the start of any line
+            // in the script; the header may appear on any line and several may be matched.
+            return new Regex(commentPrefixPattern + $"(?<{MetadataCaptureGroup}>" + metadataPattern + ")", RegexOptions.Multiline);
         }
     }
 }
