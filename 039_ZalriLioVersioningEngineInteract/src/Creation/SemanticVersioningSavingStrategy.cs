@@ -58,8 +58,10 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
 
             // Each file's parent folder name is parsed as a semantic version, so a script whose
             // folder name isn't a version reaches the parser as is. Inside one version, names sort
-            // with the default string ordering.
-            var sortedFiles = files.OrderBy(x => _semanticVersionParser.Parse(Path.GetFileName(Path.GetDirectoryName(x)))).ThenBy(Path.GetFileName);
+            // by the width of their numeric prefix, then with the default string ordering.
+            var sortedFiles = files.OrderBy(x => _semanticVersionParser.Parse(Path.GetFileName(Path.GetDirectoryName(x))))
+                                   .ThenBy(x => Path.GetFileName(x).TakeWhile(c => char.IsDigit(c)).Count())
+                                   .ThenBy(Path.GetFileName);
             var latestFile = sortedFiles.Last();
             return _migrationScriptFileNameGenerator.GenerateNextMigrationScriptFileName(latestFile);
         }
