@@ -715,9 +715,10 @@ namespace DataStreams.FixedWidth
 					val.chars = null;
 					recBuff.chars = null;
 				}
-				// The reader is disposed only once it exists. A file-backed reader that was never
-				// read from never opened its file.
-				if (readerInitialized)
+				// The reader is disposed only once it exists, and not from the finalizer, which
+				// leaves the caller's reader alone. A file-backed reader that was never read from
+				// never opened its file.
+				if (disposing && readerInitialized)
 				{
 					reader.Dispose();
 				}
