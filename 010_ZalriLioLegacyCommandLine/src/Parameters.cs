@@ -1422,11 +1422,18 @@ namespace ZalriLio.Legacy.CommandLine {
 						foreach(object o in collection) {
 							if(o != null) {
 								exclude = o.ToString();
+								int split = exclude.IndexOf(":");
+								if(split < 0) {
+									builder.Append("    <exclude>");
+									builder.Append(exclude);
+									builder.Append("</exclude>\n");
+									continue;
+								}
 								builder.Append("    <exclude objecttype=\"");
 								// The same split at the first ':' is used as for includes.
-								builder.Append(exclude.Substring(0, exclude.IndexOf(":")));
+								builder.Append(exclude.Substring(0, split));
 								builder.Append("\" matches=\"");
-								builder.Append(exclude.Substring(exclude.IndexOf(":") + 1));
+								builder.Append(exclude.Substring(split + 1));
 								builder.Append("\"/>\n");
 							}
 						}
