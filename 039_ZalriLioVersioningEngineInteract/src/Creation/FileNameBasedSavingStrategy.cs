@@ -40,8 +40,9 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
             if (!files.Any())
                 return _migrationScriptFileNameGenerator.GenerateDefaultScriptFileName(DefaultMigrationScriptPrefixLength);
 
-            // Orders by file name alone, with folders ignored, using the default string ordering.
-            var latestFile = files.OrderBy(Path.GetFileName).Last();
+            // Orders by file name alone, with folders ignored: by the width of the numeric prefix,
+            // then with the default string ordering.
+            var latestFile = files.OrderBy(x => Path.GetFileName(x).TakeWhile(char.IsDigit).Count()).ThenBy(Path.GetFileName).Last();
             return _migrationScriptFileNameGenerator.GenerateNextMigrationScriptFileName(latestFile);
         }
 

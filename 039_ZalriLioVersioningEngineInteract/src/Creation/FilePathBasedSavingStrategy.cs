@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using ZalriLio.Versioning.Engine.Api.Exceptions;
 using ZalriLio.Versioning.Engine.Api.Filesystem;
@@ -43,7 +44,9 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
             if (!files.Any())
                 return _migrationScriptFileNameGenerator.GenerateDefaultScriptFileName(DefaultMigrationScriptPrefixLength);
 
-            var latestFilePath = OrderMigrationPaths(files).Last();
+            // Scripts sort by the width of their numeric prefix first, so a prefix that outgrew
+            // the padding still comes last.
+            var latestFilePath = files.OrderBy(x => Path.GetFileName(x).TakeWhile(char.IsDigit).Count()).ThenBy(x => x).Last();
             return _migrationScriptFileNameGenerator.GenerateNextMigrationScriptFileName(latestFilePath);
         }
 
