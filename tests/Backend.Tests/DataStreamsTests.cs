@@ -66,6 +66,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void FixedWidthDataReader_SkipsBlankLinesBetweenRecords()
+        {
+            using (FixedWidthDataReader reader = FixedWidthDataReader.Parse("ab 1\r\n\r\ncd 2\n\nef 3"))
+            {
+                reader.Columns.Add("System.String", 3);
+                reader.Columns.Add("System.Int32", 1);
+
+                foreach (string name in new[] { "ab", "cd", "ef" })
+                {
+                    Assert.True(reader.Read());
+                    Assert.Equal(name, reader.GetString(0));
+                }
+                Assert.False(reader.Read());
+            }
+        }
+
+        [Fact]
         public void XlsxReader_ReadsSharedStringsDatesAndBothSheets()
         {
             using (XlsxReader xlsx = new XlsxReader(MakeWorkbook()))

@@ -94,6 +94,12 @@ namespace Backend.Tests
                 Assert.Equal(new[] { "alpha", "beta" }, servers.Select(s => s.Name));
                 Assert.Equal(KnownConnection("beta", "Stock"), servers[1].ConnectionProperties);
                 Assert.NotNull(loaded.GetServer("alpha"));
+
+                // The loaded engine re-raises its restored network's events.
+                int started = 0;
+                loaded.StandardResolutionStarted += (sender, args) => started++;
+                loaded.ResolveStandardDependencies(LoadBehaviour.NotLoadedOnly);
+                Assert.Equal(1, started);
             }
         }
 
