@@ -23,7 +23,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         {
             // Default batch timeout is 30; a value the user binds replaces it after the
             // constructor runs.
-            QueryBatchTimeout = 30;
+            QueryBatchTimeout = CmdletConstants.DefaultQueryBatchTimeout;
         }
 
         [Parameter(Mandatory = true, ValueFromPipeline = true, Position = 0)]

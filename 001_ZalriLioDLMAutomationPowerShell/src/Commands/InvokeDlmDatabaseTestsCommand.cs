@@ -90,7 +90,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         /// Default used when the user supplies no timeout; assigning the field directly leaves
         /// IsQueryBatchTimeoutSet false.
         /// </summary>
-        private int _queryBatchTimeout = 30;
+        private int _queryBatchTimeout = CmdletConstants.DefaultQueryBatchTimeout;
 
         #endregion
 

@@ -80,7 +80,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
                                                                         Cmdlet.TemporaryDatabase,
                                                                         Cmdlet.SQLCompareOptions,
                                                                         default,
-                                                                        Cmdlet.FilterPath, 30,
+                                                                        Cmdlet.FilterPath, CmdletConstants.DefaultQueryBatchTimeout,
                                                                         Cmdlet.IgnoreParserErrors);
 
             var documentation = _documenter.Document(inputObject, "Server", name, createDatabaseParameters);

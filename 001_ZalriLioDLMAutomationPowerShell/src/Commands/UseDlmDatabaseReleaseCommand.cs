@@ -12,7 +12,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         public UseDlmDatabaseReleaseCommand()
         {
             // Default timeout is 30 unless the caller passes a value, including 0.
-            QueryBatchTimeout = 30;
+            QueryBatchTimeout = CmdletConstants.DefaultQueryBatchTimeout;
         }
 
         [Parameter(Mandatory = true, ValueFromPipeline = true, Position = 0)]
