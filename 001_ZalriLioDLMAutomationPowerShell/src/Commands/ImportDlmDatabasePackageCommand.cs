@@ -44,8 +44,8 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         {
             // Path resolution goes through PSPath, which handles both path and wildcard
             // resolution, so the importer always receives a resolved provider path.
-            string resolvedDatabaseReleasePath = PSPath.ParseAndValidateParameterValue(Cmdlet.Path, _sessionState).Value;
-            var buildArtifact = _buildArtifactImporter.Import(resolvedDatabaseReleasePath);
+            string resolvedDatabasePackagePath = PSPath.ParseAndValidateParameterValue(Cmdlet.Path, _sessionState).Value;
+            var buildArtifact = _buildArtifactImporter.Import(resolvedDatabasePackagePath);
             Cmdlet.WriteObject(buildArtifact);
         }
 

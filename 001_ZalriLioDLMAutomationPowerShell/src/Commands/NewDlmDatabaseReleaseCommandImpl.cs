@@ -47,7 +47,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
 
             // A build artifact source takes a separate path that accepts exactly one
             // DatabaseConnection target and ignores the compare, filter and warning options.
-            if (source is ZalrilioDatabaseBuildArtifact sourceSchemaPackageInfo)
+            if (source is ZalrilioDatabaseBuildArtifact sourceBuildArtifact)
             {
                 // Checking the count first means an empty target list gets the same error as a
                 // list with several entries.
@@ -59,7 +59,7 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
 
                 var targetDatabaseConnection = target.First() as DatabaseConnection;
                 
-                var dbReleaseArtifact = _zalrilioDatabaseReleaseArtifactGenerator.GenerateReleaseArtifact(sourceSchemaPackageInfo, targetDatabaseConnection);
+                var dbReleaseArtifact = _zalrilioDatabaseReleaseArtifactGenerator.GenerateReleaseArtifact(sourceBuildArtifact, targetDatabaseConnection);
                 
                 Cmdlet.WriteObject(dbReleaseArtifact);
                 return;

@@ -84,11 +84,11 @@ namespace ZalriLio.DLMAutomation.PowerShell.Commands
         {
             // Parses Source a second time only to describe its type; named "InputObject" for any
             // error text.
-            var deployToObject = _objectParser.CreateFromParameterValue(Cmdlet.Source, "InputObject");
+            var sourceObject = _objectParser.CreateFromParameterValue(Cmdlet.Source, "InputObject");
             return new Dictionary<string, object>
                        {
                            {
-                               "Input Type", _objectParser.GetDescription(deployToObject)
+                               "Input Type", _objectParser.GetDescription(sourceObject)
                            },
                            {
                                "sql_compare_options", Cmdlet.SQLCompareOptions

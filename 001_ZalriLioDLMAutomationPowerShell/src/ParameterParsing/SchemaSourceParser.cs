@@ -27,15 +27,15 @@ namespace ZalriLio.DLMAutomation.PowerShell.ParameterParsing
         /// </summary>
         public ISchemaSource CreateSourceFromParameterValue(object parameterValue, string parameterName)
         {
-            var retVal = _objectParser.CreateFromParameterValue(parameterValue, parameterName);
-            var source = retVal as ISchemaSource;
+            var parsedValue = _objectParser.CreateFromParameterValue(parameterValue, parameterName);
+            var source = parsedValue as ISchemaSource;
             if (source != null)
             {
                 return source;
             }
             // The parsed value appears twice because the message has a slot for a connection
             // string and one for a path.
-            throw TerminatingException.New(CoreErrors.InvalidConnectionStringOrPathNotFound, null, retVal.ToString(), retVal.ToString(), parameterName);
+            throw TerminatingException.New(CoreErrors.InvalidConnectionStringOrPathNotFound, null, parsedValue.ToString(), parsedValue.ToString(), parameterName);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace ZalriLio.DLMAutomation.Shared.Extensions
             // The root is normalised so that its segment count can be skipped off each enumerated
             // file path.
             path = Path.GetFullPath(path);
-            var rootPath = path.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
+            var rootPathSegments = path.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries);
 
             var files = new Dictionary<string, byte[]>();
 
@@ -78,7 +78,7 @@ namespace ZalriLio.DLMAutomation.Shared.Extensions
                 if (file.EndsWith(".log"))
                     continue;
 
-                var relPath = Path.Combine(file.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries).Skip(rootPath.Count()).ToArray());
+                var relPath = Path.Combine(file.Split(new[] { Path.DirectorySeparatorChar }, StringSplitOptions.RemoveEmptyEntries).Skip(rootPathSegments.Count()).ToArray());
 
                 var content = fileSystem.ReadAllBytes(file);
 

@@ -87,8 +87,7 @@ namespace ZalriLio.DLMAutomation.Shared.FUR
         /// </summary>
         private IUsageSession GetProxy()
         {
-            var usageSession = _sessionStore.GetOrCreateValue("StaticUsageSession", _proxyFactory);
-            return usageSession;
+            return _sessionStore.GetOrCreateValue("StaticUsageSession", _proxyFactory);
         }
 
         [ExcludeFromCodeCoverage]
