@@ -49,7 +49,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.ChangeScrip
                                    .Add(MigrationLogAttribute, internalSchemaInfo.MigrationLogInfo)
                                    .Add(MigrationViewAttribute, internalSchemaInfo.MigrationViewInfo)
                                    .Add(SchemaNameAttribute, internalSchemaInfo.SchemaName)
-                                   .Add(DeployedStatusAttribute, 1)
+                                   .Add(DeployedStatusAttribute, (int)DeployedStatus.Deployed)
                                    .Add(MigrationAttribute, migrationModel)
                                    .Render();
         }

@@ -213,12 +213,12 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.InternalScr
         {
             // A single batch with its own transaction. The lambda defers rendering until the
             // transactional writer invokes it.
-            var tx = new List<TransactionalContent>
+            var transactionalContents = new List<TransactionalContent>
             {
                 new TransactionalContent(() => TruncateSnapshotTableAndWriteCorrectionScript(templateGroup, scriptGenerationInfo), TransactionHandlingMode.Auto)
             };
 
-            _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup, tx);
+            _transactionalContentWriter.WriteBatchesInSeparateTransactions(textWriter, templateGroup, transactionalContents);
         }
 
         /// <summary>

@@ -36,9 +36,9 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.Logging
             // single-script cases below match.
             var messages = _scriptMessageGenerator.GetOutputMessages(changeScripts);
 
-            // Order matters: each later check assumes the earlier ones failed. Line 38 therefore
-            // means one baseline and two or more deploys, and line 40 means a baseline count other
-            // than one.
+            // Order matters: each later check assumes the earlier ones failed. The third check
+            // therefore means one baseline and two or more deploys, and the fourth means a baseline
+            // count other than one.
             if (totalBaselineScripts == 1 && totalDeployScripts == 1)
                 return GetMessagesForOneScriptToDeployAndOneScriptToBaseline(changeScripts, migrationsToBaselineCount, migrationsDeployCount);
             if (totalBaselineScripts == 1 && totalDeployScripts == 0)

@@ -14,9 +14,9 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
         private readonly IPackageScriptMigrationRenderer<T> _defaultMigrationRenderer;
         private readonly IReadOnlyCollection<IPackageScriptMigrationRenderer<T>> _migrationRenderers;
 
-        public PackageScriptMigrationRendererFactory(IReadOnlyCollection<IPackageScriptMigrationRenderer<T>> packageBatchGenerators)
+        public PackageScriptMigrationRendererFactory(IReadOnlyCollection<IPackageScriptMigrationRenderer<T>> migrationRenderers)
         {
-            _migrationRenderers = packageBatchGenerators;
+            _migrationRenderers = migrationRenderers;
             // Throws at construction if no renderer uses WrapInExecuteWithSingleSetNoExec, since
             // First requires a match.
             _defaultMigrationRenderer = _migrationRenderers.First(x => x.ExecutionStrategy == PackageScriptBatchExecutionStrategy.WrapInExecuteWithSingleSetNoExec);

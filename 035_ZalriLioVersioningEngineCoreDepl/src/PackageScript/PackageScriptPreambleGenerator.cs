@@ -46,12 +46,12 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
             var scriptPreambleInfo = packageScriptGenerationInfo.ScriptPreambleInfo;
             var settings = packageScriptGenerationInfo.Settings;
 
-            var baselineMigration = packageScriptGenerationInfo.ParsedScripts.BaselineVersion;
-            var lastMigration = packageScriptGenerationInfo.ParsedScripts.LastMigrationVersion;
+            var baselineVersion = packageScriptGenerationInfo.ParsedScripts.BaselineVersion;
+            var lastMigrationVersion = packageScriptGenerationInfo.ParsedScripts.LastMigrationVersion;
 
             // The package version string is derived from the settings and the last migration
             // version, and both of these are also passed to the template separately.
-            var packageVersionString = _packageVersionRetriever.GetPackageVersionString(settings, lastMigration);
+            var packageVersionString = _packageVersionRetriever.GetPackageVersionString(settings, lastMigrationVersion);
 
             // Materialized once so the retriever runs a single time, even though the list is read
             // twice below.
@@ -71,8 +71,8 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PackageScri
                 .Add(ScriptGenerationTimeAttribute, scriptPreambleInfo.ScriptGenerationTime.ToString(DateFormat))
                 .Add(MachineNameAttribute, scriptPreambleInfo.MachineName)
                 .Add(PackageVersionAttribute, packageVersionString)
-                .Add(LastMigrationVersionAttribute, lastMigration)
-                .Add(BaselineVersionAttribute, baselineMigration)
+                .Add(LastMigrationVersionAttribute, lastMigrationVersion)
+                .Add(BaselineVersionAttribute, baselineVersion)
                 .Add(ProductVersionNumberAttribute, scriptPreambleInfo.ProductVersionNumber)
                 .Add(VariableDefinitionsAttribute, variableDefinitionModels)
                 .Add(MandatoryVariablesAttribute, mandatoryVariableDefinitions)

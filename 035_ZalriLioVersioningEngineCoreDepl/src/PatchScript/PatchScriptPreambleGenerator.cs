@@ -95,8 +95,7 @@ namespace ZalriLio.Versioning.Engine.Core.DeploymentScriptGeneration.PatchScript
         /// </summary>
         private static string EscapeCmdLineArg(string arg)
         {
-            var argWithBrokenQuotesFixed = arg.Replace("\"", "\"\"");
-            return argWithBrokenQuotesFixed;
+            return arg.Replace("\"", "\"\"");
         }
     }
 }

@@ -126,8 +126,8 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.Migrations
                 return null;
             }
 
-            var folderPath = Path.GetFileName(Path.GetDirectoryName(filePath));
-            var semanticVersion = _semanticVersionParser.Parse(folderPath);
+            var folderName = Path.GetFileName(Path.GetDirectoryName(filePath));
+            var semanticVersion = _semanticVersionParser.Parse(folderName);
             return semanticVersion;
         }
     }

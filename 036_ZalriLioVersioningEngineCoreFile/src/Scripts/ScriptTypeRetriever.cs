@@ -54,9 +54,9 @@ namespace ZalriLio.Versioning.Engine.Core.Filesystem.Scripts
             return validTypes.Select(x => GetFolderPathForFolderType(projectFileSystemInfo, x)).SelectMany(x => x);
         }
 
-        IReadOnlyCollection<string> GetFolderPathForFolderType(ProjectFileSystemInfo projectFileSystemInfo, ScriptType x)
+        IReadOnlyCollection<string> GetFolderPathForFolderType(ProjectFileSystemInfo projectFileSystemInfo, ScriptType scriptType)
         {
-            return _scriptFolderTypeRetriever.GetFolderPathsForFolderType(projectFileSystemInfo, GetScriptFolderTypeFromScriptType(x));
+            return _scriptFolderTypeRetriever.GetFolderPathsForFolderType(projectFileSystemInfo, GetScriptFolderTypeFromScriptType(scriptType));
         }
 
         /// <summary>

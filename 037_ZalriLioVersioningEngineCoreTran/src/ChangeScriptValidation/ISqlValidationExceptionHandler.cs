@@ -6,6 +6,6 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.ChangeScriptVali
         /// Runs action and returns its result, with file path and name available for error
         /// reporting.
         /// </summary>
-        T HandlePossibleException<T>(string filePath, string fileName, System.Func<T> action);
+        T HandlePossibleException<T>(string filePath, string displayName, System.Func<T> action);
     }
 }

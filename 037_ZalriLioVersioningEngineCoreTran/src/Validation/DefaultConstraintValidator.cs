@@ -79,14 +79,14 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Validation
                 .Select(c => new ConstraintProperties(c.d.DefaultConstraint, c.y.SchemaObjectName, c.d.ColumnIdentifier.Value))
                 .ToList();
 
-            var allTables = createTableStatements
+            var createTableConstraints = createTableStatements
                 .Where(t => t.Definition.TableConstraints.Count != 0)
                 .Select(t => new TableProperties(t.Definition, t.SchemaObjectName));
 
             // Table-level constraints carry no single column, so the column name is null.
             var missingConstraintNames =
                 alterTableConstraints
-                    .Concat(allTables)
+                    .Concat(createTableConstraints)
                     .SelectMany(d => d.Table.TableConstraints, (d, i) => new {d, i})
                     .Where(c => c.i.ConstraintIdentifier == null)
                     .Select(c => new ConstraintProperties(c.i, c.d.SchemaObject, null))

@@ -41,17 +41,17 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Writing
         private static ParsedScriptBatch RenderBatch(TSqlBatch batch)
         {
             // Default for any batch that mixes in statements other than SET and USE.
-            var isSetOnly = BatchType.Executable;
+            var batchType = BatchType.Executable;
             if (IsPredicateSetAndUseStatementsOnly(batch))
             {
-                isSetOnly = BatchType.PredicateSetAndUseStatementsOnly;
+                batchType = BatchType.PredicateSetAndUseStatementsOnly;
             }
             else if (IsSetOnOffAndUseStatementsOnly(batch))
             {
-                isSetOnly = BatchType.SetOnOffAndUseStatementsOnly;
+                batchType = BatchType.SetOnOffAndUseStatementsOnly;
             }
 
-            return new ParsedScriptBatch(FlattenBatchToString(batch), isSetOnly);
+            return new ParsedScriptBatch(FlattenBatchToString(batch), batchType);
         }
 
         private static bool IsPredicateSetAndUseStatementsOnly(TSqlBatch batch)
@@ -74,12 +74,12 @@ namespace ZalriLio.Versioning.Engine.Core.TransactSqlValidation.Writing
         /// <summary>
         /// Last() throws on a batch with no statements, so an empty batch cannot be flattened.
         /// </summary>
-        private static string FlattenBatchToString(TSqlBatch ts)
+        private static string FlattenBatchToString(TSqlBatch batch)
         {
-            var lastStatement = ts.Statements.Last();
+            var lastStatement = batch.Statements.Last();
             // Each statement carries its own leading comments and trailing whitespace, so joining
             // the pieces keeps the original layout.
-            var parserTokens = ts.Statements.Select(stmt => GetParserTokens(stmt, lastStatement));
+            var parserTokens = batch.Statements.Select(stmt => GetParserTokens(stmt, lastStatement));
             return string.Join(String.Empty, parserTokens.Select(GetTokenStreamText));
         }
 

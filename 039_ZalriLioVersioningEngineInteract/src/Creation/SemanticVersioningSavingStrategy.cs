@@ -60,7 +60,7 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Creation
             // folder name isn't a version reaches the parser as is. Inside one version, names sort
             // by the width of their numeric prefix, then with the default string ordering.
             var sortedFiles = files.OrderBy(x => _semanticVersionParser.Parse(Path.GetFileName(Path.GetDirectoryName(x))))
-                                   .ThenBy(x => Path.GetFileName(x).TakeWhile(c => char.IsDigit(c)).Count())
+                                   .ThenBy(x => Path.GetFileName(x).TakeWhile(char.IsDigit).Count())
                                    .ThenBy(Path.GetFileName);
             var latestFile = sortedFiles.Last();
             return _migrationScriptFileNameGenerator.GenerateNextMigrationScriptFileName(latestFile);

@@ -46,9 +46,9 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.DeploymentO
 				return result;
 			});
 
-			int GetMigrationOrder(ChangeScriptWithFilePath<DeployChangesMigration> changeScriptWithFilePath, ChangeScriptWithFilePath<DeployChangesMigration> programmableObject)
+			int GetMigrationOrder(ChangeScriptWithFilePath<DeployChangesMigration> programmableObject1, ChangeScriptWithFilePath<DeployChangesMigration> programmableObject2)
 			{
-				return GetMigrationOrderIndex(changeScriptWithFilePath.Script).CompareTo(GetMigrationOrderIndex(programmableObject.Script));
+				return GetMigrationOrderIndex(programmableObject1.Script).CompareTo(GetMigrationOrderIndex(programmableObject2.Script));
 			}
 
 			int GetMigrationOrderIndex(DeployChangesMigration migration)

@@ -160,8 +160,8 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.MigrationLo
 
 		private void ValidateFilesystem(ProjectFileSystemInfo projectFileSystemInfo)
 		{
-			var migrationFileAndFolderValidatorFactory = _migrationFileAndFolderValidatorFactory.GetValidator(projectFileSystemInfo.DatabaseProjectSettings);
-			migrationFileAndFolderValidatorFactory.Validate(projectFileSystemInfo);
+			var migrationFileAndFolderValidator = _migrationFileAndFolderValidatorFactory.GetValidator(projectFileSystemInfo.DatabaseProjectSettings);
+			migrationFileAndFolderValidator.Validate(projectFileSystemInfo);
 		}
 	}
 }

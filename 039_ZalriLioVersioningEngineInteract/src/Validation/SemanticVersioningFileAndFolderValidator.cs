@@ -93,21 +93,21 @@ namespace ZalriLio.Versioning.Engine.Interaction.ProjectManipulation.Validation
         {
             // Only the immediate parent folder's name is parsed, so a valid leaf name under an
             // invalid parent still passes this check.
-            var firstMigrationWithUnparseableFolder = migrationScripts
+            var migrationsWithUnparseableFolder = migrationScripts
                 .Where(path => !_semanticVersionParser.IsValidSemanticVersion(Path.GetFileName(Path.GetDirectoryName(path))))
                 .ToList();
 
-            if (!firstMigrationWithUnparseableFolder.Any())
+            if (!migrationsWithUnparseableFolder.Any())
             {
                 return;
             }
 
-            var migrationScriptInRoot = firstMigrationWithUnparseableFolder.First();
-            var migrationsFolderName = Path.GetFileName(Path.GetDirectoryName(migrationScriptInRoot));
+            var firstMigrationWithUnparseableFolder = migrationsWithUnparseableFolder.First();
+            var containingFolderName = Path.GetFileName(Path.GetDirectoryName(firstMigrationWithUnparseableFolder));
 
             throw new FileException(
-                $"The name of the containing folder '{migrationsFolderName}' is not a valid semantic version. Please rename the folder in the [major].[minor].[patch] format, eg. 1.1.1 or 1.2.0-MyVersion, or alternately move the migration to a folder with a semantically valid version name."
-                , migrationScriptInRoot
+                $"The name of the containing folder '{containingFolderName}' is not a valid semantic version. Please rename the folder in the [major].[minor].[patch] format, eg. 1.1.1 or 1.2.0-MyVersion, or alternately move the migration to a folder with a semantically valid version name."
+                , firstMigrationWithUnparseableFolder
             );
         }
 
