@@ -17,11 +17,11 @@ namespace ZalriLio.DLMAutomation.MsBuild
             // A new ProjectCollection per call keeps projects loaded with different global
             // properties apart; the null argument leaves the tools version to the build engine's
             // choice.
-            var projectElement =
+            var project =
                 new ProjectCollection().LoadProject(projectFilePath, globalProperties, null);
             // Builds run against this instance, not the evaluated project, so changes a target
             // makes to it during a run stay out of the project.
-            return new MsBuildProject(projectElement.CreateProjectInstance());
+            return new MsBuildProject(project.CreateProjectInstance());
         }
     }
 }

@@ -72,7 +72,7 @@ namespace ZalriLio.DLMAutomation.Compare.Commands
 
                 // The previous snapshot is read after patching, from the migration log schema
                 // named in the project settings.
-                var previousSnapshotBytes = _migrationLogStateRetriever.GetSnapshot(
+                var preReleaseMigrationLogState = _migrationLogStateRetriever.GetSnapshot(
                     databaseConnection.ConnectionString.UnmaskedValue,
                     databaseProject.Settings.MigrationLogSchemaName);
 
@@ -82,7 +82,7 @@ namespace ZalriLio.DLMAutomation.Compare.Commands
                     patchTaskOutput.DriftReport,
                     zalrilioDatabaseBuildArtifact.ZalrilioDatabaseProject,
                     zalrilioDatabaseBuildArtifact.SnapshotPackageBytes,
-                    previousSnapshotBytes);
+                    preReleaseMigrationLogState);
             }
         }
 

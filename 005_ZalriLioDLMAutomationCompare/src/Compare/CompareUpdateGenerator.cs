@@ -88,7 +88,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
             using (var filterFile = _temporaryFileFactory.CreateFileWithExtension(".scpf", true))
             using (var updateScriptTempFile = _temporaryFileFactory.CreateFileWithExtension(".sql", true))
             using (var reportFile = _temporaryFileFactory.CreateFileWithExtension(".xml", true))
-            using (var packDir = _temporaryFolderFactory.CreateFolder())
+            using (var sourceTempFolder = _temporaryFolderFactory.CreateFolder())
             using (var targetTempFolder = _temporaryFolderFactory.CreateFolder())
             {
                 // A filter file is written only when a filter is given; otherwise no filter path
@@ -112,7 +112,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
 
                 // The source is added before the target, each with its own temporary folder, so
                 // extracted packages or written scripts cannot overwrite each other.
-                var sourceArgumentsBuilder = AddToArgumentsBuilder(compareArgumentsBuilder, sourceSchema, ArgumentType.Source, packDir);
+                var sourceArgumentsBuilder = AddToArgumentsBuilder(compareArgumentsBuilder, sourceSchema, ArgumentType.Source, sourceTempFolder);
 
                 var completedArgumentsBuilder = AddToArgumentsBuilder(sourceArgumentsBuilder, targetSchema, ArgumentType.Target, targetTempFolder);
 

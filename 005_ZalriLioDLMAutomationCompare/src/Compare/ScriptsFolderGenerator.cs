@@ -82,7 +82,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
 
             // Static data is synced only when it is wanted and at least one table name is given;
             // an empty list skips the data step and the empty-file padding.
-            var staticData = !ignoreStaticData && tableNames.Any();
+            var includeStaticData = !ignoreStaticData && tableNames.Any();
             using (var tempFolder = _temporaryFolderFactory.CreateFolder())
             {
                 // make a scripts folder from the database.
@@ -92,7 +92,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
                 // writes into the scripts folder the schema step creates.
                 _compareRunner.RunCompare(compareArguments.ToGuardedString(), _log).HandleSQLCompareResult(_log, databaseConnection);
 
-                if (staticData)
+                if (includeStaticData)
                 {
                     //static data sync into the scripts folder
                     var dataCompareArguments = DataCompareArgumentsBuilder.SyncStaticDataIntoScriptsFolder(tempFolder.FullPath, databaseConnection, tableNames, ignoreParserErrors);
@@ -103,7 +103,7 @@ namespace ZalriLio.DLMAutomation.Compare.Compare
                 // Files are read into memory while the temporary folder still exists, since it is
                 // deleted when the block ends.
                 var files = _fileSystem.GetFilesFromDisk(tempFolder.FullPath);
-                if (staticData)
+                if (includeStaticData)
                 {
                     // Tables with no rows produce no data file from the sync, so empty entries are
                     // added to keep every requested static table represented.

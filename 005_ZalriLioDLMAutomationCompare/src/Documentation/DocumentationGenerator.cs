@@ -43,11 +43,11 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
             {
                 // The file name inside the temporary folder is fixed; each call gets its own
                 // folder, so calls do not share the file.
-                var sqlProjFileName = Path.Combine(tempFolder.FullPath, "project.sqldoc");
-                _sqlDocProjectWriter.Write(projectName, sqlProjFileName, outputLocation);
+                var sqlDocProjectPath = Path.Combine(tempFolder.FullPath, "project.sqldoc");
+                _sqlDocProjectWriter.Write(projectName, sqlDocProjectPath, outputLocation);
                 // The arguments include the database connection and are kept in a GuardedString
                 // rather than a plain string.
-                GuardedString docArgs = DocArgumentsBuilder.BuildArguments(sqlProjFileName, database.DatabaseConnection);
+                GuardedString docArgs = DocArgumentsBuilder.BuildArguments(sqlDocProjectPath, database.DatabaseConnection);
                 var result = _docRunner.RunDoc(docArgs, _log);
                 result.HandleSQLDocResult(_log, database);
             }

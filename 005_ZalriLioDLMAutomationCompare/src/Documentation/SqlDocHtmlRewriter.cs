@@ -151,23 +151,23 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
 
         string GetDatabaseFolderPath(string serverFolderPath)
         {
-            // Only directories are enumerated despite the variable name; loose files in the server
-            // folder do not affect the count.
-            var allServerFilesAndFolders = _fileSystem.EnumerateDirectories(serverFolderPath, "*", SearchOption.TopDirectoryOnly).ToList();
+            // Only directories are enumerated; loose files in the server folder do not affect the
+            // count.
+            var serverSubfolders = _fileSystem.EnumerateDirectories(serverFolderPath, "*", SearchOption.TopDirectoryOnly).ToList();
 
-            if (allServerFilesAndFolders.Count() != 1)
+            if (serverSubfolders.Count() != 1)
             {
                 throw new Exception("Could not determine user databases folder.");
             }
 
-            var userDatabasesFolder = allServerFilesAndFolders.Single();
-            var allDatabaseFilesAndFolders = _fileSystem.EnumerateDirectories(userDatabasesFolder, "*", SearchOption.TopDirectoryOnly).ToList();
-            if (allDatabaseFilesAndFolders.Count() != 1)
+            var userDatabasesFolder = serverSubfolders.Single();
+            var userDatabasesSubfolders = _fileSystem.EnumerateDirectories(userDatabasesFolder, "*", SearchOption.TopDirectoryOnly).ToList();
+            if (userDatabasesSubfolders.Count() != 1)
             {
                 throw new Exception("Could not determine database folder.");
             }
 
-            return allDatabaseFilesAndFolders.Single();
+            return userDatabasesSubfolders.Single();
         }
 
         static void SetPageTitle(HtmlDocument document, string pageTitle)

@@ -35,7 +35,7 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
         /// Builds the project file from an embedded template, so the resource name must match how
         /// it is embedded in the assembly.
         /// </summary>
-        private XDocument CreateSqlDocProjectFile(string documentatedDatabaseName, string outputLocation)
+        private XDocument CreateSqlDocProjectFile(string documentedDatabaseName, string outputLocation)
         {
             using (var xmlStream = GetType().Assembly.GetManifestResourceStream("SqlDocProject.sqldoc"))
             {
@@ -43,7 +43,7 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
 
                 //Update project name to the target database (equal to the project name)
                 document.XPathSelectElement("//Option[@uri='http://sqldoc/project/name/']")
-                    .SetAttributeValue("value", documentatedDatabaseName);
+                    .SetAttributeValue("value", documentedDatabaseName);
 
                 //set project path to the temp output directory
                 document.XPathSelectElement("//Option[@uri='http://sqldoc/project/outputpath/']")

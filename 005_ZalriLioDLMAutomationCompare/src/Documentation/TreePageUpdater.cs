@@ -44,8 +44,7 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
             }
 
             stringBuilder.Append(";");
-            var treeScript = stringBuilder.ToString();
-            return treeScript;
+            return stringBuilder.ToString();
         }
 
         static JsonTextWriter GetJsonTextWriter(StringBuilder sb)
@@ -77,8 +76,7 @@ namespace ZalriLio.DLMAutomation.Compare.Documentation
             // name "HOST\SQL" parses as a literal backslash rather than an escape.
             javaScriptObjectArray = javaScriptObjectArray.Substring(0, javaScriptObjectArray.Length - 1)
                 .Replace("\\", "\\\\");
-            var objects = JsonConvert.DeserializeObject<object[]>(javaScriptObjectArray);
-            return objects;
+            return JsonConvert.DeserializeObject<object[]>(javaScriptObjectArray);
         }
     }
 }

@@ -237,8 +237,8 @@ namespace ZalriLio.DLMAutomation.Compare.Import
 
             foreach (var warningElement in warningElements)
             {
-                var warningSeverityElement = ExtractAttributeFromElement(warningElement, "severity", "Warnings.xml", originalPathDescription);
-                var severity = warningSeverityElement.ToWarningSeverity();
+                var warningSeverityAttribute = ExtractAttributeFromElement(warningElement, "severity", "Warnings.xml", originalPathDescription);
+                var severity = warningSeverityAttribute.ToWarningSeverity();
                 // Value joins all descendant text, which matches the single text node written by
                 // the exporter.
                 var details = warningElement.Value;

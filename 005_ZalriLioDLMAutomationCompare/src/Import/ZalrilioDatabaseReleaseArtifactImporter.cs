@@ -51,10 +51,10 @@ namespace ZalriLio.DLMAutomation.Compare.Import
         private byte[] GetByteContentsIfExists(string folderPath, string fileName, string originalPath)
         {
 
-            var snapshotPath = Path.Combine(folderPath, fileName);
+            var filePath = Path.Combine(folderPath, fileName);
 
-            if (_fileSystem.FileExists(snapshotPath))
-                return GetFileBytes(snapshotPath, originalPath);
+            if (_fileSystem.FileExists(filePath))
+                return GetFileBytes(filePath, originalPath);
 
             _log.Verbose($"The file {fileName} is not present in Zalrilio Database Release Artifact.");
 

@@ -152,10 +152,10 @@ namespace ZalriLio.DLMAutomation.Compare.SqlProcessing
             return batchErrors;
         }
 
-        private void ExecuteCommand(DateTimeOffset batchStartTime, int batchIndex, int numBatches, IDbCommand command)
+        private void ExecuteCommand(DateTimeOffset scriptStartTime, int batchIndex, int numBatches, IDbCommand command)
         {
             var executingBatchTime = _clock.GetUtcTime();
-            _sqlExecutorLogger.Start(executingBatchTime - batchStartTime, batchIndex, numBatches,
+            _sqlExecutorLogger.Start(executingBatchTime - scriptStartTime, batchIndex, numBatches,
                                      command.CommandText);
             try
             {

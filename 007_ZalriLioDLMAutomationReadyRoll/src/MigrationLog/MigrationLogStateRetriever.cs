@@ -18,10 +18,10 @@ namespace ZalriLio.DLMAutomation.ReadyRoll.MigrationLog
         {
             using (var readyRollEngine = _readyRollEngineFactory.Invoke())
             {
-                var executionId = readyRollEngine.GetMigrationLogStateRetriever().GetState(connectionString, migrationLogSchemaName);
-                if (string.IsNullOrEmpty(executionId)) // Empty irrelevant
-                    executionId = null; // But display as null
-                return executionId;
+                var migrationLogState = readyRollEngine.GetMigrationLogStateRetriever().GetState(connectionString, migrationLogSchemaName);
+                if (string.IsNullOrEmpty(migrationLogState)) // Empty irrelevant
+                    migrationLogState = null; // But display as null
+                return migrationLogState;
             }
         }
 

@@ -92,11 +92,11 @@ namespace ZalriLio.DLMAutomation.ReadyRoll.Patch
         /// <summary>
         /// Returns null rather than throwing when the file is missing, and reads the file as UTF-8.
         /// </summary>
-        private string ReadFileContent(string outputDirectory, string patchScriptFileName)
+        private string ReadFileContent(string outputDirectory, string fileName)
         {
-            var targetedDeploymentScriptPath = Path.Combine(outputDirectory, patchScriptFileName);
-            if (_fileSystem.FileExists(targetedDeploymentScriptPath))
-                return _fileSystem.ReadAllText(targetedDeploymentScriptPath, Encoding.UTF8);
+            var filePath = Path.Combine(outputDirectory, fileName);
+            if (_fileSystem.FileExists(filePath))
+                return _fileSystem.ReadAllText(filePath, Encoding.UTF8);
             return null;
         }
     }

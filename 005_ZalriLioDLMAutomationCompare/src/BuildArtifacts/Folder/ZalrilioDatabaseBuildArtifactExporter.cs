@@ -52,8 +52,8 @@ namespace ZalriLio.DLMAutomation.Compare.BuildArtifacts.Folder
         /// </summary>
         private void CreateDatabaseFolder (string folderPath)
         {
-            var triggerFile = Path.Combine(folderPath, BuildArtifactLayout.DatabaseFolder);
-            _fileSystem.CreateDirectory(triggerFile);
+            var databaseFolderPath = Path.Combine(folderPath, BuildArtifactLayout.DatabaseFolder);
+            _fileSystem.CreateDirectory(databaseFolderPath);
         }
 
         /// <summary>

@@ -23,10 +23,10 @@ namespace ZalriLio.DLMAutomation.Compare.Domain.Projects
         {
             Guard.ArgumentNotNull(path, nameof(path));
 
-            var dbFilePath = System.IO.Path.Combine(path, "db", "state");
+            var dbStateFolderPath = System.IO.Path.Combine(path, "db", "state");
 
-            if (fileSystem.DirectoryExists(dbFilePath))
-                return new ScriptsFolderPath(dbFilePath, path);
+            if (fileSystem.DirectoryExists(dbStateFolderPath))
+                return new ScriptsFolderPath(dbStateFolderPath, path);
 
             return new ScriptsFolderPath(path);
         }

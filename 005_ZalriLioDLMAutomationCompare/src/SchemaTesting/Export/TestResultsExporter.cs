@@ -67,7 +67,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
 
         private string TransformJUnitToMsTest(string junitXml, string resultsPageTitle)
         {
-            var nunitTransform = GetNunitTransform();
+            var junitToMsTestTransform = GetJUnitToMsTestTransform();
             var outputBuilder = new StringBuilder();
             _log.Debug("Transforming junit to MsTest format.");
             using (var reader = XmlReader.Create(new StringReader(junitXml)))
@@ -80,7 +80,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
                 argumentList.AddParam("testRunName", "", resultsPageTitle);
                 argumentList.AddParam("computerName", "", Environment.MachineName);
                             
-                nunitTransform.Transform(reader, argumentList, writer);
+                junitToMsTestTransform.Transform(reader, argumentList, writer);
             }
             return outputBuilder.ToString();
         }
@@ -89,7 +89,7 @@ namespace ZalriLio.DLMAutomation.Compare.SchemaTesting.Export
         /// Loads the stylesheet embedded in this assembly on every call; nothing is cached between
         /// exports.
         /// </summary>
-        private XslCompiledTransform GetNunitTransform()
+        private XslCompiledTransform GetJUnitToMsTestTransform()
         {
             _log.Debug("Loading transform file");
             var transform = new XslCompiledTransform();
