@@ -63,7 +63,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
             _logger.Info("        Checking last object modified date...");
 
             // Retrieve the updated date from the migrations table. This is used to determine whether or not we should perform a comparion with the OSM or not.
-            // This is done before any changes are made to the database due to US19920.
+            // This is done before any changes are made to the database.
             databaseProject.LastObjectModification = _migrationTableInfoRetriever.GetLastObjectModifiedDate(databaseProject.SandboxDatabaseProperties);
 
             _logger.Info("        Getting the database high-water mark...");
@@ -310,7 +310,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
                 _shadowDeploymentService.DeployShadowDatabase(databaseProject, cancellationToken,
                     _sqlCmdLoggingStrategy, baselineMigrations);
             }
-            catch (DeploymentException all)
+            catch (DeploymentException ex)
             {
                 var connectionStringInfo = _connectionStringParser.ParseConnectionString(databaseProject.ShadowDatabaseProperties.ConnectionString);
 
@@ -321,8 +321,8 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
 
                 var exception = new DeploymentException(
                     string.Format("An error occurred while attempting to (re)build the Shadow database {0}. {1}",
-                        shadowServerAndDbFormatted, all.Message),
-                    all.FullMessage, all.Errors);
+                        shadowServerAndDbFormatted, ex.Message),
+                    ex.FullMessage, ex.Errors);
 
                 _logger.Error(exception.FullMessage);
                 throw exception;

@@ -42,7 +42,7 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
         {
             // The name logged for the folder registration is the live database's name as well,
             // since the folder has no name of its own.
-            var db1connectionProperties = ConnectionPropertiesFactory.CreateLiveConnectionInstructions(syncSource.ConnectionString, null);
+            var sourceConnectionProperties = ConnectionPropertiesFactory.CreateLiveConnectionInstructions(syncSource.ConnectionString, null);
             var options = CompareOptionsProvider.ConfigureSqlCompareSdk(databaseProject.Settings, databaseProject.SqlDsp);
             // This allows us to do schema compares against offline projects
             options = CompareOptionsProvider.ConfigureOfflineModelSync(options);
@@ -52,9 +52,9 @@ namespace ZalriLio.Versioning.Core.DatabaseRefresh
             using (var sourceDb = ComparisonFactory.CreateDatabase())
             using (var projectDbFolder = ComparisonFactory.CreateDatabase())
             {
-                _logger.Detailed("Registering database directly " + db1connectionProperties.DatabaseName);
-                sourceDb.RegisterForSchemaComparison(db1connectionProperties, options);
-                _logger.Detailed("Registering database from project folder " + db1connectionProperties.DatabaseName);
+                _logger.Detailed("Registering database directly " + sourceConnectionProperties.DatabaseName);
+                sourceDb.RegisterForSchemaComparison(sourceConnectionProperties, options);
+                _logger.Detailed("Registering database from project folder " + sourceConnectionProperties.DatabaseName);
                 // The folder must be registered before comparing, because CompareWith reads both
                 // registered models.
                 RegisterProjectFolder(destinationFolder, projectDbFolder, options, markAsDeployed);

@@ -201,7 +201,7 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
             modifiedFiles = new List<FileInfo>();
             newUnsupportedFiles = new List<FileInfo>();
 
-            var deployChangesObjects = false;
+            var skipDeployChangesSync = false;
             List<IPendingChange> objectChanges = null;
             if (pendingChanges != null && pendingChanges.Any())
             {
@@ -215,10 +215,10 @@ namespace ZalriLio.Versioning.Core.DatabaseSync
                 // This flag is true when there are changes but none qualify, and that skips the
                 // sync; with null or empty pendingChanges the sync still runs, with null
                 // objectChanges.
-                deployChangesObjects = objectChanges.Count == 0;
+                skipDeployChangesSync = objectChanges.Count == 0;
             }
 
-            if (!deployChangesObjects)
+            if (!skipDeployChangesSync)
             {
                 _databaseProjectSynchronization.SyncDatabaseWithProject(
                     databaseProject,

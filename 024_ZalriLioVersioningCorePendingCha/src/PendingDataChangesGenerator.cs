@@ -87,12 +87,12 @@ namespace ZalriLio.Versioning.Core.PendingChanges
 
             var excludedObjectList = GetExcludedObjectList(databaseProjectSettings);
 
-            var differencesPendingPairs = sourceVsShadow.TableDifferences.Where(x => x.DifferencesSummary.DifferenceCount() == 0);
+            var identicalTableDifferences = sourceVsShadow.TableDifferences.Where(x => x.DifferencesSummary.DifferenceCount() == 0);
 
             var tempCollection = new ConcurrentBag<IPendingChange>();
             var exceptions = new ConcurrentBag<Exception>();
 
-            Parallel.ForEach(differencesPendingPairs, comparedObject =>
+            Parallel.ForEach(identicalTableDifferences, comparedObject =>
            {
                try
                {

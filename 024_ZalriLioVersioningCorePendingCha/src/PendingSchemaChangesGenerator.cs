@@ -33,7 +33,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
 
             var summaryBuilder = new PendingChangesSummaryBuilder(comparison);
             // Built once per call and shared by every change created below.
-            var list = GetExcludedObjectList(databaseProjectSettings);
+            var excludedObjectList = GetExcludedObjectList(databaseProjectSettings);
 
             //Create IPendingChange instances
             foreach (var o in nonEqualDifferences)
@@ -42,7 +42,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
                 var warningText = summaryBuilder.BuildWarningsFor(o);
                 // The summary builder produces the messages and warnings; a non-empty warning on a
                 // table marks the change as possible data loss.
-                var pendingChange = CreatePendingChange(options, databaseProjectSettings, excludedRegexes, o, messagesText, warningText, list);
+                var pendingChange = CreatePendingChange(options, databaseProjectSettings, excludedRegexes, o, messagesText, warningText, excludedObjectList);
 
                 pendingChanges.Add(pendingChange);
             }
@@ -67,7 +67,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
         public static IReadOnlyList<IPendingChange> PopulatePendingChangesWithEqualDifferences(IDatabaseDifferences differences, IComparisonOptions options, DatabaseProjectSettings databaseProjectSettings, IReadOnlyCollection<DatabaseObjectRegexItem> excludedRegexes)
         {
             var pendingChanges = new List<IPendingChange>();
-            var list = GetExcludedObjectList(databaseProjectSettings);
+            var excludedObjectList = GetExcludedObjectList(databaseProjectSettings);
             var equalDifferences =
                 differences.Where(diff => diff.Type == DatabaseDifferenceType.Identical);
 
@@ -76,7 +76,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
             {
                 // Identical objects carry no messages or warnings, so they never get the data-loss
                 // flag, and the factory makes them unselectable.
-                var pendingChange = CreatePendingChange(options, databaseProjectSettings, excludedRegexes, o, "", "", list);
+                var pendingChange = CreatePendingChange(options, databaseProjectSettings, excludedRegexes, o, "", "", excludedObjectList);
                 pendingChanges.Add(pendingChange);
             }
 
@@ -97,8 +97,7 @@ namespace ZalriLio.Versioning.Core.PendingChanges
         {
             // Each exclusion entry from the settings becomes an object reference; an empty setting
             // yields an empty list.
-            var list = databaseProjectSettings.ExcludeObjectsFromSync.Select(x => new DatabaseObjectRef(x)).ToList();
-            return list;
+            return databaseProjectSettings.ExcludeObjectsFromSync.Select(x => new DatabaseObjectRef(x)).ToList();
         }
 
     }

@@ -71,13 +71,13 @@ namespace ZalriLio.Versioning.Core.Reports
                 // written instead and the deployment summary is left unwritten.
                 if (!_databaseExistenceChecker.DatabaseExists(targetDatabaseProperties))
                 {
-                    var messageFormat = "Database preview report and diff report cannot be generated because the target database" +
+                    var message = "Database preview report and diff report cannot be generated because the target database" +
                         $" [{properties.DatabaseName}] on [{properties.DatabaseServer}] does not exist." +
                         "See https://www.vendor.example/RR/continuous-integration";
-                    _buildOutput.Warn(databaseProject.Settings.MSBuildProjectFullPath, string.Format("{0}", messageFormat));
+                    _buildOutput.Warn(databaseProject.Settings.MSBuildProjectFullPath, string.Format("{0}", message));
                     using (var streamWriter = new StreamWriter(reportOutputFile.FullName))
                     {
-                        streamWriter.Write(EmptyDiffReportGenerator.GenerateHtmlForEmptyDeploymentReport(messageFormat));
+                        streamWriter.Write(EmptyDiffReportGenerator.GenerateHtmlForEmptyDeploymentReport(message));
                     }
                     return;
                 }

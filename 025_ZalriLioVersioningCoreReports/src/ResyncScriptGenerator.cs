@@ -93,8 +93,8 @@ namespace ZalriLio.Versioning.Core.Reports
                 .ReadStreamWithoutContextReset(() => preserveComparison.ExecutionBlock.GetStream());
             // Only the preserve script gets a migration header, and the headed text is what gets
             // validated; preserveSql without the header is what goes to the generation info.
-            var migrationHeader = AddMigrationHeadertoScript(preserveSql, databaseProject.Settings);
-            _scriptValidator.Validate(migrationHeader, databaseProject.SqlDsp, "preserve");
+            var preserveSqlWithHeader = AddMigrationHeadertoScript(preserveSql, databaseProject.Settings);
+            _scriptValidator.Validate(preserveSqlWithHeader, databaseProject.SqlDsp, "preserve");
 
             var resyncScriptGenerationInfo = _scriptGenerationInfoFactory.GetResyncScriptGenerationInfo(
                 connectionStrategy, databaseProject.Scripts, resyncSql, preserveSql, 
@@ -132,11 +132,11 @@ namespace ZalriLio.Versioning.Core.Reports
             
             // Data loss is reported only for differences that are still selected, and judged
             // against the resync comparison, not the preserve one.
-            var dataLosssObjectNames = filteredDatabaseDifferences
+            var dataLossObjectNames = filteredDatabaseDifferences
                 .Where(x => MayCauseDataLoss(resyncComparison, x) && x.Selected)
                 .Select(x => x.Name)
                 .ToList();
-            DisplayDataLossMessages(databaseProject, dataLosssObjectNames, outputFile);
+            DisplayDataLossMessages(databaseProject, dataLossObjectNames, outputFile);
         }
 
         private string AddMigrationHeadertoScript(string preserveSql, DatabaseProjectSettings settings)
@@ -170,11 +170,11 @@ namespace ZalriLio.Versioning.Core.Reports
                 return;
 
             var sbDataLossObjects = new StringBuilder();
-            foreach (var warning in dataLossObjectNames)
+            foreach (var objectName in dataLossObjectNames)
             {
                 // Each name is prefixed with ", ", so for "A","B" the text is ", A, B" and
                 // TrimStart(',') leaves " A, B", keeping the leading space after the colon.
-                sbDataLossObjects.Append($", {warning}");
+                sbDataLossObjects.Append($", {objectName}");
             }
 
             var dataLossMessage =

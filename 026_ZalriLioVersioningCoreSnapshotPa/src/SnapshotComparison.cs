@@ -40,12 +40,12 @@ namespace ZalriLio.Versioning.Core.SnapshotPackaging
             // throws unless exactly one snapshot entry exists.
             using (MemoryStream storedTargetStream = new MemoryStream(storedTargetSnapshot))
             using (MemoryStream sourceStream = new MemoryStream(sourceSnapshot)) 
-            using (Stream fileStream = _snapshotPackage.Retrieve(storedTargetStream))
+            using (Stream targetSnapshotStream = _snapshotPackage.Retrieve(storedTargetStream))
             using (Stream shadowStream = _snapshotPackage.Retrieve(sourceStream))
             {
                 // The stored target package fills the target snapshot and the project package
                 // fills the shadow snapshot, so differences read from shadow towards target.
-                targetDatabaseSnapshot.LoadFromStream(fileStream);
+                targetDatabaseSnapshot.LoadFromStream(targetSnapshotStream);
                 shadowSnapshot.LoadFromStream(shadowStream);
                 return shadowSnapshot.CompareWith(targetDatabaseSnapshot, comparisonOptions, settings);
             }
@@ -71,8 +71,8 @@ namespace ZalriLio.Versioning.Core.SnapshotPackaging
                 return null;
             }
 
-            using (MemoryStream outputStream = new MemoryStream(storedTargetSnapshotBytes))
-            using (Stream stream = _snapshotPackage.Retrieve(outputStream))
+            using (MemoryStream storedTargetStream = new MemoryStream(storedTargetSnapshotBytes))
+            using (Stream stream = _snapshotPackage.Retrieve(storedTargetStream))
             {
                 storedTargetSnapshot.LoadFromStream(stream);
                 return storedTargetSnapshot.CompareWith(currentTargetSnapshot, comparisonOptions, settings);

@@ -158,7 +158,7 @@ namespace ZalriLio.Versioning.Core.SqlCompare
                                              where stmt is IfStatement &&
                                                     ((IfStatement)stmt).ThenStatement is BeginEndBlockStatement &&
                                                     ((BeginEndBlockStatement) ((IfStatement) stmt).ThenStatement).StatementList.Statements.Any(
-                                                        z => z is PredicateSetStatement && ((SetOptions ) ((PredicateSetStatement) z).Options).HasFlag(SetOptions.NoExec))
+                                                        z => z is PredicateSetStatement && ((PredicateSetStatement) z).Options.HasFlag(SetOptions.NoExec))
                                              select new { XactStmt = stmt, XactBatch = batch }).ToArray();
 
             foreach (var bcrv in beginEndBlockStatements)

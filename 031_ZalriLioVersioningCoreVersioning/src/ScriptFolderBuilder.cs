@@ -74,13 +74,13 @@ namespace ZalriLio.Versioning.Core.VersioningProjectFilesystem
 
             foreach (var scriptSynchronizationAction in comparison.ScriptSynchronizationActions.SynchronizationActions.Values)
             {
-                string six = scriptSynchronizationAction.FileName;
-                string scriptObjectNameFromFile = Path.GetFileNameWithoutExtension(six);
+                string fileName = scriptSynchronizationAction.FileName;
+                string scriptObjectNameFromFile = Path.GetFileNameWithoutExtension(fileName);
 
                 // Only a path holding the deploy subfolder as a whole directory segment is
                 // changed; any other file name stays as it was.
                 if (unsupportedDifferenceSet.Contains(scriptSynchronizationAction.ObjectType + "_" + scriptObjectNameFromFile))
-                    scriptSynchronizationAction.FileName = six.Replace(
+                    scriptSynchronizationAction.FileName = fileName.Replace(
                         Path.DirectorySeparatorChar + databaseProject.Settings.DeployChangesSubFolder + Path.DirectorySeparatorChar,
                         Path.DirectorySeparatorChar + databaseProject.Settings.DeployChangesUnsupportedSubFolder + Path.DirectorySeparatorChar
                     );

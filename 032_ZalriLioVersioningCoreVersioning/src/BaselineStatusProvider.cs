@@ -54,7 +54,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 
             // Scripts with no log entry on the target. This is lazy, so it is evaluated only by
             // the Any calls below, after baselineMigrations is set.
-            var sourceDeployedBeforeTargetMigrations = baseScripts.Except(baselineMigrations);
+            var scriptsWithoutLogEntry = baseScripts.Except(baselineMigrations);
 
             var deployOnceAppliedMigrations =
                 _migrationLogHelpers.GetAppliedDeployOnceMigrations(scripts.Migrations, appliedMigrations);
@@ -72,13 +72,13 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
             // script is logged.
             if (baselineMigrations.Any())
             {
-                return sourceDeployedBeforeTargetMigrations.Any() ?
+                return scriptsWithoutLogEntry.Any() ?
                     BaselineSource.LastDeployed :
                     BaselineSource.Tip;
             }
 
             // No script is logged: None for an empty project, otherwise Pending.
-            return !sourceDeployedBeforeTargetMigrations.Any() ?
+            return !scriptsWithoutLogEntry.Any() ?
                 BaselineSource.None :
                 BaselineSource.Pending;
         }

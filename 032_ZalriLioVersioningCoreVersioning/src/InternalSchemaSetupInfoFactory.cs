@@ -37,7 +37,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 
             // Also short-circuits on a missing database so the snapshot lookup never runs against
             // it. The value is true when the database is missing or the snapshot table is absent.
-            var snapshotTableExists = !databaseExists
+            var createSnapshotTable = !databaseExists
                 || !_snapshotTableInfoRetriever.DoesSnapshotTableExist(connProperties,
                     settings.MigrationLogSchemaName);
 
@@ -47,7 +47,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations
 
             return new InternalSchemaSetupInfo(autoCreateDatabase,
                 migrationTableRequiresUpgrade,
-                snapshotTableExists,
+                createSnapshotTable,
                 internalSchemaInfo);
         }
     }

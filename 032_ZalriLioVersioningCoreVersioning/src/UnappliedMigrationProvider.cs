@@ -70,12 +70,12 @@ internal sealed class UnappliedMigrationProvider : IUnappliedMigrationProvider
 		var targetAppliedCount = migrationLogs.Count;
 		// The project baseline is used only for the count in the log message.
 		var projectBaseline = ProjectBaselineHelpers.GetProjectBaselineForTarget(allMigrations, migrationLogs);
-		var appliedDeployOnceMigrationLogs = _migrationLogHelpers.GetAppliedDeployOnceMigrations(scripts.Migrations, migrationLogs);
-		var appliedDeployChangesMigrationLogs = _migrationLogHelpers.GetAppliedDeployChangesMigrations(scripts.ProgrammableObjects, migrationLogs);
+		var appliedDeployOnceMigrations = _migrationLogHelpers.GetAppliedDeployOnceMigrations(scripts.Migrations, migrationLogs);
+		var appliedDeployChangesMigrations = _migrationLogHelpers.GetAppliedDeployChangesMigrations(scripts.ProgrammableObjects, migrationLogs);
 		// Applied items are matched separately for deploy-once migrations and for deploy-changes
 		// programmable objects, then combined to compare against the project total.
 		var consideredIds = new HashSet<Guid>(allMigrations.Select(o => o.Metadata.Id));
-		var appliedMigrations = appliedDeployOnceMigrationLogs.Cast<IMigration>().Concat(appliedDeployChangesMigrationLogs).Where(o => consideredIds.Contains(o.Metadata.Id)).ToList();
+		var appliedMigrations = appliedDeployOnceMigrations.Cast<IMigration>().Concat(appliedDeployChangesMigrations).Where(o => consideredIds.Contains(o.Metadata.Id)).ToList();
 		var appliedMigrationsCount = appliedMigrations.Count;
 		var currentStateMessage = $"ProjectBaselineCount: {projectBaseline.Count}, TargetAppliedCount: {targetAppliedCount}, ProjectCount: {migrationFileCount}, ProjectAppliedCount: {appliedMigrationsCount}";
 		// Compares counts only. For example, 10 project items with 8 matched applied entries gives

@@ -34,8 +34,8 @@ namespace ZalriLio.Versioning.Core.VersioningProjectSqlCompare
         /// </summary>
         public static IComparisonOptions CreateCompareOptionsForProject(IDatabaseProject databaseProject, IEnumerable<IPendingChange> includedChanges)
         {
-            var configureSqlCompareOptions = ConfigureSqlCompareSdk(databaseProject.Settings, databaseProject.SqlDsp);
-            ConfigureSqlScriptGeneration(ref configureSqlCompareOptions, databaseProject.Settings);
+            var compareOptions = ConfigureSqlCompareSdk(databaseProject.Settings, databaseProject.SqlDsp);
+            ConfigureSqlScriptGeneration(ref compareOptions, databaseProject.Settings);
 
             // When the project already asks for existence checks there is nothing to force, so the
             // scan of pending changes is skipped.
@@ -51,11 +51,11 @@ namespace ZalriLio.Versioning.Core.VersioningProjectSqlCompare
                     // Dropping a controlled object is scripted with existence checks even when the
                     // project turns them off, so the drop does not fail if the object is already
                     // gone.
-                    CompareOptionsHelpers.SetOption(ref configureSqlCompareOptions, ComparisonOptions.ObjectExistenceChecks, true);
+                    CompareOptionsHelpers.SetOption(ref compareOptions, ComparisonOptions.ObjectExistenceChecks, true);
                 }
             }
 
-            return configureSqlCompareOptions;
+            return compareOptions;
         }
         
         /// <summary>
@@ -72,7 +72,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectSqlCompare
             _setOption(ref options, ComparisonOptions.NoErrorHandling, true);
             _setOption(ref options, ComparisonOptions.DoNotOutputCommentHeader, true);
 
-            // We don't want to include dependencies because of SQL Tooling issue[38009]
+            // We don't want to include dependencies
             _setOption(ref options, ComparisonOptions.IncludeDependencies, false);
 
             // These values override whatever the project settings put in the passed-in options,

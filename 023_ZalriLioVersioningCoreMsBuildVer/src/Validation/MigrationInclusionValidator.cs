@@ -24,24 +24,24 @@ namespace ZalriLio.Versioning.Core.MsBuild.VersioningProject.Validation
 
         public void VerifyAllScriptFilesIncluded(IEnumerable<string> buildScriptPaths, ProjectFileSystemInfo projectFileSystemInfo)
         {
-            var migrations = _scriptFileRetriever.GetAdditionalScripts(projectFileSystemInfo).OrderBy(x => x);
+            var additionalScripts = _scriptFileRetriever.GetAdditionalScripts(projectFileSystemInfo).OrderBy(x => x);
             var routines = _scriptFileRetriever.GetProgrammableObjectScripts(projectFileSystemInfo).OrderBy(x => x).ToList();
-            var compiledNames = _scriptFileRetriever.GetMigrationScripts(projectFileSystemInfo).OrderBy(Path.GetFileName);
+            var migrationScripts = _scriptFileRetriever.GetMigrationScripts(projectFileSystemInfo).OrderBy(Path.GetFileName);
             // Only paths present on disk but absent from the build list are checked; comparison is
             // ordinal and case-sensitive.
-            var matches = migrations.Union(routines).Union(compiledNames).Except(buildScriptPaths);
+            var scriptsNotInBuild = additionalScripts.Union(routines).Union(migrationScripts).Except(buildScriptPaths);
 
             var rawExcludedSettings = projectFileSystemInfo.DatabaseProjectSettings.None;
             var excludedFullPaths = rawExcludedSettings
                                 .Select((o) => Path.Combine(projectFileSystemInfo.ProjectFolderPath, o.Key));
             var excludedFilesHashSet = new HashSet<string>(excludedFullPaths, StringComparer.OrdinalIgnoreCase);
 
-            foreach (var match in matches)
+            foreach (var scriptPath in scriptsNotInBuild)
             {
                 // Any matched path not listed as a None item throws at the first one found.
-                if (!excludedFilesHashSet.Contains(match))
+                if (!excludedFilesHashSet.Contains(scriptPath))
                 {
-                    throw new FileException($"Error in migration {match}': This script is excluded from the project. Please either remove the file from disk or add it into the project.", match);
+                    throw new FileException($"Error in migration {scriptPath}': This script is excluded from the project. Please either remove the file from disk or add it into the project.", scriptPath);
                 }
             }
         }

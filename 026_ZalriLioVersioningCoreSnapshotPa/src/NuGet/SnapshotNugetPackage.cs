@@ -60,12 +60,10 @@ namespace ZalriLio.Versioning.Core.SnapshotPackaging.NuGet
         /// </summary>
         public Stream Retrieve(Stream packageStream)
         {
-            var result = new ZipPackage(packageStream)
+            return new ZipPackage(packageStream)
                 .GetFiles()
                 .Single(x => x.Path.ToString() == SnapshotFilePath)
                 .GetStream();
-
-            return result;
         }
     }
 }

@@ -62,9 +62,7 @@ namespace ZalriLio.Versioning.Core.VersioningProjectMigrations.MigrationLogState
 
             // The live database rows are the actual side and the saved state is the expected side
             // of the comparison.
-            var equality = _migrationLogStateComparer.AreEqual( appliedMigrations, deserializedMigrationLogs );
-
-            return equality;
+            return _migrationLogStateComparer.AreEqual( appliedMigrations, deserializedMigrationLogs );
         }
     }
 }
