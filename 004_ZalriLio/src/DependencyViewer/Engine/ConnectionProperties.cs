@@ -671,8 +671,8 @@ namespace ZalriLio.DependencyViewer.Engine
 					// Converting to bit turns any non-zero CHARINDEX position into 1, which reads
 					// back as true. For example, SQL_Latin1_General_CP1_CI_AS has _CI_ at position
 					// 23, which gives true, so the instance is marked not case-sensitive.
-					object values = rdr[0];
-					if (((bool)values))
+					object value = rdr[0];
+					if (((bool)value))
 						m_IsCaseSensitiveInstance = TriState.False;
 					else
 						m_IsCaseSensitiveInstance = TriState.True;

@@ -507,15 +507,15 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         public override bool Equals(object obj)
         {
-            var obj2 = obj as DatabaseObjectName;
-            if (obj2 == null) {
+            var other = obj as DatabaseObjectName;
+            if (other == null) {
                 return false;
             }
 
             if (!IsCaseSensitiveReference) {
-                return ToString().ToLower().Equals(obj2.ToString().ToLower());
+                return ToString().ToLower().Equals(other.ToString().ToLower());
             } else
-                return ToString().Equals(obj2.ToString());
+                return ToString().Equals(other.ToString());
         }
 
         /// <summary>

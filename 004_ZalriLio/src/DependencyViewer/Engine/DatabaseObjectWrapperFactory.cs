@@ -36,11 +36,11 @@ namespace ZalriLio.DependencyViewer.Engine
 
 		internal void RegisterObjectWrapper(IDatabaseObjectWrapper wrapper)
 		{
-			object m = wrapper.Object.Wrapped;
+			object wrapped = wrapper.Object.Wrapped;
 
 			// The first wrapper registered for an object wins, and later ones are ignored.
-			if (!m_ObjectsToWrappers.Contains(m))
-				m_ObjectsToWrappers.Add(m, wrapper);
+			if (!m_ObjectsToWrappers.Contains(wrapped))
+				m_ObjectsToWrappers.Add(wrapped, wrapper);
 		}
 
 		internal IDatabaseObjectWrapper CreateWrapper(SQLCompare.Engine.IDatabaseObject obj)
@@ -94,9 +94,9 @@ namespace ZalriLio.DependencyViewer.Engine
 				throw new ArgumentNullException("newSqlCompareObject");
 
 			var wrapper = this[oldSqlCompareObject];
-			var asSCDBOA = wrapper.Object as AbstractSqlCompareDatabaseObjectAdapter;
+			var adapter = wrapper.Object as AbstractSqlCompareDatabaseObjectAdapter;
 
-			asSCDBOA.SetWrapped(newSqlCompareObject);
+			adapter.SetWrapped(newSqlCompareObject);
 
 			m_ObjectsToWrappers.Remove(oldSqlCompareObject);
 			m_ObjectsToWrappers.Add(newSqlCompareObject, wrapper);

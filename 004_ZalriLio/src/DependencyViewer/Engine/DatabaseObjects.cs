@@ -424,10 +424,10 @@ namespace ZalriLio.DependencyViewer.Engine
 				if (obj.Object.HasOwner)
 				{
 					// Unindex by owner+shortname (hence URN-like)
-					string name = CreateHashKey(obj.Owner, obj.ShortName);
-					if (m_ByOwnerAndName.Contains(name))
+					string hashKey = CreateHashKey(obj.Owner, obj.ShortName);
+					if (m_ByOwnerAndName.Contains(hashKey))
 					{
-						var objectsByType = m_ByOwnerAndName[name] as IDictionary;
+						var objectsByType = m_ByOwnerAndName[hashKey] as IDictionary;
 						if (objectsByType != null)
 						{
 							// The entry is removed only if it holds this exact instance, so
@@ -436,7 +436,7 @@ namespace ZalriLio.DependencyViewer.Engine
 								objectsByType.Remove(obj.ObjectType);
 
 							if (objectsByType.Count == 0)
-								m_ByOwnerAndName.Remove(name);
+								m_ByOwnerAndName.Remove(hashKey);
 						}
 					}
 				}

@@ -132,14 +132,14 @@ namespace ZalriLio.DependencyViewer.Engine
 				if (!Contains(database))
 					return;
 
-				IDatabase luckyWinner;
+				IDatabase candidate;
 				// Scanning backwards keeps the indexes of unvisited items valid as RemoveAt shifts
 				// the list.
 				for (int i = m_Items.Count - 1; i >= 0; i--)
 				{
-					luckyWinner = this[i];
-					if ((m_CaseSensitive && database.Name == luckyWinner.Name)
-						|| (!m_CaseSensitive && database.Name.ToLower() == luckyWinner.Name.ToLower()))
+					candidate = this[i];
+					if ((m_CaseSensitive && database.Name == candidate.Name)
+						|| (!m_CaseSensitive && database.Name.ToLower() == candidate.Name.ToLower()))
 					{
 						m_Items.RemoveAt(i);
 					}

@@ -908,8 +908,8 @@ namespace ZalriLio.DependencyViewer.Engine
         {
             foreach (Index currIndex in vt.Indexes)
             {
-                IDatabaseObjectWrapper tempObject = m_WrapperFactory.CreateWrapper(vt, currIndex);
-                m_AllObjects.AddObject(tempObject);
+                IDatabaseObjectWrapper indexWrapper = m_WrapperFactory.CreateWrapper(vt, currIndex);
+                m_AllObjects.AddObject(indexWrapper);
             }
         }
 
@@ -965,11 +965,11 @@ namespace ZalriLio.DependencyViewer.Engine
         {
             foreach (Trigger currTrigger in vt.Triggers)
             {
-                IDatabaseObjectWrapper newDep = m_WrapperFactory.CreateWrapper(currTrigger);
-                m_AllObjects.AddObject(newDep);
+                IDatabaseObjectWrapper triggerWrapper = m_WrapperFactory.CreateWrapper(currTrigger);
+                m_AllObjects.AddObject(triggerWrapper);
                 // Trigger wrappers and their view/table dependency are created while wrapping.
                 // ConnectTriggers runs after ClearDependencies and builds them again.
-                m_DependencyFactory.CreateDependency(newDep, m_WrapperFactory[vt]);
+                m_DependencyFactory.CreateDependency(triggerWrapper, m_WrapperFactory[vt]);
             }
         }
 
@@ -1216,13 +1216,13 @@ namespace ZalriLio.DependencyViewer.Engine
 						// The dependency is created from sysobject IDs. Each end is attached only
 						// if that ID has a wrapper, so either end can remain unresolved.
 						DefaultDependency dependency = m_DependencyFactory.CreateDependency(parentSysObjectId, objectid) as DefaultDependency;
-						IDatabaseObjectWrapper target = m_AllObjects[parentSysObjectId];
-						if (target != null)
-							dependency.SetSource(target);
+						IDatabaseObjectWrapper wrapper = m_AllObjects[parentSysObjectId];
+						if (wrapper != null)
+							dependency.SetSource(wrapper);
 
-						target = m_AllObjects[objectid];
-						if (target != null)
-							dependency.SetTarget(target);
+						wrapper = m_AllObjects[objectid];
+						if (wrapper != null)
+							dependency.SetTarget(wrapper);
 					}
 				}
 			}
@@ -1873,18 +1873,18 @@ namespace ZalriLio.DependencyViewer.Engine
 
 		private void ConnectStoredProcedures()
 		{
-			foreach (StoredProcedure function in m_DatabaseWrapper.Database.StoredProcedures)
+			foreach (StoredProcedure procedure in m_DatabaseWrapper.Database.StoredProcedures)
 			{
-				IDatabaseObjectWrapper procWrapper = m_WrapperFactory[function];
+				IDatabaseObjectWrapper procWrapper = m_WrapperFactory[procedure];
 				if (null == procWrapper)
 				{
-					throw new NullReferenceException(string.Format("Unable to find wrapper for stored procedure '{0}'.", function.FullyQualifiedName));
+					throw new NullReferenceException(string.Format("Unable to find wrapper for stored procedure '{0}'.", procedure.FullyQualifiedName));
 				}
 
 				// Assemblies.
-				if (function.CLRObject)
+				if (procedure.CLRObject)
 				{
-                    ClrAssembly assembly = function.Assembly;
+                    ClrAssembly assembly = procedure.Assembly;
 		            if (null != assembly)
 		            {
 						IDatabaseObjectWrapper assemblyWrapper = m_WrapperFactory[assembly];
@@ -1898,7 +1898,7 @@ namespace ZalriLio.DependencyViewer.Engine
 				}
 
 				// User.
-                User user = function.ExecuteAs;
+                User user = procedure.ExecuteAs;
 		        if (null != user)
 		        {
 					IDatabaseObjectWrapper userWrapper = m_WrapperFactory[user];
@@ -1911,7 +1911,7 @@ namespace ZalriLio.DependencyViewer.Engine
 				}
 
 				// As do our params.
-				foreach (Parameter parm in function.Parameters)
+				foreach (Parameter parm in procedure.Parameters)
 				{
                     ConnectFuncProcParameter(procWrapper, parm);
 				}
@@ -2111,9 +2111,9 @@ namespace ZalriLio.DependencyViewer.Engine
 							// linked.
 							if (fieldSchemaName == null || udtOwner == null || fieldSchemaName == udtOwner)
 							{
-								IDatabaseObject pDO = m_FieldsToParents[field];
-								if (null != pDO)
-									m_DependencyFactory.CreateDependency(m_WrapperFactory[pDO], udt);
+								IDatabaseObject parentObj = m_FieldsToParents[field];
+								if (null != parentObj)
+									m_DependencyFactory.CreateDependency(m_WrapperFactory[parentObj], udt);
 
 							}
 						}
@@ -2494,8 +2494,8 @@ namespace ZalriLio.DependencyViewer.Engine
 			            break;
 			        case 3:
 						// What is this evilness? <server>.<database>.<object> is the only option so far.
-						ICollection something = (Server as Server).ResolveObject(source, wrapped);
-						foreach (IDatabaseObjectWrapper match in something)
+						ICollection serverMatches = (Server as Server).ResolveObject(source, wrapped);
+						foreach (IDatabaseObjectWrapper match in serverMatches)
 						{
 							if (IsDependencyPermitted(source, match))
 								m_DependencyFactory.CreateDependency(source, match);
@@ -2503,8 +2503,8 @@ namespace ZalriLio.DependencyViewer.Engine
 						break;
 			        case 4:
 						// So, how many parts is it going to take to be our friend? Hmm.
-						ICollection somethingElse = (Owner.Network as Network).ResolveObject(source, wrapped);
-						foreach (IDatabaseObjectWrapper match in somethingElse)
+						ICollection networkMatches = (Owner.Network as Network).ResolveObject(source, wrapped);
+						foreach (IDatabaseObjectWrapper match in networkMatches)
 						{
 							if (IsDependencyPermitted(source, match))
 								m_DependencyFactory.CreateDependency(source, match);
@@ -2621,10 +2621,10 @@ namespace ZalriLio.DependencyViewer.Engine
 				// connection properties.
 				ConnectionProperties conn = new ConnectionProperties(m_Conn);
 
-				bool everythingIsAwesome = false;
+				bool registered = false;
 				// This repeats until registration succeeds. Each pass either sets the flag,
 				// throws, or gets new tokens from the provider and tries again.
-				while (!everythingIsAwesome)
+				while (!registered)
 				{
 					try
 					{
@@ -2646,7 +2646,7 @@ namespace ZalriLio.DependencyViewer.Engine
 
 						// The second connection means we need this guy to be PINK!
 						database.RegisterForDependencyViewer(connectionProperties, options);
-						everythingIsAwesome = true;
+						registered = true;
 					}
 					catch (System.Data.SqlClient.SqlException e)
 					{
@@ -2689,18 +2689,18 @@ namespace ZalriLio.DependencyViewer.Engine
 
 		private void RemoveObject(object sqlCompareObject)
 		{
-			IDatabaseObjectWrapper club = m_WrapperFactory[sqlCompareObject];
+			IDatabaseObjectWrapper wrapper = m_WrapperFactory[sqlCompareObject];
 			// A removed object without a wrapper is logged as an error and otherwise ignored.
-			if (null == club)
+			if (null == wrapper)
 			{
 				Owner.Messages.AddMessage(MessageCategory.DiagramRefresh, MessageSeverity.NonCriticalError, string.Format(s_Resources.GetString(ERR_CANNOTFINDREMOVED), Server.Name, Name, sqlCompareObject));
 				return;
 			}
-			m_RemovedObjects.Add(club);
+			m_RemovedObjects.Add(wrapper);
 			// The wrapper comes out of both the factory and the object collection, so later
 			// lookups by instance or by ID miss it.
-			m_WrapperFactory.RemoveWrapper(club);
-			m_AllObjects.RemoveObject(club);
+			m_WrapperFactory.RemoveWrapper(wrapper);
+			m_AllObjects.RemoveObject(wrapper);
 		}
 
 		private void HandleRemovedObject(Difference difference)
@@ -3214,16 +3214,16 @@ namespace ZalriLio.DependencyViewer.Engine
 
             // Removals are applied after both sets have been scanned, so neither manager changes
             // while it is being enumerated.
-            foreach (DVFileGroup nowItsTime in filegroupsToRemove)
+            foreach (DVFileGroup removedGroup in filegroupsToRemove)
             {
-                RemoveObject(nowItsTime);
-                m_FileGroups.RemoveFileGroup(nowItsTime);
+                RemoveObject(removedGroup);
+                m_FileGroups.RemoveFileGroup(removedGroup);
             }
 
-            foreach (DVFileGroup nowItsThere in filegroupsToAdd)
+            foreach (DVFileGroup addedGroup in filegroupsToAdd)
             {
-                AddObject(m_WrapperFactory.CreateWrapper(nowItsThere));
-                m_FileGroups.AddFileGroup(nowItsThere);
+                AddObject(m_WrapperFactory.CreateWrapper(addedGroup));
+                m_FileGroups.AddFileGroup(addedGroup);
             }
 		}
 

@@ -380,12 +380,11 @@ namespace ZalriLio.DependencyViewer.Engine
             }
 
             ViewTableSuperClass tableOrView = null;
-            foreach (T view in tablesOrViews)
+            foreach (T candidate in tablesOrViews)
 			{
-			    ViewTableSuperClass comparedView = view;
-			    if (comparedView.FullyQualifiedName == split[0])
+			    if (candidate.FullyQualifiedName == split[0])
 			    {
-			        tableOrView = comparedView;
+			        tableOrView = candidate;
 			        break;
 			    }
 			}

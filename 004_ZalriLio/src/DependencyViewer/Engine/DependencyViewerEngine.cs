@@ -877,16 +877,16 @@ namespace ZalriLio.DependencyViewer.Engine
             {
                 // The unresolved references are taken before the update, so the diff afterwards
                 // can report ones that appeared or disappeared.
-                IDictionary oldRefNewWrappers = GetReferencedUnresolvedObjectsInternal();
+                IDictionary oldReferencedUnresolved = GetReferencedUnresolvedObjectsInternal();
                 
                 UpdateDatabaseObjects(provider);
                 UpdateStandardDependencies();
                 UpdateParsedDependencies();
                 
-                IDictionary newRefNewWrappers = GetReferencedUnresolvedObjectsInternal();
-                DiffWrappers(oldRefNewWrappers, newRefNewWrappers);
+                IDictionary newReferencedUnresolved = GetReferencedUnresolvedObjectsInternal();
+                DiffWrappers(oldReferencedUnresolved, newReferencedUnresolved);
 
-                CleanUpUnreferencedUnresolvedObjects(newRefNewWrappers);
+                CleanUpUnreferencedUnresolvedObjects(newReferencedUnresolved);
 
                 // Modified objects come only from database events; resolved additions and removals
                 // come from those events too, while only the unresolved set is diffed here.
@@ -913,7 +913,7 @@ namespace ZalriLio.DependencyViewer.Engine
                 InitUpdate();
 
                 IDictionary oldDatabaseObjects = GetDatabaseObjectsInternal();
-                IDictionary oldRefNewWrappers = GetReferencedUnresolvedObjectsInternal();
+                IDictionary oldReferencedUnresolved = GetReferencedUnresolvedObjectsInternal();
 
                 INetwork network = Network;
 
@@ -926,10 +926,10 @@ namespace ZalriLio.DependencyViewer.Engine
                 // Resolved objects and unresolved references are diffed separately, so each set is
                 // compared only with itself.
                 DiffWrappers(oldDatabaseObjects, GetDatabaseObjectsInternal());
-                IDictionary newRefNewWrappers = GetReferencedUnresolvedObjectsInternal();
-                DiffWrappers(oldRefNewWrappers, newRefNewWrappers);
+                IDictionary newReferencedUnresolved = GetReferencedUnresolvedObjectsInternal();
+                DiffWrappers(oldReferencedUnresolved, newReferencedUnresolved);
 
-                CleanUpUnreferencedUnresolvedObjects(newRefNewWrappers);
+                CleanUpUnreferencedUnresolvedObjects(newReferencedUnresolved);
 
                 FireObjectUpdateEvents();
                 OnUpdateFinished();

@@ -46,56 +46,56 @@ namespace ZalriLio.DependencyViewer.Engine
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the object loading flag, otherwise false.</returns>
-        public static bool IsCategoryObjectLoading(MessageCategory category) => 0x00000001 == (0x00000001 & (int) category);
+        public static bool IsCategoryObjectLoading(MessageCategory category) => (int)MessageCategory.ObjectLoading == ((int)MessageCategory.ObjectLoading & (int) category);
 
         /// <summary>
         /// Check if the message category is set to standard dependency resolution.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the standard dependency resolution flag, otherwise false.</returns>
-        public static bool IsCategoryStandardDependencyResolution(MessageCategory category) => 0x00000002 == (0x00000002 & (int) category);
+        public static bool IsCategoryStandardDependencyResolution(MessageCategory category) => (int)MessageCategory.StandardDependencyResolution == ((int)MessageCategory.StandardDependencyResolution & (int) category);
 
         /// <summary>
         /// Check if the message category is set to parsed dependency resolution.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the parsed dependency resolution flag, otherwise false.</returns>
-        public static bool IsCategoryParsedDependencyResolution(MessageCategory category) => 0x00000004 == (0x00000004 & (int) category);
+        public static bool IsCategoryParsedDependencyResolution(MessageCategory category) => (int)MessageCategory.ParsedDependencyResolution == ((int)MessageCategory.ParsedDependencyResolution & (int) category);
 
         /// <summary>
         /// Check if the message category is set to diagram refresh.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the diagram refresh flag, otherwise false.</returns>
-        public static bool IsCategoryDiagramRefresh(MessageCategory category) => 0x00000008 == (0x00000008 & (int) category);
+        public static bool IsCategoryDiagramRefresh(MessageCategory category) => (int)MessageCategory.DiagramRefresh == ((int)MessageCategory.DiagramRefresh & (int) category);
 
         /// <summary>
         /// Check if the message category is set to resolve external references.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the resolve external references flag, otherwise false.</returns>
-        public static bool IsCategoryResolveExternalReferences(MessageCategory category) => 0x00000010 == (0x00000010 & (int) category);
+        public static bool IsCategoryResolveExternalReferences(MessageCategory category) => (int)MessageCategory.ResolveExternalReferences == ((int)MessageCategory.ResolveExternalReferences & (int) category);
 
         /// <summary>
         /// Check if the message category is set to custom 1.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the custom 1 flag, otherwise false.</returns>
-        public static bool IsCategoryCustom1(MessageCategory category) => 0x10000000 == (0x10000000 & (int) category);
+        public static bool IsCategoryCustom1(MessageCategory category) => (int)MessageCategory.Custom1 == ((int)MessageCategory.Custom1 & (int) category);
 
         /// <summary>
         /// Check if the message category is set to custom 2.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the custom 2 flag, otherwise false.</returns>
-        public static bool IsCategoryCustom2(MessageCategory category) => 0x20000000 == (0x20000000 & (int) category);
+        public static bool IsCategoryCustom2(MessageCategory category) => (int)MessageCategory.Custom2 == ((int)MessageCategory.Custom2 & (int) category);
 
         /// <summary>
         /// Check if the message category is set to custom 3.
         /// </summary>
         /// <param name="category">The message category to check.</param>
         /// <returns>True if category contains the custom 3 flag, otherwise false.</returns>
-        public static bool IsCategoryCustom3(MessageCategory category) => 0x40000000 == (0x40000000 & (int) category);
+        public static bool IsCategoryCustom3(MessageCategory category) => (int)MessageCategory.Custom3 == ((int)MessageCategory.Custom3 & (int) category);
 
         /// <summary>
         /// Get string values representing the supplied category.
