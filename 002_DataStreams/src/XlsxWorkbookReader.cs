@@ -142,18 +142,18 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 			sheetList = new SheetInfo[sheets.Count];
 			for (int i=0; i<sheets.Count; i++)
 			{
-				XmlNode workbookNode = sheets[i];
+				XmlNode sheetNode = sheets[i];
 				SheetInfo sheetInfo = new SheetInfo();
-				sheetInfo.sheetName = workbookNode.Attributes["name"].Value;
-				sheetInfo.sheetId = int.Parse(workbookNode.Attributes["sheetId"].Value);
+				sheetInfo.sheetName = sheetNode.Attributes["name"].Value;
+				sheetInfo.sheetId = int.Parse(sheetNode.Attributes["sheetId"].Value);
 				// sheetId is used as a 1-based slot in sheetList, so each id must fall between 1
 				// and the number of sheets.
 				if (sheetInfo.sheetId < 1 || sheetInfo.sheetId > sheetList.Length)
 				{
 					throw new InvalidDataException("Sheet id " + sheetInfo.sheetId + " is out of range for a workbook with " + sheetList.Length + " sheets.");
 				}
-				sheetInfo.relationId = workbookNode.Attributes["r:id"].Value;
-				XmlAttribute state = workbookNode.Attributes["state"];
+				sheetInfo.relationId = sheetNode.Attributes["r:id"].Value;
+				XmlAttribute state = sheetNode.Attributes["state"];
 				if (state != null && state.Value == "hidden")
 				{
 					sheetInfo.isHidden = true;

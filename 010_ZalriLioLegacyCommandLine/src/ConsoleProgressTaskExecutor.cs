@@ -73,11 +73,11 @@ namespace ZalriLio.Legacy.CommandLine
             {
                 // Disposing the keyboard restores the previous console mode on every exit from the
                 // loop.
-                using (ConsoleKeyboard k = new ConsoleKeyboard())
+                using (ConsoleKeyboard keyboard = new ConsoleKeyboard())
                 {
                     while (!HaveAllTasksCompleted())
                     {
-                        if (k.HasEscapeOrCtrlCBeenHit())
+                        if (keyboard.HasEscapeOrCtrlCBeenHit())
                         {
                             // Cancellation does not break the loop; it keeps waiting until the
                             // tasks finish.

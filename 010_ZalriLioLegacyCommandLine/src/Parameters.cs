@@ -177,7 +177,7 @@ namespace ZalriLio.Legacy.CommandLine {
                     throw new CommandLineException(
 						string.Format(Strings.ERR_DUPLICATESWITCH, parameter));
 				}
-				m_Parameters[parameter] = (object) true;
+				m_Parameters[parameter] = true;
 			}
 
 			// This runs after every token has been read, so the list expansion and the checks see
@@ -685,8 +685,8 @@ namespace ZalriLio.Legacy.CommandLine {
 						}
 					}
 				} else if(this[key] != null) {
-                    ArgumentMetaDefinition anum = m_Spec[key];
-                    if(anum == null) {
+                    ArgumentMetaDefinition excludedArg = m_Spec[key];
+                    if(excludedArg == null) {
                         ExitCode.Value = ExitCodes.Usage;
                         throw new CommandLineException(string.Format(Strings.ERR_INVALIDARG, key));
                     }

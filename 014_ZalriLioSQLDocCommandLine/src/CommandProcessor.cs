@@ -371,9 +371,8 @@ namespace ZalriLio.SQLDoc.CommandLine
         /// </summary>
         private static void CheckAllDatabasesSelected(IEnumerable<string> databases, IProject project)
         {
-            foreach (string db in databases)
+            foreach (string database in databases)
             {
-                string database = db;
                 if (!project.SelectedProjectItems.Any(item => item.DatabaseName == database))
                 {
                     throw new SQLDocException("Could not find database named " + database);

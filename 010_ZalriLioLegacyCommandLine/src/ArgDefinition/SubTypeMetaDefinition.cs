@@ -70,7 +70,7 @@ namespace ZalriLio.Legacy.CommandLine.ArgDefinition
 			get
 			{
 				string delimiter = GetAttributeStringValue(ATTR_DELIMITER);
-				return delimiter == null ? (char) ',' : delimiter[0];
+				return delimiter == null ? ',' : delimiter[0];
 			}
 		}
 

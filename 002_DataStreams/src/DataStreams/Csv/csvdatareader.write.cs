@@ -224,7 +224,7 @@ namespace DataStreams.Csv
 			/// HasHeaders lives here, not on the CsvReader; it has effect only when Initialize
 			/// reads it, so it must be set before then.
 			/// </summary>
-			private bool skipRecords;
+			private bool hasHeaders;
 			private CsvReader			csvReader;
 
 			internal UserSettings(CsvReader csvReader)
@@ -239,11 +239,11 @@ namespace DataStreams.Csv
 			{
 				get
 				{
-					return skipRecords;
+					return hasHeaders;
 				}
 				set
 				{
-					skipRecords = value;
+					hasHeaders = value;
 				}
 			}
 

@@ -192,7 +192,7 @@ namespace DataStreams.FixedWidth
 			FixedWidthDataReader.ColumnCollection columns = this.Columns;
 			// Every constructor passes a FixedWidthReader to the base, so this cast yields the
 			// reader those constructors built.
-			FixedWidthReader csvReader = this.reader as FixedWidthReader;
+			FixedWidthReader fixedWidthReader = this.reader as FixedWidthReader;
 			
 			for (int i=0;i<columns.Count;i++)
 			{
@@ -200,15 +200,15 @@ namespace DataStreams.FixedWidth
 				
 				// Each column's settings are copied into a new reader column here, so the reader
 				// uses the values they hold when Initialize runs.
-				FixedWidthReader.Column cc = new FixedWidthReader.Column (col.columnWidth);
-				cc.alignment = col.alignmentValue;
-				cc.minLength = col.minLength;
-				cc.paddingChar = col.PaddingChar;
-				cc.trimPadding = col.trimPadding;
+				FixedWidthReader.Column readerColumn = new FixedWidthReader.Column (col.columnWidth);
+				readerColumn.alignment = col.alignmentValue;
+				readerColumn.minLength = col.minLength;
+				readerColumn.paddingChar = col.PaddingChar;
+				readerColumn.trimPadding = col.trimPadding;
 				
 				// Columns are added in collection order, so index i here is field i of each
 				// record, and widths are consumed left to right.
-				csvReader.Columns.Add (cc);
+				fixedWidthReader.Columns.Add (readerColumn);
 				
 			}
 		}

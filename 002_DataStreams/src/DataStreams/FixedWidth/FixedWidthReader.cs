@@ -8,7 +8,7 @@ namespace DataStreams.FixedWidth
 		private System.IO.TextReader reader;
 		private string readFileName;
 		private Encoding enc;
-		private bool dispReader;
+		private bool detectEncodingFromByteOrderMarks;
 		private bool readerInitialized;
 		public FixedWidthReader(string fileName, Encoding encoding)	: this()
 		{
@@ -28,12 +28,12 @@ namespace DataStreams.FixedWidth
 			enc = encoding;
 		}
 		/// <summary>
-		/// Only this constructor lets the StreamReader it creates own and close the underlying
-		/// FileStream.
+		/// Only this constructor lets the StreamReader it creates detect the encoding from a
+		/// byte order mark.
 		/// </summary>
 		public FixedWidthReader(string fileName) : this(fileName, Encoding.Default)
 		{
-			dispReader = true;
+			detectEncodingFromByteOrderMarks = true;
 		}
 		public FixedWidthReader(System.IO.TextReader inputStream) : this()
 		{
@@ -568,7 +568,7 @@ namespace DataStreams.FixedWidth
 				if (readFileName != null)
 				{
 					reader = new System.IO.StreamReader(new System.IO.FileStream(readFileName, System.IO.FileMode.Open, System.IO.FileAccess.Read,
-						System.IO.FileShare.ReadWrite, 4096, false), enc, dispReader);
+						System.IO.FileShare.ReadWrite, 4096, false), enc, detectEncodingFromByteOrderMarks);
 				}
 				enc = null;
 				// The file is opened lazily on the first read, so construction alone never holds a
