@@ -37,7 +37,7 @@ namespace ZalriLio.SQLDoc.Engine
             if (m_Items == null || forceRefresh)
             {
                 var items = new List<ProjectItem>();
-                foreach (SQLDatabase database in ((SQLServer)m_Server).GetDatabasesEx(true, -1))
+                foreach (SQLDatabase database in m_Server.GetDatabasesEx(true, -1))
                 {
                     IDataSource dataSource = DataSourceUtils.GetDataSource(m_Server, database);
                     items.Add(m_Project.GetItem(dataSource) ?? new ProjectItem(dataSource));

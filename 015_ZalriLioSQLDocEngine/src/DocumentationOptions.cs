@@ -161,14 +161,14 @@ namespace ZalriLio.SQLDoc.Engine
                 StartupBehaviour startupBehaviour = StartupBehaviour.CreateNewProject;
                 try
                 {
-                    string outputStyleString = Options["StartupBehaviour"];
-                    if (string.IsNullOrEmpty(outputStyleString))
+                    string startupBehaviourString = Options["StartupBehaviour"];
+                    if (string.IsNullOrEmpty(startupBehaviourString))
                     {
                         return startupBehaviour;
                     }
                     // Same fallback as DefaultOutputStyle: an unknown name throws, is logged, and
                     // CreateNewProject is returned.
-                    startupBehaviour = (StartupBehaviour)Enum.Parse(typeof(StartupBehaviour), outputStyleString);
+                    startupBehaviour = (StartupBehaviour)Enum.Parse(typeof(StartupBehaviour), startupBehaviourString);
                 }
                 catch (Exception e)
                 {

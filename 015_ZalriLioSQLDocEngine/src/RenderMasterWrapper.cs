@@ -66,12 +66,12 @@ namespace ZalriLio.SQLDoc.Engine
 
         internal static SQLDocDependencyResult GetDependencyUsedBy(IProject project, ProjectItem projectItem, DatabaseObjectNode node, Dictionary<ForeignKey, Table> foreignKeyLookup, bool treatExternalReferencesAsInternal)
         {
-            var objectPath = node.ObjectWrapper;
+            var objectWrapper = node.ObjectWrapper;
 
             var dependencyResult = new SQLDocDependencyResult();
 
             //check external dependencies are within our projects
-            var result = SqlDocUtils.GetObjectIncomingDependencies(objectPath, project, treatExternalReferencesAsInternal);
+            var result = SqlDocUtils.GetObjectIncomingDependencies(objectWrapper, project, treatExternalReferencesAsInternal);
             
             foreach (var idow in result.Objects)
             {
@@ -105,7 +105,7 @@ namespace ZalriLio.SQLDoc.Engine
             {
                 // The name is qualified relative to the object being documented, so the same
                 // reference can read differently on different pages.
-                var externalReferenceName = GetExternalReferenceName(idow, objectPath);
+                var externalReferenceName = GetExternalReferenceName(idow, objectWrapper);
 
                 if (ShouldIncludeDependency(project, projectItem, idow, dependencyResult.ExternalReferences, externalReferenceName)) dependencyResult.ExternalReferences.Add(externalReferenceName);
             }
@@ -120,11 +120,11 @@ namespace ZalriLio.SQLDoc.Engine
 
         internal static SQLDocDependencyResult GetDependencyUses(IProject project, ProjectItem projectItem, DatabaseObjectNode node, bool treatExternalReferencesAsInternal)
         {
-            var objectPath = node.ObjectWrapper;
+            var objectWrapper = node.ObjectWrapper;
 
             var dependencyResult = new SQLDocDependencyResult();
 
-            var result = SqlDocUtils.GetObjectOutgoingDependencies(objectPath, project, treatExternalReferencesAsInternal);
+            var result = SqlDocUtils.GetObjectOutgoingDependencies(objectWrapper, project, treatExternalReferencesAsInternal);
             
             foreach (var idow in result.Objects)
             {
@@ -138,9 +138,9 @@ namespace ZalriLio.SQLDoc.Engine
 
             // A table's own foreign keys are read straight from the table, so referenced tables
             // appear even if the dependency search did not return them.
-            if (objectPath.ObjectType == DependencyViewerObjectType.Table)
+            if (objectWrapper.ObjectType == DependencyViewerObjectType.Table)
             { 
-                var table = objectPath.Object.Wrapped as Table;                
+                var table = objectWrapper.Object.Wrapped as Table;                
                 foreach (var foreignKey in table.ForeignKeys)
                 {
                     var referenced = foreignKey.ReferencedTable;
@@ -153,7 +153,7 @@ namespace ZalriLio.SQLDoc.Engine
 
             foreach (var idow in result.ExternalReferences)
             {
-                var externalReferenceName = GetExternalReferenceName(idow, objectPath);
+                var externalReferenceName = GetExternalReferenceName(idow, objectWrapper);
 
                 if (ShouldIncludeDependency(project, projectItem, idow, dependencyResult.ExternalReferences, externalReferenceName)) dependencyResult.ExternalReferences.Add(externalReferenceName);
             }

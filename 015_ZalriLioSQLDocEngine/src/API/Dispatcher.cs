@@ -79,13 +79,13 @@ namespace ZalriLio.SQLDoc.Engine.API
             var databaseNode = dbonHelper.FindDatabaseNodeFromRoot(databaseName);
 
             if (uriParts.PopIfEqual("description")) {
-               return HandleDescription(request, dbonHelper, (DatabaseObjectNode)databaseNode);
+               return HandleDescription(request, dbonHelper, databaseNode);
             }
 
             if (InclusionOption.FindDatabaseObjectNode(databaseNode, uriParts, out var selectedObjectNode)) {
                switch (selectedObjectNode.NodeType) {
                   case DatabaseObjectNode.NodeTypes.Folder:
-                     return m_Api.GetFolder(dbonHelper, databaseName, ((FolderNode)(object)selectedObjectNode).FolderType);
+                     return m_Api.GetFolder(dbonHelper, databaseName, ((FolderNode)selectedObjectNode).FolderType);
                   case DatabaseObjectNode.NodeTypes.ObjectType:
                      return m_Api.GetTopLevelCollection(dbonHelper, databaseName, selectedObjectNode.ObjectType);
                   case DatabaseObjectNode.NodeTypes.DatabaseObject:

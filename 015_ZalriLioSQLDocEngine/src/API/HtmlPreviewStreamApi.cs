@@ -265,9 +265,9 @@ namespace ZalriLio.SQLDoc.Engine.API
         private RenderContext CreateRenderContextForDatabase(DBONodeHelper dbonHelper, string dbName)
         {
             UriHelper uriHelper = m_Engine.UriHelper;
-            System.Collections.Generic.Dictionary<object, ObjectTree.DatabaseObjectNode> dictionary = dbonHelper.NodeLookup;
+            System.Collections.Generic.Dictionary<object, ObjectTree.DatabaseObjectNode> nodeLookup = dbonHelper.NodeLookup;
             ObjectTree.DatabaseObjectNode rootNode = dbonHelper.DatabaseObjectNodeRoot;
-            return new RenderContext(true, c_PathToResources, m_Project, true, rootNode, dictionary, uriHelper);
+            return new RenderContext(true, c_PathToResources, m_Project, true, rootNode, nodeLookup, uriHelper);
         }
 
         private RenderContext CreateRenderContextForServer(string serverName)

@@ -16,7 +16,7 @@ namespace ZalriLio.SQLDoc.Engine.API
 	/// </summary>
 	public class UriHelper
 	{
-        private static readonly Regex s_DatabaseRegex = new Regex(@"^\[(.*)\]$", RegexOptions.Compiled);
+        private static readonly Regex s_BracketedNameRegex = new Regex(@"^\[(.*)\]$", RegexOptions.Compiled);
 
 		/// <summary>
 		/// Every builder that puts an encoded name into a path goes through this method, so names
@@ -31,9 +31,7 @@ namespace ZalriLio.SQLDoc.Engine.API
 			// Uri on .NET keeps an escaped '/' escaped in the path, and En wraps every name in
 			// brackets, so an escaped dot never forms a "." or ".." segment of its own: a fresh Uri
 			// from OriginalString keeps each encoded name as one segment.
-			var result = new Uri(uri.OriginalString);
-
-			return result;
+			return new Uri(uri.OriginalString);
 		}
 
         public UriHelper(Uri uriBase = null)
@@ -56,7 +54,7 @@ namespace ZalriLio.SQLDoc.Engine.API
             // Removes one outer bracket pair added by En, e.g. "[dbo.Orders]" -> "dbo.Orders". The
             // match is greedy, so "[a]]" gives "a]". Input without brackets is returned only
             // URL-decoded.
-            var m = s_DatabaseRegex.Match(input);
+            var m = s_BracketedNameRegex.Match(input);
             if (m.Success)
             {
                 input = m.Groups[1].Value;

@@ -12,7 +12,7 @@ namespace ZalriLio.SQLDoc.Engine.Descriptions
         private readonly ExtendedPropertyInfo m_Deprecated;
 
         public DescriptionForIndexWhichIsAConstraint(RenderContext render, ExtendedPropertyInfo deprecated,
-            ExtendedPropertyInfo style, DatabaseObjectNode node, SQLDocObjectType type, string name, ExtendedProperties props) : base(render, style, node, type, name, props)
+            ExtendedPropertyInfo current, DatabaseObjectNode node, SQLDocObjectType type, string name, ExtendedProperties props) : base(render, current, node, type, name, props)
         {
             m_Deprecated = deprecated;
             // The base constructor refreshes only the current address, so the deprecated one is

@@ -121,19 +121,19 @@ namespace ZalriLio.SQLDoc.Engine.Logging
             var moduleName = "Unknown";
             // GetEntryAssembly can be null, for example when hosted from unmanaged code, so
             // "Unknown" stays as the module name.
-            var process = Assembly.GetEntryAssembly();
-            if (process != null)
+            var entryAssembly = Assembly.GetEntryAssembly();
+            if (entryAssembly != null)
             {
-                moduleName = Path.GetFileName(process.Location);
+                moduleName = Path.GetFileName(entryAssembly.Location);
             }
 
             s_Log.LogInformation(string.Format("Starting new session - {0}", moduleName));
 
-            if (process != null)
+            if (entryAssembly != null)
             {
-                s_Log.LogInformation(string.Format("Location '{0}'", process.Location));
-                s_Log.LogInformation(string.Format("Image Runtime '{0}'", process.ImageRuntimeVersion));
-                s_Log.LogInformation(string.Format("Full Name '{0}'", process.FullName));
+                s_Log.LogInformation(string.Format("Location '{0}'", entryAssembly.Location));
+                s_Log.LogInformation(string.Format("Image Runtime '{0}'", entryAssembly.ImageRuntimeVersion));
+                s_Log.LogInformation(string.Format("Full Name '{0}'", entryAssembly.FullName));
             }
         }
 

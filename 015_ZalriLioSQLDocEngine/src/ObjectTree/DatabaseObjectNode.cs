@@ -101,12 +101,12 @@ namespace ZalriLio.SQLDoc.Engine.ObjectTree
 		/// </summary>
 		/// <param name="name"></param>
 		/// <param name="type"></param>
-		/// <param name="isVisisble"></param>
-		protected DatabaseObjectNode(string name, NodeTypes type, bool isVisisble)
+		/// <param name="isVisible"></param>
+		protected DatabaseObjectNode(string name, NodeTypes type, bool isVisible)
 		{
 			Name = name;
 			NodeType = type;
-			IsVisible = isVisisble;
+			IsVisible = isVisible;
 			m_Nodes = new List<DatabaseObjectNode>();
 			// DirectoryName starts as the display name; callers may override it, as CreateTree
 			// does for databases with a custom directory.

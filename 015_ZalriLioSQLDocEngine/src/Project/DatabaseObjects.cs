@@ -15,7 +15,7 @@ namespace ZalriLio.SQLDoc.Engine.Project
                 try {
                     return (DatabaseObject)InnerList[index];
                 } catch (System.ArgumentOutOfRangeException) {
-                    return null as DatabaseObject;
+                    return null;
                 }
             }
         }
@@ -23,7 +23,7 @@ namespace ZalriLio.SQLDoc.Engine.Project
         public DatabaseObject this[SQLDocObjectType objectType, string longName] {
             get {
                 string key = MakeKey(objectType, longName);
-                object retVal = null as object;
+                object retVal = null;
                 if (m_Hashtable.ContainsKey(key)) {
                     try {
                         retVal = m_Hashtable[key];
@@ -37,7 +37,7 @@ namespace ZalriLio.SQLDoc.Engine.Project
         private DatabaseObject this[string longName] {
             get {
                 bool found = false;
-                DatabaseObject value = null as DatabaseObject;
+                DatabaseObject value = null;
                 foreach (DatabaseObject dbObject in InnerList) {
                     if (dbObject.LongName.Equals(longName))
                     {

@@ -47,11 +47,11 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder
             if (findToken != null)
                 findToken = findToken.ToUpper();
             StringBuilder sb = new StringBuilder();
-            char c = '\0';
+            char previousChar = '\0';
             while (i < code.Length)
             {
-                char c2 = code[i];
-                if (c2 == ' ' || c2 == '\t' || c2 == '\n' || c2 == '\r')
+                char currentChar = code[i];
+                if (currentChar == ' ' || currentChar == '\t' || currentChar == '\n' || currentChar == '\r')
                 {
                     if (sb.Length != 0)
                     {
@@ -61,10 +61,10 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder
                         tokens.Add(new Token(i - sb.Length, s, FormattingUtils.GetFormattingType(s)));
                     }
                     sb.Length = 0;
-                    c = '\0';
+                    previousChar = '\0';
                     tokens.Add(new Token(i, GetBlanks(code, ref i), FormattingType.WhiteSpace));
                 }
-                else if (m_Alpha.IndexOf(c2) >= 0)
+                else if (m_Alpha.IndexOf(currentChar) >= 0)
                 {
                     if (sb.Length != 0)
                     {
@@ -72,7 +72,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder
                         tokens.Add(new Token(i - sb.Length, s, FormattingUtils.GetFormattingType(s)));
                     }
                     sb.Length = 0;
-                    c = '\0';
+                    previousChar = '\0';
                     int oldI = i;
                     string word = GetWord(code, ref i);
                     tokens.Add(new Token(oldI, word, FormattingUtils.GetFormattingType(word)));
@@ -83,20 +83,20 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder
                 }
                 else
                 {
-                    sb.Append(c2);
+                    sb.Append(currentChar);
                     i++;
                     ITokenLexer tokenLexer = null;
-                    if (c == '/' && c2 == '*')
+                    if (previousChar == '/' && currentChar == '*')
                         tokenLexer = m_MultiLineCommentLexer;
-                    else if (c == '-' && c2 == '-')
+                    else if (previousChar == '-' && currentChar == '-')
                         tokenLexer = m_SingleLineCommentLexer;
-                    else if (c2 == '\'')
+                    else if (currentChar == '\'')
                         tokenLexer = m_StringParser;
-                    else if (c2 == '[')
+                    else if (currentChar == '[')
                         tokenLexer = m_BracketLexer;
-                    else if (c2 == '"')
+                    else if (currentChar == '"')
                         tokenLexer = m_DoubleStringParser;
-                    c = c2;
+                    previousChar = currentChar;
                     if (tokenLexer != null)
                     {
                         if (sb.Length > tokenLexer.StartString.Length)
@@ -116,7 +116,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.ColourCoder
                         // The start string was emitted with the delimited token, so the buffer and
                         // the previous character are cleared so they are not reused.
                         sb.Length = 0;
-                        c = '\0';
+                        previousChar = '\0';
                     }
                 }
             }

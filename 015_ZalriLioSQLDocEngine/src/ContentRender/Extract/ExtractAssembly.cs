@@ -234,9 +234,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 					}
 					else
 					{
-						var off = GeneratePathFromRoot(m_Assembly, newFileName);
-						path = Path.Combine(RenderContext.PathToGenerateDocumentation, off);
-						href = Path.Combine(Node.PathToRoot, off);
+						var relativePath = GeneratePathFromRoot(m_Assembly, newFileName);
+						path = Path.Combine(RenderContext.PathToGenerateDocumentation, relativePath);
+						href = Path.Combine(Node.PathToRoot, relativePath);
 					}
 					href = HTMLHelper.Path2URL(href);
 					var buffer = file.Contents;

@@ -13,7 +13,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 			: base(render, node)
 		{
 			// The key may be null; ExtractProperties then writes every row with empty content.
-			m_AsymmeticKey = (AsymmetricKey)Item;
+			m_AsymmetricKey = (AsymmetricKey)Item;
 		}
 		public Permissions Permissions
 		{
@@ -21,14 +21,14 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 		}
 		public override void ExtractProperties()
 		{
-			if (m_AsymmeticKey != null)
+			if (m_AsymmetricKey != null)
 			{
-				Add(Prop.Authorization, LinkToOwner(m_AsymmeticKey.Owner));
-				Add(Prop.KeyAlgorithm, GetKeyAlgorithmString(m_AsymmeticKey.KeyAlgorithm));
+				Add(Prop.Authorization, LinkToOwner(m_AsymmetricKey.Owner));
+				Add(Prop.KeyAlgorithm, GetKeyAlgorithmString(m_AsymmetricKey.KeyAlgorithm));
 				// KeyLength is shown with its unit, e.g. 2048 becomes "2048 bits".
-				Add(Prop.KeyLength, m_AsymmeticKey.KeyLength + " bits");
-				Add(Prop.PrivateKeyEncryptionType, GetEncryptionTypeString(m_AsymmeticKey.PrivateKeyEncryption));
-				Add(Prop.Thumbprint, GetThumbPrintString(m_AsymmeticKey.ThumbPrint));
+				Add(Prop.KeyLength, m_AsymmetricKey.KeyLength + " bits");
+				Add(Prop.PrivateKeyEncryptionType, GetEncryptionTypeString(m_AsymmetricKey.PrivateKeyEncryption));
+				Add(Prop.Thumbprint, GetThumbPrintString(m_AsymmetricKey.ThumbPrint));
 			}
 			else
 			{
@@ -65,6 +65,6 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 		{
 			return algorithm.ToString();
 		}
-		private readonly AsymmetricKey m_AsymmeticKey;
+		private readonly AsymmetricKey m_AsymmetricKey;
 	}
 }

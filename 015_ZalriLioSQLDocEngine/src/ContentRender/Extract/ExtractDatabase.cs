@@ -214,8 +214,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 				return;
 
 			BeginSection(Sections.SectionsToInclude);
-			var text = new ExtractTopLevelSummary(Render, DatabaseObjectNode.NodeTypes.Database, Node);
-			Add(text.Apply());
+			var summary = new ExtractTopLevelSummary(Render, DatabaseObjectNode.NodeTypes.Database, Node);
+			Add(summary.Apply());
 			EndSection();
 		}
 

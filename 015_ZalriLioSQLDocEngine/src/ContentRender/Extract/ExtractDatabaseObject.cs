@@ -235,12 +235,12 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             if (ihasParameters == null)
                 return;
 
-            var options = ihasParameters.Parameters;
+            var parameters = ihasParameters.Parameters;
             BeginSection(Sections.Parameters);
             BeginTable();
-            if (options != null)
+            if (parameters != null)
             {
-                foreach (var param in options)
+                foreach (var param in parameters)
                 {
                     BeginRow();
                     string size;
@@ -266,7 +266,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
         private Content GetFieldType(Parameter param, out string size)
         {
             size = string.Empty;
-            string sizeText = param.TypeName;
+            string typeText = param.TypeName;
             if (param.DefinedSize == -1)
             {
                 size = "max";
@@ -281,7 +281,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                     return LinkToPartialType(param.TypeName, Run(param.TypeName));
                 case SqlType.Char:
                 case SqlType.NChar:
-                    sizeText += string.Format("({0})", size);
+                    typeText += string.Format("({0})", size);
                     break;
                 case SqlType.Binary:
                 case SqlType.VarBinary:
@@ -289,14 +289,14 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                     // just varbinary.
                     if (param.DefinedSize != 1)
                     {
-                        sizeText += string.Format("({0})", size);
+                        typeText += string.Format("({0})", size);
                     }
                     break;
                 case SqlType.VarChar:
                 case SqlType.NVarChar:
                     if (param.DefinedSize != 1)
                     {
-                        sizeText += string.Format("({0})", size);
+                        typeText += string.Format("({0})", size);
                         // For varchar and nvarchar the length column shows twice the defined size,
                         // e.g. nvarchar(50) gives 100, unless it is max.
                         if (param.DefinedSize != -1)
@@ -311,12 +311,12 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                     break;
                 case SqlType.Decimal:
                 case SqlType.Numeric:
-                    sizeText += string.Format("({0},{1})", param.Precision, param.Scale);
+                    typeText += string.Format("({0},{1})", param.Precision, param.Scale);
                     break;
                 default:
                     break;
             }
-            return Run(sizeText);
+            return Run(typeText);
         }
 
         #region Permissions

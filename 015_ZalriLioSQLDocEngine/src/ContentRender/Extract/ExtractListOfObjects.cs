@@ -221,9 +221,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
 			// we require the 'raw content' so that the refresh regerates all subsections.
 			childExtract.GetContentRaw();
-			Content description = childExtract.ToContent();
-			description = new EmptyUsesAndUsedBy().Apply(description);
-			return description;
+			Content childContent = childExtract.ToContent();
+			childContent = new EmptyUsesAndUsedBy().Apply(childContent);
+			return childContent;
 		}
 
 		Content GetObjectsTable()

@@ -62,14 +62,14 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 		{
 			// This method may be misleading because it cannot be overriden. The extraction of permissions can be 
 			// overriden and disabled by overriding the property <see cref="Permissions"/> to return a null
-			var db = this as IHasPermissions;
+			var hasPermissions = this as IHasPermissions;
 			// Objects whose extractor does not implement IHasPermissions get no Permissions
 			// section at all, not even an empty heading.
-			if (db == null)
+			if (hasPermissions == null)
 				return;
 
 			BeginSection(Sections.Permissions);
-			var permissions = db.Permissions;
+			var permissions = hasPermissions.Permissions;
 			// A null or empty permission list still emits the section heading, but with no table.
 			if (permissions != null && permissions.Any())
 			{
@@ -268,8 +268,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 				var uri = descObject.Uri;
 				// Puts the node's link target next to the editable text so the group can be found
 				// again from a link.
-				var _ = Content.New(LinkTargetTag(Node));
-				return Tag(Tags.Group, _, EditableDescription(uri, descObject.Text, "Add MS_Description"));
+				var linkTarget = Content.New(LinkTargetTag(Node));
+				return Tag(Tags.Group, linkTarget, EditableDescription(uri, descObject.Text, "Add MS_Description"));
 			}
 			else
 			{

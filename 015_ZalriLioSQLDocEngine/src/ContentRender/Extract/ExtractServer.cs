@@ -93,9 +93,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
         /// A failed query does not stop the page: the section gets an error message in place of its
         /// table, and EndSection always runs so the sections stay balanced.
         /// </summary>
-        private void ExtractPropertiesSection(Section serverSettings, Action<ContentBuilder> extractSettings)
+        private void ExtractPropertiesSection(Section section, Action<ContentBuilder> extractSettings)
         {
-            BeginSection(serverSettings);
+            BeginSection(section);
             try
             {
                 var settingsTable = new ContentBuilder();

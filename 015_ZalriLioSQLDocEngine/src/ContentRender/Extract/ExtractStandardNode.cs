@@ -745,10 +745,10 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
         {
             if (type == SQLDocObjectType.Certificate)
             {
-                var db = Node.SqlCompareObject as IDatabaseObject;
-                if (db != null)
+                var databaseObject = Node.SqlCompareObject as IDatabaseObject;
+                if (databaseObject != null)
                 {
-                    foreach (var cert in db.Database.Certificates)
+                    foreach (var cert in databaseObject.Database.Certificates)
                     {
                         if (cert.Name == FQN)
                             return cert;

@@ -118,25 +118,25 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                 // Its results are computed here but not added to the report in this method.
                 GetRowInfo( out rules, out nMax, out hasIdentity );
 
-                string dCreat;
-                string dUpdat;
-                GetCreatedAndModified( out dCreat, out dUpdat );
+                string created;
+                string updated;
+                GetCreatedAndModified( out created, out updated );
                 Add( Prop.RowCount, GetRowCount() );
                 Add( Prop.IsMemoryOptimized, m_Table.IsMemoryOptimized);
-                Add( Prop.Created, dCreat );
-                Add( Prop.Updated, dUpdat );
+                Add( Prop.Created, created );
+                Add( Prop.Updated, updated );
                 // For system-versioned tables the created and updated dates are read again for the
                 // history table. The main table's dates have already been added above, so reusing
                 // the variables is safe.
                 if (m_Table.TemporalType == TemporalType.SystemVersioned)
                 {
-                    GetCreatedAndModified(out dCreat, out dUpdat, m_Table.HistoryTableFullyQualifiedName);
+                    GetCreatedAndModified(out created, out updated, m_Table.HistoryTableFullyQualifiedName);
                     Add( Prop.TemporalSystemVersionTable, true );
                     Add( Prop.TemporalRemoteDataArchive, m_Table.RemoteDataArchiveState.ToString() );
                     Add( Prop.TemporalHistoryTable, m_Table.HistoryTableFullyQualifiedName );
                     Add( Prop.TemporalHistoryRowCount, GetTemporalRowCount() );
-                    Add( Prop.TemporalHistoryCreated, dCreat );
-                    Add( Prop.TemporalHistoryUpdated, dUpdat );
+                    Add( Prop.TemporalHistoryCreated, created );
+                    Add( Prop.TemporalHistoryUpdated, updated );
                 }
             }
             else
@@ -185,10 +185,10 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
                     cb.Add( GetIcon( key ) );
             }
 
-            foreach( CheckConstraint key in table.CheckConstraints )
+            foreach( CheckConstraint constraint in table.CheckConstraints )
             {
-                if( key.Fields[ field.Name ] == field )
-                    cb.Add( GetIcon( key ) );
+                if( constraint.Fields[ field.Name ] == field )
+                    cb.Add( GetIcon( constraint ) );
             }
 
         }
@@ -322,9 +322,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             return GetImage( Sections.ForeignKeys, name, true );
         }
 
-        private Content GetIcon( CheckConstraint key )
+        private Content GetIcon( CheckConstraint constraint )
         {
-            return GetImageLink( Sections.CheckConstraints, string.Format( "{0} : {1}", key.Name, key.Text ) );
+            return GetImageLink( Sections.CheckConstraints, string.Format( "{0} : {1}", constraint.Name, constraint.Text ) );
         }
 
         private void AddForeignKeys()

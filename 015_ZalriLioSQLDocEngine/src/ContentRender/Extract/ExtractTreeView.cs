@@ -121,12 +121,12 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 			string encodedName = System.Web.HttpUtility.JavaScriptStringEncode(name);
 			string encodedFile = System.Web.HttpUtility.JavaScriptStringEncode(file);
 
-			string node = !String.IsNullOrEmpty(file)
+			string format = !String.IsNullOrEmpty(file)
 							  ? " id: {0}, pId: {1}, name: '{2}', open: {3}, icon:'{5}Images/{4}', file:'{6}'"
 							  : " id: {0}, pId: {1}, name: '{2}', open: {3}, icon:'{5}Images/{4}' ";
 
 			// Each item ends with a comma, leaving a trailing comma before the closing bracket.
-			AddRaw("{" + String.Format(node, id, parentId, encodedName, open.ToString().ToLower(), icon, folderPath, encodedFile) + "},");
+			AddRaw("{" + String.Format(format, id, parentId, encodedName, open.ToString().ToLower(), icon, folderPath, encodedFile) + "},");
 		}
 
 		private void DrawTree(DatabaseObjectNode node, int parentId)

@@ -22,15 +22,15 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
 		public override void ExtractProperties()
 		{
-			string exeAndMod;
-			string action;
-			GetExecutionAndModification(out exeAndMod, out action);
+			string modifications;
+			string execution;
+			GetExecutionAndModification(out modifications, out execution);
 			
 			Add(Prop.ANSINulls, Trigger.AnsiNullsOn);
 			Add(Prop.QuotedIdentifiers, Trigger.QuotedIdentifierOn);
 			Add(Prop.Encrypted, Trigger.Encrypted);
-			Add(Prop.Execution, action);
-			Add(Prop.Modifications, exeAndMod);
+			Add(Prop.Execution, execution);
+			Add(Prop.Modifications, modifications);
 			Add(Prop.TriggerOrder, GetPosition(Trigger));
 			Add(Prop.ExecuteAs, Trigger.ExecuteAs == null ? null : LinkToOwner(Trigger.ExecuteAs.Name));
 			
@@ -52,56 +52,56 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 		/// and Delete give "Update\Delete"; none gives "No Action". The count of enabled actions is
 		/// returned.
 		/// </summary>
-		private int GetExecutionAndModification(out string positionText, out string positionValue)
+		private int GetExecutionAndModification(out string modifications, out string execution)
 		{
-			int iNoOfActions = 0;
-			positionText = string.Empty;
-			positionValue = string.Empty;
+			int actionCount = 0;
+			modifications = string.Empty;
+			execution = string.Empty;
 			if (Trigger.Update)
 			{
-				positionText = "Update";
-				iNoOfActions++;
+				modifications = "Update";
+				actionCount++;
 			}
 			if (Trigger.Insert)
 			{
-				if (positionText.Length > 0)
+				if (modifications.Length > 0)
 				{
-					positionText = positionText + "\\";
+					modifications = modifications + "\\";
 				}
-				positionText = positionText + "Insert";
-				iNoOfActions++;
+				modifications = modifications + "Insert";
+				actionCount++;
 			}
 			if (Trigger.Delete)
 			{
-				if (positionText.Length > 0)
+				if (modifications.Length > 0)
 				{
-					positionText = positionText + "\\";
+					modifications = modifications + "\\";
 				}
-				positionText = positionText + "Delete";
-				iNoOfActions++;
+				modifications = modifications + "Delete";
+				actionCount++;
 			}
-			if (string.IsNullOrEmpty(positionText))
+			if (string.IsNullOrEmpty(modifications))
 			{
-				positionText = "No Action";
+				modifications = "No Action";
 			}
 			// Timing falls back to "-" when neither After nor Instead Of is set.
 			if (Trigger.After)
 			{
-				positionValue = positionValue + "After";
+				execution = execution + "After";
 			}
 			if (Trigger.InsteadOf)
 			{
-				if (positionValue.Length > 0)
+				if (execution.Length > 0)
 				{
-					positionValue = positionValue + "\\";
+					execution = execution + "\\";
 				}
-				positionValue = positionValue + "Instead Of";
+				execution = execution + "Instead Of";
 			}
-			if (string.IsNullOrEmpty(positionValue))
+			if (string.IsNullOrEmpty(execution))
 			{
-				positionValue = "-";
+				execution = "-";
 			}
-			return iNoOfActions;
+			return actionCount;
 		}
 
 		/// <summary>

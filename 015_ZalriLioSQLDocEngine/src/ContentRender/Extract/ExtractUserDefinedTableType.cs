@@ -44,9 +44,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
         private static Table GetTypeTable(ObjectNode node)
         {
-            var tableTypeNode = (node.SqlCompareObject as UserDefinedType);
+            var tableType = (node.SqlCompareObject as UserDefinedType);
             // A node that is not a UserDefinedType gives a null table to the base constructor.
-            return (tableTypeNode == null) ? null : tableTypeNode.TypeTable;
+            return (tableType == null) ? null : tableType.TypeTable;
         }
     }
 }

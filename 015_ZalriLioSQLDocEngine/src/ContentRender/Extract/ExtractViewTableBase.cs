@@ -182,7 +182,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
         /// <summary>
         /// Set up the icons that appear next to the column names. That is: PK, FK, indexes, identities and computed columns
-        /// Note that FK are currently missing due to FR/RW-70877 being an existing limitation of SQLCompare.Engine (which we can't fix)
+        /// Note that FK are currently missing due to an existing limitation of SQLCompare.Engine (which we can't fix)
         /// </summary>
         private Content SetupIcon(ViewTableSuperClass item, IField field)
         {
@@ -378,9 +378,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
 
         protected void AddStatistics()
         {
-            // Despite the method name, this list holds only statistics, which are shown in the
-            // Statistics section.
-            ExtractIndexes(Sections.Statistics, GetNonStatisticIndexes());
+            // This list holds only statistics, which are shown in the Statistics section.
+            ExtractIndexes(Sections.Statistics, GetStatisticIndexes());
         }
 
         protected void AddIndexes()
@@ -536,29 +535,29 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
         /// </summary>
         private static Section GetSectionForKey(Index index)
         {
-            Section key = null;
+            Section section = null;
             var relationalIndex = index as RelationalIndex;
             if (relationalIndex != null)
             {
                 if (relationalIndex.Clustered)
                 {
-                    key = relationalIndex.PrimaryKey ? Sections.ClusterPrimaryKey : Sections.ClusterKey;
+                    section = relationalIndex.PrimaryKey ? Sections.ClusterPrimaryKey : Sections.ClusterKey;
                 }
                 else if (relationalIndex.PrimaryKey)
                 {
-                    key = Sections.PrimaryKey;
+                    section = Sections.PrimaryKey;
                 }
             }
-            return key;
+            return section;
         }
 
         private Content GetIconForKey(Index index)
         {
             string indexName = GetIndexNameForIcon(index);
-            Section sectionName = GetSectionForKey(index);
-            if (sectionName != null)
+            Section section = GetSectionForKey(index);
+            if (section != null)
             {
-                return GetImageLink(sectionName, indexName);
+                return GetImageLink(section, indexName);
             }
             return Empty();
         }
@@ -700,7 +699,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
         }
 
         // ReSharper disable once ReturnTypeCanBeEnumerable.Local
-        private List<Index> GetNonStatisticIndexes()
+        private List<Index> GetStatisticIndexes()
         {
             if (m_ViewTable == null)
             {
@@ -724,9 +723,9 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Extract
             return Image(section.ImageName, String.Format("{0} {1}", section.Title, name));
         }
 
-        private void ExtractIndexes(Section sectionName, List<Index> indexes)
+        private void ExtractIndexes(Section section, List<Index> indexes)
         {
-            BeginSection(sectionName);
+            BeginSection(section);
             BeginTable();
 
             if (indexes != null)

@@ -49,21 +49,21 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.SQLQuery
             }
 
             // Sizes are counted in 8 KB pages, so 256 pages give 2048 KB, shown as 2.00 MB.
-            double num = size * 8d;
-            string format = "KB";
+            double amount = size * 8d;
+            string unit = "KB";
             // The unit steps up only above 1000, not 1024, so 1000 KB stays "1000.00 KB" while
             // 1024 KB becomes "1.00 MB".
-            if (num > 1000)
+            if (amount > 1000)
             {
-                num /= 1024;
-                format = "MB";
-                if (num > 1000)
+                amount /= 1024;
+                unit = "MB";
+                if (amount > 1000)
                 {
-                    num /= 1024;
-                    format = "GB";
+                    amount /= 1024;
+                    unit = "GB";
                 }
             }
-            return $"{num.ToString("F")} {format}";
+            return $"{amount.ToString("F")} {unit}";
         }
     }
 

@@ -263,7 +263,7 @@ WHERE i.indid < 2
 ";
 
             // A null version keeps the sysindexes query, which relies on an owner name.
-            if ((serverVersion != null) && (serverVersion.Major >= 9))
+            if ((serverVersion != null) && (serverVersion.Major >= SQL_SERVER_2005))
             {
                 // With no owner, tableName is taken as "schema.table". PARSENAME splits it, so
                 // "dbo.Orders" gives the table Orders in schema dbo.
@@ -542,7 +542,7 @@ sdb.target_recovery_time_in_seconds AS targetrecoverytime";
 
             // On Azure the syslogins join and the databaseowner column are both left out, and the
             // query keeps the same shape otherwise.
-            var query2 = query + (!azure
+            var fullQuery = query + (!azure
                     ? ", logins.name AS databaseowner "
                     : " ") +
                          @"FROM master.sys.databases sdb
@@ -554,7 +554,7 @@ LEFT OUTER JOIN master.sys.databases source_sdb ON source_sdb.database_id = sdb.
                          +
                          @"WHERE sdb.name = @databaseName";
 
-            var prop = RunBasicPropertiesQuery(project, query2, CreateParameter("@databaseName", databaseName));
+            var prop = RunBasicPropertiesQuery(project, fullQuery, CreateParameter("@databaseName", databaseName));
 
             var advancedProps = GetAdvancedServerSettings(project);
 
@@ -735,7 +735,7 @@ SELECT
             var dbFileInfos = new List<DatabaseFileInfo>();
             try
             {
-                var sqlbfInfo =
+                var fileInfoQuery =
                     @"SELECT groupname, sys.master_files.name,sys.master_files.physical_name, sys.master_files.size,
 LOWER(sys.master_files.type_desc) AS type_desc, sys.master_files.max_size, sys.master_files.growth, sys.master_files.is_percent_growth
 FROM sys.master_files
@@ -748,7 +748,7 @@ WHERE  sys.databases.name=@databaseName";
                 // databaseName, so the query needs no name filter.
                 if (serverVersion != null && serverVersion.Major == SQL_SERVER_2000)
                 {
-                    sqlbfInfo = @"SELECT groupname, sysfiles.name,sysfiles.filename, sysfiles.size,
+                    fileInfoQuery = @"SELECT groupname, sysfiles.name,sysfiles.filename, sysfiles.size,
 (CASE WHEN sysfilegroups.groupid IS NULL THEN 'log' ELSE 'rows' END) AS type_desc, sysfiles.maxsize, sysfiles.growth,
 CAST(CASE WHEN (sysfiles.status & 0x100000) <> 0 THEN 1 ELSE 0 END AS bit) AS is_percent_growth
 FROM sysfiles
@@ -756,7 +756,7 @@ LEFT OUTER JOIN sysfilegroups	ON (sysfilegroups.groupid = sysfiles.groupid)";
                 }
 
                 using (var connection = OpenConnection(project, databaseName))
-                using (var reader = ExecuteQuery(connection, sqlbfInfo, CreateParameter("@databaseName", databaseName)))
+                using (var reader = ExecuteQuery(connection, fileInfoQuery, CreateParameter("@databaseName", databaseName)))
                 {
                     while (reader.Read())
                     {

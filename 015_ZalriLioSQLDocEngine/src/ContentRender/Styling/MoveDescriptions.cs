@@ -132,15 +132,15 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Styling
             End(Style.NameStyle);
         }
 
-        private void rebuildChildrenExcluding(Content table, int columnID)
+        private void rebuildChildrenExcluding(Content row, int columnID)
         {
-            for (int i = 0; i < table.Children.Count; ++i)
+            for (int i = 0; i < row.Children.Count; ++i)
             {
                 if (i == columnID)
                 {
                     continue;
                 }
-                Rebuild(table.Children[i]);
+                Rebuild(row.Children[i]);
             }
         }
     }

@@ -68,11 +68,11 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML
             var mainContent = extractor.GetContent();
             var stage2 = new ReformHTML(m_Render, m_PathToResources, node.Node.PathToRoot).Apply(mainContent);
             var footer = extractor.GetFooter();
-            var footerContent = Content.New(new TaggedBase(Tags.Group), new List<Content> { stage2, new ReformHTML(m_Render, m_PathToResources, node.Node.PathToRoot).MakeHTML(footer) });
+            var bodyAndFooter = Content.New(new TaggedBase(Tags.Group), new List<Content> { stage2, new ReformHTML(m_Render, m_PathToResources, node.Node.PathToRoot).MakeHTML(footer) });
             var standardHtml = m_Render.Project.OutputStyle == Project.OutputStyle.StandardHTML;
             // Standard HTML output style is passed to the wrapper, which shapes the page it
             // builds.
-            mainContent = new WrapHTML(m_Render, m_PathToResources, m_PathToRoot, node.Node.Name, standardHtml).Apply(footerContent);
+            mainContent = new WrapHTML(m_Render, m_PathToResources, m_PathToRoot, node.Node.Name, standardHtml).Apply(bodyAndFooter);
             Rebuild(mainContent);
         }
 

@@ -439,25 +439,25 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML
             // Descendants are controlled by every ancestor id collected so far. If there are
             // ancestor ids, the compound "ancestor-control" ids are added. At the top level there
             // are none, so the plain control ids are added instead.
-            string[] extraControlledBy2 = extraControlledBy;
+            string[] childExtraControlledBy = extraControlledBy;
             if (collapsingTag != null)
             {
                 var controlledBy =
                     collapsingTag.Controls.SelectMany(_ => extraControlledBy, (suf, pre) => pre + "-" + suf).ToArray();
                 if (controlledBy.Any())
                 {
-                    extraControlledBy2 = extraControlledBy2.Concat(controlledBy).ToArray();
+                    childExtraControlledBy = childExtraControlledBy.Concat(controlledBy).ToArray();
                 }
                 else
                 {
-                    extraControlledBy2 = extraControlledBy2.Concat(collapsingTag.Controls).ToArray();
+                    childExtraControlledBy = childExtraControlledBy.Concat(collapsingTag.Controls).ToArray();
                 }
             }
 
             // Recurses one indent level deeper. Child rows are regrouped with
             // GatherIntoTopLevelSections, so a child row that itself holds a table becomes a
             // nested header.
-            MakeOptionSummaryRows(childHeaders, indent + 1, extraControlledBy2);
+            MakeOptionSummaryRows(childHeaders, indent + 1, childExtraControlledBy);
         }
 
         private void MakeRow(bool isHeader, Content rowContent)
@@ -553,12 +553,12 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML
                 string classname = editableDescTag.DefaultText.Equals("Add MS_Description")
                                        ? "editableMsDescriptionConfirmation"
                                        : "editableDescriptionConfirmation";
-                string confirmText2 = editableDescTag.DefaultText.Equals("Add MS_Description")
+                string confirmTitle = editableDescTag.DefaultText.Equals("Add MS_Description")
                                           ? "Save changes to database"
                                           : "Save configuration";
                 using (new ScopedDiv(this, null, classname, "style", "display:none;"))
                 {
-                    Begin(Elements.BUTTON, "class", "confirm", "title", confirmText2);
+                    Begin(Elements.BUTTON, "class", "confirm", "title", confirmTitle);
                     End(Elements.BUTTON);
                     Begin(Elements.BUTTON, "class", "cancel", "title", "Cancel changes");
                     End(Elements.BUTTON);
@@ -712,8 +712,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.HTML
                     // Exactly one of the two indicators is visible. The "inherited" span shows
                     // when the option is inherited, and the not-inherited icon shows when it is
                     // not.
-                    string[] attrs2 = new[] { "class", "inherited" }.Concat(sectionToggle.Inherited ? new string[] { } : css).ToArray();
-                    Begin(new Element(Elements.SPAN, attrs2));
+                    string[] inheritedAttrs = new[] { "class", "inherited" }.Concat(sectionToggle.Inherited ? new string[] { } : css).ToArray();
+                    Begin(new Element(Elements.SPAN, inheritedAttrs));
                     AddRun(" ");
                     End();
                     MakeImage("notinherited.png",

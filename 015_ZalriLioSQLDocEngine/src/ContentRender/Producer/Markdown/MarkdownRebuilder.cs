@@ -95,11 +95,11 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.Markdown
         /// The node path is the page's own file path and is the base for every relative link and
         /// image path on the page.
         /// </summary>
-        public MarkdownRebuilder(string nodepath, RenderContext m_RenderContext)
+        public MarkdownRebuilder(string nodepath, RenderContext renderContext)
         {
             m_MarkdownFormatter = new MarkdownFormatter();
             m_NodePath = nodepath;
-            this.m_RenderContext = m_RenderContext;
+            this.m_RenderContext = renderContext;
 
             OnTag(Regions.Title, DoTitle);
             OnTag(Tags.TitleName, DoTitleName);

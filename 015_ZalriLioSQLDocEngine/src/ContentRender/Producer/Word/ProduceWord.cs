@@ -430,8 +430,8 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.Word
 
         private static string CommaSeparatedListOfDatabases(DatabaseObjectNode server)
         {
-            var serverNameNodeCollectionMemberds = server.Nodes.SelectMany(node => node.Nodes);
-            var databaseNames = serverNameNodeCollectionMemberds.Select(db => db.Name).ToArray();
+            var databaseNodes = server.Nodes.SelectMany(node => node.Nodes);
+            var databaseNames = databaseNodes.Select(db => db.Name).ToArray();
             return string.Join(", ", databaseNames);
         }
 
@@ -476,7 +476,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.Word
             m_Builder.InsertCell();
             Rebuild(content.Children);
             m_Builder.EndRow();
-            table.LeftPadding = 5.4;
+            table.LeftPadding = WordStyles.TableLeftPadding;
             m_Builder.EndTable();
             m_Builder.Writeln();
             m_Builder.CellFormat.Shading.BackgroundPatternColor = background;
@@ -644,7 +644,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.Word
                     m_Builder.CellFormat.ClearFormatting();
                 }
                 m_Builder.CellFormat.Shading.BackgroundPatternColor = tableBackground;
-                table.LeftPadding = 5.4;
+                table.LeftPadding = WordStyles.TableLeftPadding;
             }
 
             m_Builder.RowFormat.ClearFormatting();
@@ -783,7 +783,7 @@ namespace ZalriLio.SQLDoc.Engine.ContentRender.Producer.Word
             }
 
             m_Builder.EndRow();
-            table.LeftPadding = 5.4;
+            table.LeftPadding = WordStyles.TableLeftPadding;
             m_Builder.EndTable();
             // Keeps the title box on the same page as the content that follows it.
             m_Builder.ParagraphFormat.KeepWithNext = true;
