@@ -1366,7 +1366,6 @@ namespace ZalriLio.Legacy.CommandLine {
 		/// <param name="builder">Object to paste string output on.</param>
 		private void AddIncludes(StringBuilder builder) {
 			object obj;
-			string include;
 			foreach(string arg in m_Parameters.Keys) {
 				if(ELEMENT_INCLUDE == arg) {
 					obj = this[arg];
@@ -1379,21 +1378,7 @@ namespace ZalriLio.Legacy.CommandLine {
 						}
 						foreach(object o in collection) {
 							if(o != null) {
-								include = o.ToString();
-								int split = include.IndexOf(":");
-								if(split < 0) {
-									builder.Append("    <include>");
-									builder.Append(include);
-									builder.Append("</include>\n");
-									continue;
-								}
-								builder.Append("    <include objecttype=\"");
-								// An include holding "objecttype:matches" is split at the first ':'.
-								// Any other text is written as inner text.
-								builder.Append(include.Substring(0, split));
-								builder.Append("\" matches=\"");
-								builder.Append(include.Substring(split + 1));
-								builder.Append("\"/>\n");
+								AppendRule(builder, ELEMENT_INCLUDE, o.ToString());
 							}
 						}
 					}
@@ -1408,7 +1393,6 @@ namespace ZalriLio.Legacy.CommandLine {
 		/// <param name="builder">Object to paste string output on.</param>
 		private void AddExcludes(StringBuilder builder) {
 			object obj;
-			string exclude;
 			foreach(string arg in m_Parameters.Keys) {
 				if(ELEMENT_EXCLUDE == arg) {
 					obj = this[arg];
@@ -1421,25 +1405,31 @@ namespace ZalriLio.Legacy.CommandLine {
 						}
 						foreach(object o in collection) {
 							if(o != null) {
-								exclude = o.ToString();
-								int split = exclude.IndexOf(":");
-								if(split < 0) {
-									builder.Append("    <exclude>");
-									builder.Append(exclude);
-									builder.Append("</exclude>\n");
-									continue;
-								}
-								builder.Append("    <exclude objecttype=\"");
-								// The same split at the first ':' is used as for includes.
-								builder.Append(exclude.Substring(0, split));
-								builder.Append("\" matches=\"");
-								builder.Append(exclude.Substring(split + 1));
-								builder.Append("\"/>\n");
+								AppendRule(builder, ELEMENT_EXCLUDE, o.ToString());
 							}
 						}
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Writes one include or exclude rule. A rule holding "objecttype:matches" is split at the
+		/// first ':'; any other text is written as inner text.
+		/// </summary>
+		private static void AppendRule(StringBuilder builder, string element, string rule) {
+			int split = rule.IndexOf(":");
+			if(split < 0) {
+				builder.Append("    <" + element + ">");
+				builder.Append(rule);
+				builder.Append("</" + element + ">\n");
+				return;
+			}
+			builder.Append("    <" + element + " objecttype=\"");
+			builder.Append(rule.Substring(0, split));
+			builder.Append("\" matches=\"");
+			builder.Append(rule.Substring(split + 1));
+			builder.Append("\"/>\n");
 		}
 
 		/// <summary>Helper - Derived ToXmlString for new implementation.</summary>
