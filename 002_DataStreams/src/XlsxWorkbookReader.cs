@@ -140,18 +140,19 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 			nsm.AddNamespace("r", "http://schemas.openxmlformats.org/officeDocument/2006/relationships");
 			XmlNodeList sheets = x.SelectNodes("default:workbook/default:sheets/default:sheet", nsm);
 			sheetList = new SheetInfo[sheets.Count];
+			// Sheet ids need not run 1..n once sheets are deleted or added, so each sheet's slot is
+			// the rank of its id among the ids of all the sheets.
+			ArrayList sheetIds = new ArrayList();
+			foreach (XmlNode sheetNode in sheets)
+				sheetIds.Add(int.Parse(sheetNode.Attributes["sheetId"].Value));
+			sheetIds.Sort();
 			for (int i=0; i<sheets.Count; i++)
 			{
 				XmlNode sheetNode = sheets[i];
 				SheetInfo sheetInfo = new SheetInfo();
 				sheetInfo.sheetName = sheetNode.Attributes["name"].Value;
 				sheetInfo.sheetId = int.Parse(sheetNode.Attributes["sheetId"].Value);
-				// sheetId is used as a 1-based slot in sheetList, so each id must fall between 1
-				// and the number of sheets.
-				if (sheetInfo.sheetId < 1 || sheetInfo.sheetId > sheetList.Length)
-				{
-					throw new InvalidDataException("Sheet id " + sheetInfo.sheetId + " is out of range for a workbook with " + sheetList.Length + " sheets.");
-				}
+				int slot = sheetIds.IndexOf(sheetInfo.sheetId);
 				sheetInfo.relationId = sheetNode.Attributes["r:id"].Value;
 				XmlAttribute state = sheetNode.Attributes["state"];
 				if (state != null && state.Value == "hidden")
@@ -165,8 +166,8 @@ internal class XlsxWorkbookReader : WorkbookReaderBase
 				}
 				// Maps the relationship id to the sheet's slot, so that the rels targets below can
 				// be matched to their sheets.
-				intToSheetList[sheetInfo.relationId] = sheetInfo.sheetId - 1;
-				sheetList[sheetInfo.sheetId-1] = sheetInfo;
+				intToSheetList[sheetInfo.relationId] = slot;
+				sheetList[slot] = sheetInfo;
 			}
 
 			// Determine if the workbook is using the 1904 date system. It's not specified by default

@@ -148,8 +148,9 @@ namespace Backend.Tests
                     + "<Override PartName=\"/xl/workbook.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sheet.main+xml\"/>"
                     + "<Override PartName=\"/xl/styles.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.styles+xml\"/>"
                     + "<Override PartName=\"/xl/sharedStrings.xml\" ContentType=\"application/vnd.openxmlformats-officedocument.spreadsheetml.sharedStrings+xml\"/></Types>");
+                // Sheet ids with gaps, as in a workbook after sheets are deleted or added.
                 add("xl/workbook.xml", "<workbook " + main + " xmlns:r=\"http://schemas.openxmlformats.org/officeDocument/2006/relationships\"><sheets>"
-                    + "<sheet name=\"Totals\" sheetId=\"2\" r:id=\"rId2\"/><sheet name=\"People\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
+                    + "<sheet name=\"Totals\" sheetId=\"5\" r:id=\"rId2\"/><sheet name=\"People\" sheetId=\"1\" r:id=\"rId1\"/></sheets></workbook>");
                 add("xl/_rels/workbook.xml.rels", "<Relationships xmlns=\"http://schemas.openxmlformats.org/package/2006/relationships\">"
                     + "<Relationship Id=\"rId1\" Type=\"" + sheetType + "\" Target=\"worksheets/sheet1.xml\"/>"
                     + "<Relationship Id=\"rId2\" Type=\"" + sheetType + "\" Target=\"worksheets/sheet2.xml\"/></Relationships>");
