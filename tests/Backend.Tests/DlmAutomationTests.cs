@@ -21,6 +21,7 @@ using ZalriLio.DLMAutomation.Compare.SchemaSources;
 using ZalriLio.DLMAutomation.Compare.SchemaTesting;
 using ZalriLio.DLMAutomation.Compare.SchemaTesting.Export;
 using ZalriLio.DLMAutomation.Compare.SchemaValidation;
+using ZalriLio.DLMAutomation.Compare.SqlProcessing;
 using ZalriLio.DLMAutomation.Compare.Validation;
 using ZalriLio.DLMAutomation.MsBuild;
 using ZalriLio.DLMAutomation.ReadyRoll.Project;
@@ -138,6 +139,10 @@ namespace Backend.Tests
             Assert.Equal(ZalriLioToolErrors.ResourceUnavailable.ErrorId, error.Error.ErrorId);
             Assert.Contains("Cannot connect to database 'Sales' on server '127.0.0.1'", error.Message);
             Assert.Same(database, error.TargetObject);
+
+            // A failure to open the connection is mapped like any other SQL error, not thrown raw.
+            var executing = Assert.Throws<TerminatingException>(() => m_Container.Resolve<ISqlExecutor>().ExecuteNonQuery(database, "SELECT 1", 5));
+            Assert.IsType<System.Data.SqlClient.SqlException>(executing.InnerException);
         }
 
         [Fact]

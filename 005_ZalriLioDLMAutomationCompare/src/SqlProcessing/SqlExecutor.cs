@@ -191,33 +191,33 @@ namespace ZalriLio.DLMAutomation.Compare.SqlProcessing
         private T WithSqlCommand<T>(IHaveConnectionString connectionString, string sql, int timeout,
                                     Func<IDbCommand, T> func)
         {
-            using (var connection = _dbConnectionFactory.OpenConnection(connectionString.ConnectionString.UnmaskedValue, infoMessage => _log.Debug(infoMessage)))
-            using (var command = connection.CreateCommand())
+            try
             {
-                command.CommandText = sql;
-                // Negative timeouts are clamped to 0, which ADO.NET reads as no time limit.
-                command.CommandTimeout = timeout < 0 ? 0 : timeout;
-                try
+                using (var connection = _dbConnectionFactory.OpenConnection(connectionString.ConnectionString.UnmaskedValue, infoMessage => _log.Debug(infoMessage)))
+                using (var command = connection.CreateCommand())
                 {
+                    command.CommandText = sql;
+                    // Negative timeouts are clamped to 0, which ADO.NET reads as no time limit.
+                    command.CommandTimeout = timeout < 0 ? 0 : timeout;
                     return func(command);
                 }
-                catch (SqlException ex)
+            }
+            catch (SqlException ex)
+            {
+                // Connection failures are checked first so they give a connection error, not a
+                // general SQL error.
+                if (IsFailureConnectingToDatabase(ex))
                 {
-                    // Connection failures are checked first so they give a connection error, not a
-                    // general SQL error.
-                    if (IsFailureConnectingToDatabase(ex))
-                    {
-                        throw TerminatingException.New(CoreErrors.GenericDbConnectionSqlException, ex,
-                                                       null, connectionString.ToString(), ex.Message);
-                    }
-                    if (ex.Number == ClrNotEnabledErrorNumber)
-                        throw TerminatingException.New(ZalriLioToolErrors.ClrNotEnabled, ex, connectionString,
-                                                       connectionString.ServerInstance);
-                    if (ex.Number == CouldNotFindStoredProcedureNumber)
-                        throw TerminatingException.New(ZalriLioToolErrors.StoredProcedureNotFound, ex,
-                                                       connectionString, ex.Message);
-                    throw TerminatingException.New(CoreErrors.SqlExecutionError, ex, null, ex.Message);
+                    throw TerminatingException.New(CoreErrors.GenericDbConnectionSqlException, ex,
+                                                   null, connectionString.ToString(), ex.Message);
                 }
+                if (ex.Number == ClrNotEnabledErrorNumber)
+                    throw TerminatingException.New(ZalriLioToolErrors.ClrNotEnabled, ex, connectionString,
+                                                   connectionString.ServerInstance);
+                if (ex.Number == CouldNotFindStoredProcedureNumber)
+                    throw TerminatingException.New(ZalriLioToolErrors.StoredProcedureNotFound, ex,
+                                                   connectionString, ex.Message);
+                throw TerminatingException.New(CoreErrors.SqlExecutionError, ex, null, ex.Message);
             }
         }
 
