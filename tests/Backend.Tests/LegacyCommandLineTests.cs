@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using Xunit;
 using ZalriLio.Legacy.CommandLine;
+using ZalriLio.Legacy.CommandLine.Rules;
 
 namespace Backend.Tests
 {
@@ -65,6 +66,20 @@ namespace Backend.Tests
 
             Assert.Equal(message, ex.Message);
             Assert.Equal(code, ExitCode.Value);
+        }
+
+        [Fact]
+        public void TargetTypeRules_CountEachRuleAndCloneKeepsItsOwnLists()
+        {
+            var rules = new TargetTypeRules("table");
+            rules.AddRule(new Rule(RuleType.Include, "table", "name", RuleConstraintType.Matches, "a"));
+            rules.AddRule(new Rule(RuleType.Include, "table", "name", RuleConstraintType.Matches, "b"));
+            var copy = (TargetTypeRules)rules.Clone();
+            copy.AddRule(new Rule(RuleType.Include, "table", "name", RuleConstraintType.Matches, "c"));
+
+            Assert.Equal(2, rules.Count);
+            Assert.Equal(2, rules[RuleType.Include, "name"].Count);
+            Assert.Equal(3, copy.Count);
         }
 
         [Fact]

@@ -24,9 +24,8 @@ namespace ZalriLio.Legacy.CommandLine.Rules
         private readonly IDictionary<string, IList<Rule>> m_Excludes;
 
         /// <summary>
-        /// Copy constructor used by Clone. The outer lists and dictionaries are new, but the
-        /// per-target lists inside the dictionaries are shared with the original, so adding a rule
-        /// for an existing target in either object shows up in both.
+        /// Copy constructor used by Clone. The lists, dictionaries and per-target lists are all
+        /// new, so adding a rule to either object leaves the other as it was.
         /// </summary>
         internal TargetTypeRules(TargetTypeRules original)
         {
@@ -35,8 +34,8 @@ namespace ZalriLio.Legacy.CommandLine.Rules
             m_GlobalIncludes = new List<Rule>(original.m_GlobalIncludes);
             m_GlobalExcludes = new List<Rule>(original.m_GlobalExcludes);
 
-            m_Includes = new Dictionary<string, IList<Rule>>(original.m_Includes, StringComparer.InvariantCultureIgnoreCase);
-            m_Excludes = new Dictionary<string, IList<Rule>>(original.m_Excludes, StringComparer.InvariantCultureIgnoreCase);
+            m_Includes = original.m_Includes.ToDictionary(pair => pair.Key, pair => (IList<Rule>)new List<Rule>(pair.Value), StringComparer.InvariantCultureIgnoreCase);
+            m_Excludes = original.m_Excludes.ToDictionary(pair => pair.Key, pair => (IList<Rule>)new List<Rule>(pair.Value), StringComparer.InvariantCultureIgnoreCase);
         }
 
         internal TargetTypeRules(string targetType)
@@ -55,9 +54,7 @@ namespace ZalriLio.Legacy.CommandLine.Rules
         /// </summary>
         public int Count
         {
-            // Counts each per-target key once, not each rule under it, so three rules for one
-            // target add 1 here while three global rules add 3.
-            get { return m_GlobalExcludes.Count + m_GlobalIncludes.Count + m_Includes.Count + m_Excludes.Count; }
+            get { return m_GlobalExcludes.Count + m_GlobalIncludes.Count + m_Includes.Values.Sum(list => list.Count) + m_Excludes.Values.Sum(list => list.Count); }
         }
 
         internal void AddRule(Rule rule)
