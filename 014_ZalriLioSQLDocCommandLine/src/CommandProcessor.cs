@@ -353,7 +353,7 @@ namespace ZalriLio.SQLDoc.CommandLine
             }
             else
             {
-                AddMissingDbs(project, null, null);
+                exitCode = AddMissingDbs(project, null, null);
             }
 
             if (!string.IsNullOrWhiteSpace(serverAlias))
