@@ -22,11 +22,11 @@ namespace ZalriLio.Versioning.Core.SnapshotPackaging
                 CommandText = string.Format("SELECT TOP(1) * FROM [{0}].[{1}]", (settings.MigrationLogSchemaName ?? string.Empty).Replace("]", "]]"), "__SchemaSnapshot")
             })
             {
-                cmd.Connection.Open();
-                // Any failure, including an empty table where GetValue throws after Read returns
-                // false, is reported as false with a null result.
+                // Any failure, including a refused connection or an empty table where GetValue
+                // throws after Read returns false, is reported as false with a null result.
                 try
                 {
+                    cmd.Connection.Open();
                     using (var reader = cmd.ExecuteReader())
                     {
                         reader.Read();

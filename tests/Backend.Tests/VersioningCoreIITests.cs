@@ -22,6 +22,7 @@ using ZalriLio.Versioning.Core.SnapshotPackaging;
 using ZalriLio.Versioning.Core.VersioningProject;
 using ZalriLio.Versioning.Engine.Api;
 using ZalriLio.Versioning.Engine.Api.ProjectDeployment;
+using ZalriLio.Versioning.Engine.Api.VersioningProject;
 using ZalriLio.Versioning.Engine.Api.VersioningProject.Settings;
 using ZalriLio.Versioning.Engine.Core.DatabaseInteraction.Connection;
 
@@ -114,6 +115,10 @@ namespace Backend.Tests
                 Assert.Equal(bytes, copy.ToArray());
             }
             Assert.Throws<InvalidOperationException>(() => package.Generate(packagePath, new FileInfo(Path.Combine(_folder, "a b.snp"))));
+
+            // A target that can't be reached has no stored snapshot to compare with.
+            Assert.Null(_scope.Resolve<ISnapshotComparison>().SnapshotPackageToStoredTargetSnapshot(null, null, new FileInfo(packagePath),
+                new DatabaseConnectionInfo(UnreachableServer, UnreachableServer), new DatabaseProjectSettings(), null));
         }
 
         [Fact]
