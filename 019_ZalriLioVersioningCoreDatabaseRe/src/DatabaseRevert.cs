@@ -114,8 +114,8 @@ namespace ZalriLio.Versioning.Core.DatabaseRevert
         private void VerifyIfRefreshNeeded(IDatabaseProject databaseProject)
         {
             DeployType deployType = _shadowDeployTypeProvider.GetDeployTypeForShadow(databaseProject, databaseProject.BaselineMigrations);
-            // Only a shadow deployed from migration scripts is accepted as the reference for a
-            // revert; any other deploy type throws RefreshNeededException.
+            // Only an up-to-date shadow, which needs no deployment, is accepted as the reference
+            // for a revert; any other deploy type throws RefreshNeededException.
             if (deployType != DeployType.None)
             {
                 throw new RefreshNeededException();
